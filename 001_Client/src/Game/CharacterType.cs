@@ -1,0 +1,13 @@
+namespace Client.Game
+{
+    /// <summary>
+    /// Playable character classes.
+    /// </summary>
+    public enum CharacterType
+    {
+        BigGuy,
+        SpecialForce,
+        Scout,
+        Bandit
+    }
+}

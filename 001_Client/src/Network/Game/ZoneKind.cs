@@ -1,0 +1,9 @@
+namespace Client.Network.Game {
+    /// <summary>
+    /// Kinds of zone on the map.
+    /// </summary>
+    public enum ZoneKind {
+        Blue,
+        Red
+    }
+}

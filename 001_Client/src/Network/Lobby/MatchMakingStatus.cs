@@ -1,0 +1,12 @@
+namespace Client.Network.Lobby {
+    /// <summary>
+    /// Stored as a byte, so any value added here must fit into 0 to 255.
+    /// </summary>
+    public enum MatchMakingStatus : byte {
+        Inactive,
+        InProgress,        
+        MatchFound,
+        MatchNotFound,
+        Failed
+    }
+}

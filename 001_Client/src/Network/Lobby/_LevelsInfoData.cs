@@ -1,0 +1,20 @@
+using Client.Game;
+using Client.Game.Ammo;
+using Client.Game.Weapon;
+using Client.Lobby;
+using Client.MonoBehaviours;
+using System;
+using UnityEngine;
+
+
+namespace Client.Network.Lobby
+{
+    /// <summary>
+    /// Serializable wrapper so a level array can be read as one object.
+    /// </summary>
+    [Serializable]
+    public class _LevelsInfoData
+    {
+        public CharLevel.LevelInfo[] levels;
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using Client.Lobby;
+using Random = UnityEngine.Random;
+using Client.Game.Ammo;
+using Client.Game.Weapon;
+using Client.MonoBehaviours;
+using Client.Game;
+using Client.Game.Items;
+
+
+namespace Client.Network.Lobby
+{
+    /// <summary>
+    /// Serializable wrapper so an array of virtual good infos can be read as one object.
+    /// </summary>
+    [Serializable]
+    public class _VirtualGoodsInfo
+    {
+        public VirtualGoodInfo[] info;
+    }
+}
