@@ -19,7 +19,6 @@ using Client.Lobby.CallNearest;
 using Client.Lobby.Character;
 using Client.Lobby.CharLevel;
 using Client.Lobby.PreLobbyLogic;
-using Client.Main;
 using Client.Network;
 using Client.Network.AlchemistShop;
 using Client.Network.Game;
@@ -27,7 +26,6 @@ using Client.Network.Game.Listeners;
 using Client.Network.Lobby;
 using Client.Network.Responses.Lobby;
 using GameSparks;
-using GameSparks.Api.Errors;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
 using GameSparks.Core;
@@ -219,7 +217,7 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
         if (customizationInfo.data.characters == null) return;
 
         var characterTypesCount = Enum.GetValues(typeof(CharacterType)).Length,
-            customizationTypes = Enum.GetValues(typeof(CharCustomization.ItemType)).Length;
+            customizationTypes = Enum.GetValues(typeof(Client.Lobby.CharCustomization.ItemType)).Length;
 
         // A character's index in the array is its CharacterType value, and an item's index is its
         // ItemType value. Entries past the end of either enum are ignored, so extra server data
@@ -235,7 +233,7 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
                 if (string.IsNullOrEmpty(itemCode)) continue;
 
                 var characterType = (CharacterType) i;
-                var itemType = (CharCustomization.ItemType) j;
+                var itemType = (Client.Lobby.CharCustomization.ItemType) j;
 
                 var itemInfo = VirtualGoodsInfo.GetVirtualGoodInfo(itemCode);
                 // Items that are not initialized in the virtual-goods table are skipped, so only

@@ -24,6 +24,7 @@ using Client.Lobby.CharCustomization;
 using Client.Network;
 using Client;
 using Analytics = Client.Analytics;
+using ItemData = Client.Game.Items.ItemData;
 
 public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGameNetwork
 {

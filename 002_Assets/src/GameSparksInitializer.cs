@@ -23,9 +23,7 @@ using GameSparks.Api.Messages;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
 using GameSparks.Core;
-using GameSparks.Core.GS;
 using GameSparks.RT;
-using GameSparks.RT.Connection;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.Networking;
@@ -35,11 +33,6 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
 {
     #region WeeklyEvent
 
-    public enum UpdateWeeklyEventStatus
-    {
-        Default,
-        NeedUpdate
-    }
     private UpdateWeeklyEventStatus weeklyEventUpdateStatus = UpdateWeeklyEventStatus.Default;
 
     public event Action OnWeeklyEventInfoUpdate;
@@ -83,7 +76,7 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
 
     public string ServerVersion { get; private set; }
 
-    public CraftSystem.CraftRecipes CraftRecipes { get; private set; }
+    public Client.Lobby.CraftSystem.CraftRecipes CraftRecipes { get; private set; }
 
     public StackStatus StackStatus { get; private set; }
 
@@ -129,7 +122,7 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
         }
     }
 
-    public QuestCampaign.EntityCollection<QuestCampaign.ConfigEntity> QuestCampaignConfig { get; private set; }
+    public Client.Lobby.QuestCampaign.EntityCollection<Client.Lobby.QuestCampaign.ConfigEntity> QuestCampaignConfig { get; private set; }
 
     public event Action OnRatingSystemInfoUpdated = null;
     public RatingSystemInfo PlayerRatingInfo
@@ -398,7 +391,7 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
         // Awake sets the field, not the property, because the property setter uses localProfile,
         // which is only created in Start.
         virtualGoodsInfo = new VirtualGoodsInfo();
-        QuestCampaignConfig = new QuestCampaign.EntityCollection<QuestCampaign.ConfigEntity>();
+        QuestCampaignConfig = new Client.Lobby.QuestCampaign.EntityCollection<Client.Lobby.QuestCampaign.ConfigEntity>();
         LevelsInfo = new LevelsInfo();
     }
 

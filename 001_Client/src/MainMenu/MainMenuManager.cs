@@ -42,9 +42,12 @@ using VirtualGoodsResource = Client.MonoBehaviours.Settings.ResourceSourceSettin
 using RewardInfo = Client.Lobby.RewardInfo;
 using VirtualGood = Client.Lobby.RewardInfo.VirtualGood;
 using WeeklyEventReward = Client.Lobby.TournamentRewardInfo;
+using RewardView = Client.MainMenu.UI.RewardView;
 
 namespace Client.MainMenu
 {
+    using MessageWindow = Client.MainMenu.UI.MessageWindow;
+
     class MainMenuManager
     {
         private const string specialOfferFrequencyKey = "specialOfferFrequency";

@@ -1,7 +1,7 @@
 using System;
 using Client.Game.Vehicle;
 using Client.MonoBehaviours;
-using Client.MonoBehaviours.Settings;
+using static Client.MonoBehaviours.Settings;
 using UnityEngine;
 using AnimationState = UnityEngine.AnimationState;
 using Object = UnityEngine.Object;

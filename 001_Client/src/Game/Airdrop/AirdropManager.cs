@@ -6,7 +6,7 @@ using Client.Game.HUD;
 using Client.Game.Items;
 using Client.Game.Vehicle;
 using Client.Game.Zone;
-using Client.MonoBehaviours.Settings;
+using static Client.MonoBehaviours.Settings;
 using UnityEngine;
 using Random = System.Random;
 

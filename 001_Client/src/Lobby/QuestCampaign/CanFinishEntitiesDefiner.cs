@@ -21,7 +21,7 @@ namespace Client.Lobby.QuestCampaign
 			// chapter does not count quests that only become finishable in this pass.
 			foreach (ConditionEntity entityCond in conditions.GetEntities(EntityType.Quest))
 			{
-				if(entityCond.Status != EntityStatus.Started)
+				if(entityCond.Status != EntityStatus.InProgress)
 					continue;
 
 				ConfigEntity entityConf = config.GetEntity(entityCond.ConfigId);
@@ -32,7 +32,7 @@ namespace Client.Lobby.QuestCampaign
 			}
 			foreach (ConditionEntity entityCond in conditions.GetEntities(EntityType.Chapter))
 			{
-				if(entityCond.Status != EntityStatus.Started)
+				if(entityCond.Status != EntityStatus.InProgress)
 					continue;
 
 				ConfigEntity entityConf = config.GetEntity(entityCond.ConfigId);

@@ -4,7 +4,6 @@ namespace Client.MainMenu.CustomizationItems3d.Views
 	using Lobby.CharCustomization;
 	using UI;
 	using UnityEngine;
-	using CustomizationItems3d.Builders;
 
 
 	/// <summary>

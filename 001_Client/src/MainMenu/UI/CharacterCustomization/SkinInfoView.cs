@@ -3,8 +3,9 @@ using Client.Game;
 using Client.Game.Items;
 using Client.Lobby.Character;
 using Client.Lobby.CharCustomization;
-using Client.MonoBehaviours.Settings;
+using Client.MonoBehaviours;
 using Client.UI;
+using ItemData = Client.Game.Items.ItemData;
 using UnityEngine;
 using UnityEngine.UI;
 

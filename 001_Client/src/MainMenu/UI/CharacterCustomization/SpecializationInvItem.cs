@@ -4,6 +4,7 @@ using Client.Lobby.Character;
 using Client.Lobby.CharCustomization;
 using Client.UI;
 using DownloadableIcon = GameClient.UI.MainMenu.DownloadableIcon;
+using Rarity = Client.Lobby.CharCustomization.Rarity;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,5 @@
 using Client.Lobby.CraftSystem;
-using Client.MonoBehaviours.Settings;
+using static Client.MonoBehaviours.Settings;
 using Client.UI;
 using System;
 using UnityEngine;

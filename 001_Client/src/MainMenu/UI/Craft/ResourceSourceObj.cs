@@ -1,4 +1,4 @@
-using Client.MonoBehaviours.Settings;
+using static Client.MonoBehaviours.Settings;
 using Client.UI;
 using System;
 using UnityEngine;

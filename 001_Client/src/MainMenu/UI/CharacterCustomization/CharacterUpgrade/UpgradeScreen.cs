@@ -6,7 +6,6 @@ using Client.Lobby;
 using Client.Lobby.Character;
 using Client.Lobby.CharCustomization;
 using Client.MonoBehaviours;
-using Client.MonoBehaviours.Settings;
 using UnityEngine;
 using UnityEngine.UI;
 

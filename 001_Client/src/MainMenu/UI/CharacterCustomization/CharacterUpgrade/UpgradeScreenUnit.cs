@@ -6,11 +6,11 @@ using Client.Lobby;
 using Client.Lobby.Character;
 using Client.Lobby.CharCustomization;
 using Client.MonoBehaviours;
-using Client.MonoBehaviours.Settings;
+using ItemData = Client.Game.Items.ItemData;
+using Rarity = Client.Lobby.CharCustomization.Rarity;
 using Client.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 namespace Client.MainMenu.UI.CharacterCustomization.CharacterUpgrade {
 	/// <summary>

@@ -1,0 +1,132 @@
+// Stand-in for the Unity engine (UnityEngine.JsonUtility): Unity's JSON rules (public and [SerializeField] fields, no properties, [Serializable] nesting, enums as numbers) on Newtonsoft.Json; not Unity's code.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
+
+namespace UnityEngine {
+	public static class JsonUtility {
+		static readonly JsonSerializerSettings settings = new JsonSerializerSettings {
+			ContractResolver = new UnityContractResolver(),
+			ObjectCreationHandling = ObjectCreationHandling.Replace,
+			ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+			MissingMemberHandling = MissingMemberHandling.Ignore,
+			FloatParseHandling = FloatParseHandling.Double
+		};
+
+		public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
+
+		public static object FromJson(string json, Type type) {
+			if (string.IsNullOrEmpty(json)) return null;
+			if (type == null) throw new ArgumentNullException(nameof(type));
+			if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
+			JToken token = Parse(json);
+			if (!(token is JObject)) throw new ArgumentException("JSON must represent an object type.");
+			try {
+				return token.ToObject(type, JsonSerializer.Create(settings));
+			} catch (JsonException e) {
+				throw new ArgumentException("JSON parse error: " + e.Message, e);
+			}
+		}
+
+		public static void FromJsonOverwrite(string json, object objectToOverwrite) {
+			if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));
+			if (string.IsNullOrEmpty(json)) return;
+			JToken token = Parse(json);
+			if (!(token is JObject)) throw new ArgumentException("JSON must represent an object type.");
+			try {
+				using (JsonReader reader = token.CreateReader()) JsonSerializer.Create(settings).Populate(reader, objectToOverwrite);
+			} catch (JsonException e) {
+				throw new ArgumentException("JSON parse error: " + e.Message, e);
+			}
+		}
+
+		public static string ToJson(object obj) => ToJson(obj, false);
+
+		public static string ToJson(object obj, bool prettyPrint) {
+			if (obj == null) return "";
+			StringWriter text = new StringWriter(System.Globalization.CultureInfo.InvariantCulture);
+			using (JsonTextWriter writer = new JsonTextWriter(text)) {
+				writer.Formatting = prettyPrint ? Formatting.Indented : Formatting.None;
+				writer.Indentation = 4;
+				JsonSerializer.Create(settings).Serialize(writer, obj);
+			}
+			return text.ToString();
+		}
+
+		static JToken Parse(string json) {
+			try {
+				return JToken.Parse(json);
+			} catch (JsonException e) {
+				throw new ArgumentException("JSON parse error: " + e.Message, e);
+			}
+		}
+
+		// Members: Unity's serialized fields; for the engine's own Object types (stand-ins) also their public read-write properties.
+		sealed class UnityContractResolver : DefaultContractResolver {
+			protected override List<MemberInfo> GetSerializableMembers(Type objectType) {
+				List<MemberInfo> members = new List<MemberInfo>();
+				foreach (FieldInfo f in SerializedFields.Of(objectType)) members.Add(f);
+				if (typeof(Object).IsAssignableFrom(objectType) && SerializedFields.IsEngineType(objectType)) {
+					foreach (PropertyInfo p in objectType.GetProperties(BindingFlags.Instance | BindingFlags.Public)) {
+						if (p.GetIndexParameters().Length == 0 && p.CanRead && p.CanWrite && p.GetSetMethod() != null && p.Name != "hideFlags") members.Add(p);
+					}
+				}
+				return members;
+			}
+
+			protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization) {
+				JsonProperty property = base.CreateProperty(member, memberSerialization);
+				property.Readable = true;
+				property.Writable = true;
+				Type type = property.PropertyType;
+				if (typeof(Object).IsAssignableFrom(type)) {
+					property.Converter = ObjectReferenceConverter.Instance;
+					property.ObjectCreationHandling = ObjectCreationHandling.Reuse;
+				} else if (ElementType(type) is Type element && typeof(Object).IsAssignableFrom(element)) {
+					property.ItemConverter = ObjectReferenceConverter.Instance;
+				}
+				return property;
+			}
+
+			protected override JsonContract CreateContract(Type objectType) {
+				// Transform and other enumerable engine objects are objects, not arrays.
+				if (typeof(Object).IsAssignableFrom(objectType)) return CreateObjectContract(objectType);
+				return base.CreateContract(objectType);
+			}
+
+			static Type ElementType(Type type) {
+				if (type.IsArray) return type.GetElementType();
+				if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return type.GetGenericArguments()[0];
+				return null;
+			}
+		}
+
+		// An object reference is written as {"instanceID": n}; read into the object already there (a placeholder), never created from JSON.
+		sealed class ObjectReferenceConverter : JsonConverter {
+			internal static readonly ObjectReferenceConverter Instance = new ObjectReferenceConverter();
+
+			public override bool CanConvert(Type objectType) => typeof(Object).IsAssignableFrom(objectType);
+
+			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) {
+				writer.WriteStartObject();
+				writer.WritePropertyName("instanceID");
+				writer.WriteValue(value is Object o && o ? o.GetInstanceID() : 0);
+				writer.WriteEndObject();
+			}
+
+			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) {
+				if (reader.TokenType == JsonToken.StartObject && existingValue is Object o && o) {
+					serializer.Populate(reader, existingValue);
+					return existingValue;
+				}
+				reader.Skip();
+				return existingValue;
+			}
+		}
+	}
+}

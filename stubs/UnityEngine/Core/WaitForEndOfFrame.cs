@@ -1,0 +1,5 @@
+// Stand-in for the Unity engine (UnityEngine.WaitForEndOfFrame): a coroutine resumes at the end of the frame; not Unity's code.
+namespace UnityEngine {
+	public sealed class WaitForEndOfFrame : YieldInstruction {
+	}
+}

@@ -1,0 +1,95 @@
+// Stand-in for the Unity engine (UnityEngine.Vector3): 3D vector math; not Unity's code.
+using System;
+
+namespace UnityEngine {
+	[Serializable]
+	public struct Vector3 : IEquatable<Vector3> {
+		public float x;
+		public float y;
+		public float z;
+
+		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
+
+		public float this[int index] {
+			get { switch (index) { case 0: return x; case 1: return y; case 2: return z; default: throw new IndexOutOfRangeException("Invalid Vector3 index!"); } }
+			set { switch (index) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; default: throw new IndexOutOfRangeException("Invalid Vector3 index!"); } }
+		}
+
+		public static Vector3 zero => new Vector3(0f, 0f, 0f);
+		public static Vector3 one => new Vector3(1f, 1f, 1f);
+		public static Vector3 up => new Vector3(0f, 1f, 0f);
+		public static Vector3 down => new Vector3(0f, -1f, 0f);
+		public static Vector3 right => new Vector3(1f, 0f, 0f);
+		public static Vector3 forward => new Vector3(0f, 0f, 1f);
+
+		public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
+		public float sqrMagnitude => x * x + y * y + z * z;
+		public Vector3 normalized => Normalize(this);
+
+		public void Normalize() { this = Normalize(this); }
+		public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
+
+		public static Vector3 Normalize(Vector3 value) {
+			float m = value.magnitude;
+			return m > 1e-5f ? value / m : zero;
+		}
+		public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
+		public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
+		public static float SqrMagnitude(Vector3 v) => v.sqrMagnitude;
+		public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+		public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
+		public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
+		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
+		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
+		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta) {
+			Vector3 d = target - current;
+			float m = d.magnitude;
+			if (m <= maxDistanceDelta || m == 0f) return target;
+			return current + d / m * maxDistanceDelta;
+		}
+		public static float Angle(Vector3 from, Vector3 to) {
+			float denom = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+			if (denom < 1e-15f) return 0f;
+			return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / denom, -1f, 1f)) * Mathf.Rad2Deg;
+		}
+		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis) {
+			float angle = Angle(from, to);
+			float sign = Math.Sign(Dot(axis, Cross(from, to)));
+			return angle * (sign == 0f ? 1f : sign);
+		}
+		public static Vector3 Slerp(Vector3 a, Vector3 b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
+		static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t) {
+			float ma = a.magnitude, mb = b.magnitude;
+			if (ma < 1e-6f || mb < 1e-6f) return LerpUnclamped(a, b, t);
+			Vector3 na = a / ma, nb = b / mb;
+			float dot = Mathf.Clamp(Dot(na, nb), -1f, 1f);
+			float theta = (float)Math.Acos(dot) * t;
+			Vector3 rel = nb - na * dot;
+			if (rel.sqrMagnitude < 1e-12f) {
+				if (dot > 0f) return LerpUnclamped(a, b, t);
+				Vector3 perp = Cross(na, Math.Abs(na.x) < 0.9f ? right : up).normalized;
+				rel = perp;
+			} else {
+				rel = rel.normalized;
+			}
+			Vector3 dir = na * (float)Math.Cos(theta) + rel * (float)Math.Sin(theta);
+			return dir * (ma + (mb - ma) * t);
+		}
+
+		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
+		public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
+		public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
+		public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
+		public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
+		public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
+		public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
+
+		public bool Equals(Vector3 other) => x == other.x && y == other.y && z == other.z;
+		public override bool Equals(object other) => other is Vector3 v && Equals(v);
+		public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
+		public override string ToString() => string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
+	}
+}

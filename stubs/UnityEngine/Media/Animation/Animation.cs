@@ -1,0 +1,84 @@
+// Stand-in for the Unity engine (UnityEngine.Animation): plays clips by name, keeping each one's AnimationState; moves nothing; not Unity's code.
+using System.Collections.Generic;
+
+namespace UnityEngine {
+	public class Animation : Behaviour {
+		[SerializeField]
+		AnimationClip m_Animation;
+
+		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+
+		public Animation() {
+			if (PlaceholderBlanks.On(this))
+				m_Animation = PlaceholderBlanks.Blank(new AnimationClip(), gameObject.name);
+		}
+
+		public AnimationClip clip {
+			get { return m_Animation; }
+			set { m_Animation = value; }
+		}
+
+		// A state by name; a name with no clip (no animation assets here) gets a blank clip of that name.
+		public AnimationState this[string name] => GetState(name);
+
+		public bool isPlaying {
+			get {
+				foreach (AnimationState state in AllStates()) {
+					if (state.enabled)
+						return true;
+				}
+				return false;
+			}
+		}
+
+		public bool IsPlaying(string name) {
+			return states.TryGetValue(name, out AnimationState state) && state.enabled;
+		}
+
+		public bool Play() {
+			return Play(PlayMode.StopSameLayer);
+		}
+
+		public bool Play(PlayMode mode) {
+			if (clip == null)
+				return false;
+			return Play(clip.name, mode);
+		}
+
+		public bool Play(string animation) {
+			return Play(animation, PlayMode.StopSameLayer);
+		}
+
+		public bool Play(string animation, PlayMode mode) {
+			AnimationState played = GetState(animation);
+			foreach (AnimationState state in AllStates()) {
+				if (state != played && (mode == PlayMode.StopAll || state.layer == played.layer))
+					state.Stop();
+			}
+			played.Start();
+			return true;
+		}
+
+		public void Stop() {
+			foreach (AnimationState state in AllStates())
+				state.Stop();
+		}
+
+		public void AddClip(AnimationClip clip, string newName) {
+			states[newName] = new AnimationState(clip, newName);
+		}
+
+		AnimationState GetState(string name) {
+			if (!states.TryGetValue(name, out AnimationState state)) {
+				AnimationClip source = clip != null && clip.name == name ? clip : new AnimationClip { name = name };
+				state = new AnimationState(source, name);
+				states[name] = state;
+			}
+			return state;
+		}
+
+		IEnumerable<AnimationState> AllStates() {
+			return new List<AnimationState>(states.Values);
+		}
+	}
+}

@@ -1,0 +1,48 @@
+// Stand-in for the Unity engine (UnityEngine.CharacterController): an upright capsule moved by Move/SimpleMove; it stops on ground below it and is grounded there, but slides through walls; not Unity's code.
+namespace UnityEngine {
+	public class CharacterController : Collider {
+		const float skinWidth = 0.08f;
+
+		float fallSpeed;
+
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+		public float height { get; set; } = 2f;
+		public bool isGrounded { get; private set; }
+
+		// Moves by `motion`; a downward part stops where the capsule's bottom meets a collider below.
+		public void Move(Vector3 motion) {
+			float down = Mathf.Max(0f, -motion.y);
+			isGrounded = false;
+			Capsule.World(transform, center, radius, height, 1, out Vector3 bottom, out Vector3 top, out float r);
+			if (down > 0f && Physics.CastExcluding(this, bottom, r, Vector3.down, down + skinWidth, out RaycastHit hit)) {
+				motion.y = -Mathf.Max(0f, hit.distance - skinWidth);
+				isGrounded = true;
+			}
+			transform.position += motion;
+		}
+
+		// Moves at `speed` (its y is not used) for this frame, falling under gravity while not grounded.
+		public bool SimpleMove(Vector3 speed) {
+			float dt = Time.deltaTime;
+			fallSpeed = (isGrounded ? 0f : fallSpeed) + Physics.gravity.y * dt;
+			Move(new Vector3(speed.x * dt, fallSpeed * dt, speed.z * dt));
+			return isGrounded;
+		}
+
+		internal override bool Cast(Vector3 origin, Vector3 dir, float castRadius, out float distance, out Vector3 normal) {
+			Capsule.World(transform, center, radius, height, 1, out Vector3 a, out Vector3 b, out float r);
+			return PhysicsShapes.CastCapsule(origin, dir, a, b, r + castRadius, out distance, out normal);
+		}
+
+		internal override Vector3 ClosestPoint(Vector3 point) {
+			Capsule.World(transform, center, radius, height, 1, out Vector3 a, out Vector3 b, out float r);
+			return PhysicsShapes.ClosestOnBall(point, PhysicsShapes.ClosestOnSegment(point, a, b), r);
+		}
+
+		internal override void GetWorldBox(out Vector3 min, out Vector3 max) {
+			Capsule.World(transform, center, radius, height, 1, out Vector3 a, out Vector3 b, out float r);
+			Capsule.Box(a, b, r, out min, out max);
+		}
+	}
+}

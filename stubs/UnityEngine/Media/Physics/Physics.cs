@@ -1,0 +1,106 @@
+// Stand-in for the Unity engine (UnityEngine.Physics): rays, lines, swept spheres and overlaps tested against the enabled colliders on active objects, by layer mask; simulates nothing; not Unity's code.
+using System.Collections.Generic;
+
+namespace UnityEngine {
+	public static class Physics {
+		const int IgnoreRaycastLayer = 1 << 2;
+		const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+
+		internal static readonly Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) {
+			return Cast(null, origin, direction, 0f, maxDistance, layerMask, true, out RaycastHit hit);
+		}
+
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) {
+			return Cast(null, origin, direction, 0f, maxDistance, layerMask, true, out hitInfo);
+		}
+
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) {
+			return Cast(null, ray.origin, ray.direction, 0f, maxDistance, layerMask, true, out hitInfo);
+		}
+
+		public static bool Linecast(Vector3 start, Vector3 end, int layerMask) {
+			return Linecast(start, end, out RaycastHit hit, layerMask);
+		}
+
+		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) {
+			Vector3 d = end - start;
+			return Cast(null, start, d, 0f, d.magnitude, layerMask, true, out hitInfo);
+		}
+
+		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) {
+			return Cast(null, origin, direction, radius, maxDistance, layerMask, true, out hitInfo);
+		}
+
+		public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask) {
+			int count = 0;
+			foreach (Collider c in Colliders(null, layerMask, true)) {
+				if (count >= results.Length)
+					break;
+				if ((c.ClosestPoint(position) - position).sqrMagnitude <= radius * radius)
+					results[count++] = c;
+			}
+			return count;
+		}
+
+		// The box is compared with each collider's world bounding box (an approximation for turned boxes and round shapes).
+		public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layermask) {
+			PhysicsShapes.BoxExtents(orientation, halfExtents, out Vector3 extents);
+			Vector3 min = center - extents;
+			Vector3 max = center + extents;
+			foreach (Collider c in Colliders(null, layermask, true)) {
+				c.GetWorldBox(out Vector3 cMin, out Vector3 cMax);
+				if (cMin.x <= max.x && cMax.x >= min.x && cMin.y <= max.y && cMax.y >= min.y && cMin.z <= max.z && cMax.z >= min.z)
+					return true;
+			}
+			return false;
+		}
+
+		// Bodies are not simulated here, so there are no collisions to ignore.
+		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) {
+		}
+
+		// A sphere cast that does not see `self` (used by CharacterController for its own moves).
+		internal static bool CastExcluding(Collider self, Vector3 origin, float radius, Vector3 direction, float maxDistance, out RaycastHit hitInfo) {
+			return Cast(self, origin, direction, radius, maxDistance, DefaultRaycastLayers, false, out hitInfo);
+		}
+
+		// The nearest collider that a sphere of `radius` (0 for a ray) meets moving from origin along direction within maxDistance.
+		static bool Cast(Collider self, Vector3 origin, Vector3 direction, float radius, float maxDistance, int layerMask, bool hitTriggers, out RaycastHit hitInfo) {
+			hitInfo = default(RaycastHit);
+			if (direction.sqrMagnitude == 0f)
+				return false;
+			Vector3 dir = direction.normalized;
+			float best = maxDistance;
+			bool found = false;
+			foreach (Collider c in Colliders(self, layerMask, hitTriggers)) {
+				if (!c.Cast(origin, dir, radius, out float distance, out Vector3 normal) || distance > best)
+					continue;
+				best = distance;
+				found = true;
+				hitInfo = new RaycastHit {
+					point = origin + dir * distance - normal * radius,
+					normal = normal,
+					distance = distance,
+					collider = c
+				};
+			}
+			return found;
+		}
+
+		// Queries hit trigger colliders too, as Unity's do by default.
+		static List<Collider> Colliders(Collider self, int layerMask, bool hitTriggers) {
+			List<Collider> result = new List<Collider>();
+			foreach (Object o in Engine.FindObjectsOfType(typeof(Collider))) {
+				Collider c = (Collider)o;
+				if (c == self || !c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0)
+					continue;
+				if (c.isTrigger && !hitTriggers)
+					continue;
+				result.Add(c);
+			}
+			return result;
+		}
+	}
+}

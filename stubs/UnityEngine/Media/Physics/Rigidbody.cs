@@ -1,0 +1,27 @@
+// Stand-in for the Unity engine (UnityEngine.Rigidbody): keeps its switches and velocity (AddForce changes it); its mass is 1; no simulation moves the body; not Unity's code.
+namespace UnityEngine {
+	public class Rigidbody : Component {
+		public bool isKinematic { get; set; }
+		public bool detectCollisions { get; set; } = true;
+		public Vector3 velocity { get; set; }
+
+		public void AddForce(Vector3 force, ForceMode mode) {
+			if (isKinematic)
+				return;
+			switch (mode) {
+				case ForceMode.Force:
+					velocity += force * Time.fixedDeltaTime;
+					break;
+				case ForceMode.Acceleration:
+					velocity += force * Time.fixedDeltaTime;
+					break;
+				case ForceMode.Impulse:
+					velocity += force;
+					break;
+				case ForceMode.VelocityChange:
+					velocity += force;
+					break;
+			}
+		}
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the Unity engine (UnityEngine.CanvasGroup): alpha and input switches for a UI subtree (Selectable reads interactable); not Unity's code.
+namespace UnityEngine {
+	public sealed class CanvasGroup : Behaviour {
+		float groupAlpha = 1f;
+
+		public float alpha {
+			get { return groupAlpha; }
+			set { groupAlpha = Mathf.Clamp01(value); }
+		}
+
+		public bool interactable { get; set; } = true;
+		public bool blocksRaycasts { get; set; } = true;
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the Unity engine (UnityEngine.Gizmos): editor debug drawing; keeps colour and matrix, draws nothing; not Unity's code.
+namespace UnityEngine {
+	public static class Gizmos {
+		public static Color color { get; set; } = Color.white;
+		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+
+		public static void DrawLine(Vector3 from, Vector3 to) {
+		}
+
+		public static void DrawCube(Vector3 center, Vector3 size) {
+		}
+
+		public static void DrawSphere(Vector3 center, float radius) {
+		}
+	}
+}
