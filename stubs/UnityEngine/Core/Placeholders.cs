@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine {
@@ -45,13 +46,28 @@ namespace UnityEngine {
 		}
 
 		// GetComponent asked of a placeholder object: a blank component of that type is added (and woken if the object is active).
+		// An interface or abstract type asked of a placeholder stands for the one component type that implements it, as the prefab would hold.
 		internal static Component AddBlankComponent(GameObject go, Type type) {
-			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface) return null;
+			if (type.IsAbstract || type.IsInterface) type = SoleImplementation(type);
+			if (type == null || !typeof(Component).IsAssignableFrom(type)) return null;
 			budget = MaxObjectsPerFill;
 			Component c = CreateFilledComponent(go, type, 0);
 			if (c != null && go.resourcePath != null && !SerializedFields.IsEngineType(type)) Resources.FillFromJson(go.resourcePath, c);
 			if (c is MonoBehaviour b) Engine.Activate(b);
 			return c;
+		}
+
+		static readonly Dictionary<Type, Type> implementations = new Dictionary<Type, Type>();
+
+		static Type SoleImplementation(Type type) {
+			Type found;
+			if (implementations.TryGetValue(type, out found)) return found;
+			var candidates = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => {
+				try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
+			}).Where(t => !t.IsAbstract && !t.IsInterface && typeof(Component).IsAssignableFrom(t) && type.IsAssignableFrom(t)).Take(2).ToList();
+			found = candidates.Count == 1 ? candidates[0] : null;
+			implementations[type] = found;
+			return found;
 		}
 
 		static Component CreateFilledComponent(GameObject go, Type type, int depth) {

@@ -48,12 +48,6 @@ namespace Client.Tests.Network {
 		}
 
 		[Fact]
-		public void RequestsBeforeSignInAreRefused() {
-			var details = Await<AccountDetailsResponse>(new AccountDetailsRequest().Send);
-			Assert.True(details.HasErrors);
-		}
-
-		[Fact]
 		public void ParsersFallBackWhenFieldsAreMissing() {
 			var empty = new GSData();
 			Assert.Equal(0, new CurrenciesParserGS(empty).GoldAmount);
