@@ -109,6 +109,7 @@ namespace Client
 			public static string killBigGuy = "match_big_guy_amount";
 			public static string killSpecialForce = "match_special_force_amount";
 			public static string killScout = "match_scout_amount";
+			public static string specialDay1RetSent = "specialDay1RetSent";
 		}
 
 		/// <summary>

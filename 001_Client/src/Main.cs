@@ -13,7 +13,6 @@ using Client.Network;
 using Client.Network.Game;
 using Client.Network.Lobby;
 using Client.Network.Lobby.Skills;
-using Client.Network.Lobby.VIP;
 using Client.PushNotifications;
 using Client.UI;
 using UnityEngine;

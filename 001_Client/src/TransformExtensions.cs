@@ -7,5 +7,9 @@ namespace Client {
             // child lacks T.
             return transform.Find(name).GetComponent<T>();
         }
+
+        public static RectTransform GetRectTransform(this Transform transform) {
+            return (RectTransform)transform;
+        }
     }
 }

@@ -109,7 +109,7 @@ public sealed class AdmobAdvertisementProvider : MonoBehaviour, IAdvertisementPr
 
     public void ShowUnrewarded(Action<AdvertisementShowResult> result)
     {
-        result(AdvertisementShowResult.NotAvailable);
+        result(AdvertisementShowResult.Unavailable);
     }
 
     public void ShowRewarded(Action<AdvertisementShowResult> result)
@@ -118,13 +118,13 @@ public sealed class AdmobAdvertisementProvider : MonoBehaviour, IAdvertisementPr
         if (this.rewardAdCallback != null)
         {
             Debug.LogError("Could not show rewarded ad! Already in progress!");
-            result(AdvertisementShowResult.InternalError);
+            result(AdvertisementShowResult.Failed);
             return;
         }
 
         if (!this.IsRewardedAvailable)
         {
-            result(AdvertisementShowResult.NotAvailable);
+            result(AdvertisementShowResult.Unavailable);
             return;
         }
 

@@ -4,25 +4,12 @@ using System.Collections.Generic;
 using Assets.Scripts.Network;
 using Client;
 using Client.Game;
-using Client.Game.Bonus;
-using Client.Game.Camera;
-using Client.Game.Effects.VISUAL;
-using Client.Game.Gold;
-using Client.Game.Heads;
-using Client.Game.HP;
 using Client.Game.Items;
-using Client.Game.SexEnergy;
-using Client.Game.Sounds;
 using Client.Lobby;
-using Client.Lobby.AlchemistShop;
-using Client.Lobby.CallNearest;
 using Client.Lobby.Character;
 using Client.Lobby.CharLevel;
-using Client.Lobby.PreLobbyLogic;
 using Client.Network;
-using Client.Network.AlchemistShop;
 using Client.Network.Game;
-using Client.Network.Game.Listeners;
 using Client.Network.Lobby;
 using Client.Network.Responses.Lobby;
 using GameSparks;
@@ -39,7 +26,6 @@ using QuestRewardItem = Client.Network.Responses.Lobby.QuestDataResponse.QuestRe
 using PlayerQuest = Client.Network.Responses.Lobby.QuestDataResponse.PlayerQuestData.PlayerQuest;
 using PlayerQuestIdAmount = Client.Network.Responses.Lobby.QuestDataResponse.PlayerQuestData.PlayerQuest.GameEvent;
 using Client.Network.Lobby.Skills;
-using Client.Utils;
 
 public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGameNetwork
 {
@@ -216,7 +202,7 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
         localProfile.customizationInfo.Clear();
         if (customizationInfo.data.characters == null) return;
 
-        var characterTypesCount = Enum.GetValues(typeof(CharacterType)).Length,
+        int characterTypesCount = Enum.GetValues(typeof(CharacterType)).Length,
             customizationTypes = Enum.GetValues(typeof(Client.Lobby.CharCustomization.ItemType)).Length;
 
         // A character's index in the array is its CharacterType value, and an item's index is its
@@ -336,7 +322,7 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
 
                     // Game events are initialized only when the server includes them.
                     if (resp.ScriptData.ContainsKey("game_events"))
-                        GameEventManager.Init(resp.ScriptData.GetGSData("game_events").JSON);
+                        Client.Main.GameEventManager.Init(resp.ScriptData.GetGSData("game_events").JSON);
 
                     var questDataGs = resp.ScriptData.GetGSData("player_quest_data");
                     var playerRunningQuestsGs = questDataGs.GetGSData("runningQuests");

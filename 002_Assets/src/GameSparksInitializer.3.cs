@@ -209,7 +209,7 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
 	{
 		// A request made before lobby authorization is not dropped: the flag records it, to be
 		// acted on once authorization completes.
-		if (this.lobbyNetworkStatus != LobbyNetworkStatus.Authorized || !this.IsAuthorized)
+		if (this.lobbyNetworkStatus != LobbyNetworkStatus.Connected || !this.IsAuthorized)
 		{
 			this.updateProfileRequested = true;
 			return;
@@ -225,7 +225,7 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
 		{
 			if (response.HasErrors)
 			{
-				this.requestingProfileStatus = RequestingProfileStatus.Error;
+				this.requestingProfileStatus = RequestingProfileStatus.Failed;
 				Debug.LogError("UpdateProfile failed! Details: " + response.Errors.JSON);
 				// On failure the request flag is set again, so the profile is fetched once more on
 				// the next trigger.
@@ -233,7 +233,7 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
 				return;
 			}
 			this.updateProfileRequested = false;
-			this.requestingProfileStatus = RequestingProfileStatus.Completed;
+			this.requestingProfileStatus = RequestingProfileStatus.Success;
 			this.SetServerStatus(response.ScriptData);
 			// If the server version or stack status is not valid, parsing stops here, after the
 			// server status is stored but before any profile data is touched.
@@ -287,10 +287,8 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
 			{
 				this.CraftRecipes = craftSystemParserGS.ParseRecipes(response.ScriptData);
 			}
-			// ParsePlayerData writes to a local copy through an out parameter; nothing here
-			// assigns the result back to localProfile.
 			PlayerCraftData playerCraftData = this.localProfile.PlayerCraftData;
-			craftSystemParserGS.ParsePlayerData(response.ScriptData, out playerCraftData);
+			craftSystemParserGS.ParsePlayerData(response.ScriptData, ref playerCraftData);
 			this.SetCharacterUpgradeData(response.ScriptData);
 			this.localProfile.LocationResourcesInfo = new LocationResourcesParserGS().Parse(response.ScriptData);
 			int? vkAccountId = response.ScriptData.GetInt("VkAccount");

@@ -3,19 +3,14 @@ using System;
 using System.Collections.Generic;
 using Client;
 using Client.Analytics;
-using Client.Battle.Weapons;
 using Client.Lobby;
 using Client.MainMenu;
-using Client.MainMenu.Hangar;
 using Client.MainMenu.UI;
-using Client.MainMenu.Wallet;
 using Client.Network;
 using Client.Network.Game;
-using Client.Network.Game.Requests;
 using Client.Network.Lobby;
 using Client.Network.Responses.Lobby;
 using Client.Network.Responses;
-using Client.Tutorial;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
 using GameSparks.Core;
@@ -463,7 +458,7 @@ public partial class GameSparksInitializer: Client.Network.Lobby.ILobbyNetwork, 
 				{
 					response.result = (LinkAccountResponse.Result)resp.ScriptData.GetInt("result");
 
-					if (response.result == LinkAccountResponse.Result.AccountAlreadyUsed)
+					if (response.result == LinkAccountResponse.Result.OtherAccountNotReplaced)
 					{
 						// The player stays on the current account, so the earlier profile state is
 						// still valid.
@@ -473,12 +468,12 @@ public partial class GameSparksInitializer: Client.Network.Lobby.ILobbyNetwork, 
 						// -1 marks the level as unknown; the VK reply carries only a name.
 						response.existsAccountLevel = -1;
 					}
-					else if (response.result == LinkAccountResponse.Result.LinkedWithAnotherAccount)
+					else if (response.result == LinkAccountResponse.Result.ReturnedOtherAccount)
 					{
 						response.login = resp.ScriptData.GetString("login");
 						response.password = resp.ScriptData.GetString("password");
 					}
-					else if (response.result == LinkAccountResponse.Result.AccountSuccessfullyLinked)
+					else if (response.result == LinkAccountResponse.Result.LinkedToCurrentAccount)
 					{
 						response.existsAccountName = resp.ScriptData.GetString("name");
 						response.existsAccountLevel = -1;
@@ -527,7 +522,7 @@ public partial class GameSparksInitializer: Client.Network.Lobby.ILobbyNetwork, 
 					new SocialDisconnectRequest().SetSystemId("GY").Send((socialDisconnectResponse) =>
 					{
 						Debug.LogWarning("Another GP Account already linked! Try change. LinkMode: " + linkAccountMode);
-						lobbyNetworkStatus = LobbyNetworkStatus.Offline;
+						lobbyNetworkStatus = LobbyNetworkStatus.Disconnected;
 						Authorization.enabled = false;
 						LobbyNetworkManager.enabled = false;
 						// The session is shut down and reconnected with the saved id and token so
@@ -581,11 +576,11 @@ public partial class GameSparksInitializer: Client.Network.Lobby.ILobbyNetwork, 
 				// A different user id in the reply means the GP account already belongs to another
 				// player; its details are fetched to show name and level before restoring the
 				// previous credentials.
-				if (linkAccountMode == LinkAccountMode.LINK_WITHOUT_REPLACE)
+				if (linkAccountMode == LinkAccountMode.DontReplaceOther)
 				{
 					if (resp.UserId == lastUserId)
 					{
-						response.result = LinkAccountResponse.Result.AccountSuccessfullyLinked;
+						response.result = LinkAccountResponse.Result.LinkedToCurrentAccount;
 					}
 					else
 					{
@@ -601,7 +596,7 @@ public partial class GameSparksInitializer: Client.Network.Lobby.ILobbyNetwork, 
 							else
 							{
 								ProfileReceived = currentProfileReceived;
-								response.result = LinkAccountResponse.Result.AccountAlreadyUsed;
+								response.result = LinkAccountResponse.Result.OtherAccountNotReplaced;
 								response.existsAccountName = resp.DisplayName;
 								// Level defaults to 1 when the account details have none.
 								response.existsAccountLevel = adResponse.ScriptData.GetInt("level") ?? 1;
@@ -619,26 +614,26 @@ public partial class GameSparksInitializer: Client.Network.Lobby.ILobbyNetwork, 
 						return;
 					}
 				}
-				else if (linkAccountMode == LinkAccountMode.CONTINUE_WITHOUT_LINK)
+				else if (linkAccountMode == LinkAccountMode.UseOther)
 				{
 					// The result is set from the requested mode alone, without checking which
 					// account the reply names.
-					response.result = LinkAccountResponse.Result.LinkedWithAnotherAccount;
+					response.result = LinkAccountResponse.Result.ReturnedOtherAccount;
 				}
-				else if (linkAccountMode == LinkAccountMode.LINK_WITH_REPLACE)
+				else if (linkAccountMode == LinkAccountMode.ReplaceOther)
 				{
 					Debug.Log("replace result ids: last " + lastUserId + " resp " + resp.UserId + " platform " + GameSparks.Core.GS.GSPlatform.UserId);
 
 					if (lastUserId == resp.UserId)
 					{
-						response.result = LinkAccountResponse.Result.AccountSuccessfullyLinked;
+						response.result = LinkAccountResponse.Result.LinkedToCurrentAccount;
 					}
 					else
 					{
 						new SocialDisconnectRequest().SetSystemId("GY").Send((socialDisconnectResponse) =>
 						{
 							Debug.LogWarning("Another GP Account already linked! Try change. LinkMode: " + linkAccountMode);
-							lobbyNetworkStatus = LobbyNetworkStatus.Offline;
+							lobbyNetworkStatus = LobbyNetworkStatus.Disconnected;
 							Authorization.enabled = false;
 							LobbyNetworkManager.enabled = false;
 							GameSparks.Core.GS.Instance.ShutDown(() =>

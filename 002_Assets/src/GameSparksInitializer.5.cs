@@ -16,11 +16,9 @@ using Client.Lobby;
 using Client.Lobby.Character;
 using Client.Lobby.CharCustomization;
 using Client.Network;
-using Client.Network.Chat;
 using Client.Network.Game;
 using Client.Network.Lobby;
-using Client.Network.Responses.Chat;
-using Client.Network.Responses.Game;
+using Client.Network.Responses;
 using Client.Network.Responses.Lobby;
 
 using ChangeNameResult = Client.Network.Responses.Lobby.ChangeNameResponse.Result;
@@ -341,17 +339,17 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
         packetQueue.Clear();
 
         CheckConnectionAndAuthorization();
-        // A new search may start only from an idle, failed or cancelled state. A second call while
+        // A new search may start only from an idle, failed or not-found state. A second call while
         // matchmaking is active throws instead of sending a duplicate request.
-        if (matchMakingStatus != MatchMakingStatus.NoMatching
-            && matchMakingStatus != MatchMakingStatus.Error
-            && matchMakingStatus != MatchMakingStatus.Cancelled)
+        if (matchMakingStatus != MatchMakingStatus.Inactive
+            && matchMakingStatus != MatchMakingStatus.Failed
+            && matchMakingStatus != MatchMakingStatus.MatchNotFound)
             throw new Exception("Matchmaking already running!");
 
         matchShortCode = matchType;
         // The status is set before the request is sent, so a quick second call is rejected even
         // while the first reply is still pending.
-        MatchMakingStatus = MatchMakingStatus.Matchmaking;
+        MatchMakingStatus = MatchMakingStatus.InProgress;
         matchmakingStartTime = Time.time;
 
         AnalyticsData analyticsData =
@@ -407,10 +405,10 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
                 if (response.HasErrors)
                 {
                     // An error only marks the status as Error if the search is still the active
-                    // one. A cancel that already set NoMatching is not overwritten.
-                    if (matchMakingStatus == MatchMakingStatus.Matchmaking)
+                    // one. A cancel that already set Inactive is not overwritten.
+                    if (matchMakingStatus == MatchMakingStatus.InProgress)
                     {
-                        matchMakingStatus = MatchMakingStatus.Error;
+                        matchMakingStatus = MatchMakingStatus.Failed;
                     }
 
                     Debug.LogError("MatchMaking request error! Details: " + (response.Errors.JSON).ToString());
@@ -429,12 +427,12 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
     public void CancelMatchMaking()
     {
         CheckConnectionAndAuthorization();
-        if (matchMakingStatus != MatchMakingStatus.Matchmaking)
+        if (matchMakingStatus != MatchMakingStatus.InProgress)
             throw new Exception("Matchmaking is not running!");
 
         // The status is reset right away, without waiting for the server to confirm the cancel. A
         // failed cancel is only logged.
-        MatchMakingStatus = MatchMakingStatus.NoMatching;
+        MatchMakingStatus = MatchMakingStatus.Inactive;
 
         new MatchmakingRequest()
             .SetMatchShortCode(matchShortCode)

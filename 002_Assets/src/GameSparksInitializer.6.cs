@@ -13,12 +13,10 @@ using Client.Network.Game;
 using Client.Network.Lobby.Skills;
 using GameSparks.RT;
 using System.Threading;
-using Client.GameSparks.PlayerInfoData;
 using Client.Network.Lobby;
 using Client.Game;
 using Client.Game.Items;
 using Client.Lobby;
-using Assets.Scripts.Network.UpdateParsers;
 using UnityEngine.Purchasing;
 using Client.Lobby.CharCustomization;
 using Client.Network;
@@ -56,7 +54,7 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
         //AppsFlyer
         Dictionary<string, string> eventValues = new Dictionary<string, string>(gameEvent.Params.Count);
         foreach (var param in gameEvent.Params) {
-            eventValues.Add(param.Key, param.Value.ToString());
+            eventValues.Add(param.Key, Convert.ToString(param.Value));
         }
         if (!string.IsNullOrEmpty(GameSparksSettings.AnalyticsConfig.AppsFlyerDevKey)) {
             AppsFlyer.trackRichEvent(gameEvent.Name, eventValues);
@@ -239,10 +237,10 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
         ServerVersion = newServerVer;
         StackStatus = newStackStatus;
         // The && binds tighter than the ||. The profile is reloaded when a non-empty version
-        // differs from the previous one, or when the stack has just switched to Unavailable. An
-        // empty version never triggers a reload, and staying Unavailable does not reload again.
+        // differs from the previous one, or when the stack has just switched to Crash. An
+        // empty version never triggers a reload, and staying Crash does not reload again.
         if (!string.IsNullOrEmpty(ServerVersion) && !ServerVersion.Equals(oldServerVer) ||
-                (oldStackStatus != StackStatus.Unavailable && StackStatus == StackStatus.Unavailable)) {
+                (oldStackStatus != StackStatus.Crash && StackStatus == StackStatus.Crash)) {
             UpdateProfile();
         }
     }
@@ -265,10 +263,10 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
             }
         } else {
             //Если потеряли связь с сервером
-            lobbyNetworkStatus = LobbyNetworkStatus.Unavailable; //Состояние в любом случае - Unavailable
+            lobbyNetworkStatus = LobbyNetworkStatus.Disconnected; //Состояние в любом случае - Disconnected
             // Only a search in progress is marked Failed; other matchmaking states are left as
             // they are.
-            if (matchMakingStatus == MatchMakingStatus.Searching) {
+            if (matchMakingStatus == MatchMakingStatus.InProgress) {
                 matchMakingStatus = MatchMakingStatus.Failed;
             }
         }
@@ -321,7 +319,7 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
             Debug.LogError("MatchFoundMessage received with errors! Details: " + message.Errors.JSON);
         } else {
             // Found messages that arrive outside a search are ignored entirely.
-            if (matchMakingStatus != MatchMakingStatus.Searching) {
+            if (matchMakingStatus != MatchMakingStatus.InProgress) {
                 Debug.LogWarning("Incorrect MatchMakingStatus on MatchFound message!");
                 return;
             }
@@ -351,7 +349,7 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
                 message.MatchShortCode.StartsWith("Tutorial"),
                 mapIndex);
 
-            MatchMakingStatus = MatchMakingStatus.Found;
+            MatchMakingStatus = MatchMakingStatus.MatchFound;
 
             //Counting matches
             IncreasePlayedMatchCount();
@@ -397,7 +395,7 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
             Analytics.AnalyticsData matchFoundEvent = new Analytics.AnalyticsData("MatchFound");
             matchFoundEvent.AddParam("mapIndex", mapIndex);
             matchFoundEvent.AddParam("characterType", localProfile.curCharacterType.ToString());
-            matchFoundEvent.AddParam("characterSkin", localProfile.customizationInfo.GetItem(localProfile.curCharacterType, ItemType.Suite).name);
+            matchFoundEvent.AddParam("characterSkin", localProfile.customizationInfo.GetItem(localProfile.curCharacterType, ItemType.Skin).name);
             matchFoundEvent.AddParam("passiveSkills", localProfile.passiveSkillSet.ToString());
             matchFoundEvent.AddParam("playersCount", matchPlayers.Length);
             // This event has five params; with the three session params it stays at eight.
@@ -410,11 +408,11 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
             MatchMakingStatus = MatchMakingStatus.Failed;
             Debug.LogError("MatchNotFoundMessage received with errors! Details: " + message.Errors.JSON);
         } else {
-            if (matchMakingStatus != MatchMakingStatus.Searching) {
+            if (matchMakingStatus != MatchMakingStatus.InProgress) {
                 // Unlike MatchFound, NotFound is applied even when no search was running.
                 Debug.LogWarning("Incorrect MatchMakingStatus on MatchNotFound message!");
             }
-            MatchMakingStatus = MatchMakingStatus.NotFound;
+            MatchMakingStatus = MatchMakingStatus.MatchNotFound;
         }
     }
 

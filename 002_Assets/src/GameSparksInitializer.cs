@@ -12,7 +12,6 @@ using Client.Lobby.AssassinsTower;
 using Client.Lobby.AssassinsTower.RoomTemplates;
 using Client.Lobby.Character;
 using Client.Lobby.CharLevel;
-using Client.Lobby.Tower;
 using Client.Network;
 using Client.Network.Game;
 using Client.Network.Lobby;
@@ -447,17 +446,17 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
         }
         else
         {
-            lobbyNetworkStatus = LobbyNetworkStatus.NotConnected;
+            lobbyNetworkStatus = LobbyNetworkStatus.Disconnected;
         }
 
         // These two are plain assignments and replace any earlier handler. The message listeners
         // below use += and would stack if Start ran again.
-        GS.GameSparksAvailable = OnGameSparksAvailable;
-        SessionTerminatedMessage.Listener = OnSessionTerminated;
-        MatchUpdatedMessage.Listener += OnMatchUpdated;
-        MatchFoundMessage.Listener += OnMatchFound;
-        MatchNotFoundMessage.Listener += OnMatchNotFound;
-        ScriptMessage.Listener += OnScriptMessage;
+        GS.GameSparksAvailable = GameSparksAvailableListener;
+        SessionTerminatedMessage.Listener = SessionTerminatedListener;
+        MatchUpdatedMessage.Listener += UpdateMatchListener;
+        MatchFoundMessage.Listener += MatchFoundListener;
+        MatchNotFoundMessage.Listener += MatchNotFoundListener;
+        ScriptMessage.Listener += ScriptMessageListener;
 
         if (Main.isChinaBuild)
         {
@@ -608,7 +607,7 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
                                                             .SetDifficulty(1)
                                                             .SetEarned(rewards)
                                                             .SetSuccessfulCompletion(true);
-        EndAnalyticProgression(ProgressionLocation.MATCH, progressionEventParams);
+        EndAnalyticProgression(ProgressionLocation.Game, progressionEventParams);
 
         int totalLevelExpRequirement = LevelsInfo.GetLevelInfo(LocalProfile.LevelInfo.level).expRequirement;
         // Level-up is detected by removing this match's experience. With a requirement of 1000,

@@ -50,7 +50,7 @@ public class UnityAdvertisementProvider : MonoBehaviour, IAdvertisementProvider
                 callback(AdvertisementShowResult.Skipped);
                 break;
             case ShowResult.Failed:
-                callback(AdvertisementShowResult.InternalError);
+                callback(AdvertisementShowResult.Failed);
                 break;
             // A ShowResult value with no mapping throws instead of reporting a result, so the
             // caller's callback is never invoked.

@@ -12,7 +12,6 @@ using Client.Game.Attributes;
 using Client.Game.Buffs;
 using UnityEngine.AI;
 using Client.Game.Trajectories;
-using Client.Utility;
 
 namespace Client.Game
 {
@@ -3042,8 +3041,8 @@ namespace Client.Game
 			prevState = CurrentState;
 
 			// Moving inside an audibility zone or firing makes the avatar audible, unless the
-			// Coolness buff is active.
-			Audible = (Velocity != Vector3.zero && AudibilityZone != Client.MonoBehaviours.AudibilityZone.Kind.None || (Buttons & Buttons.Fire) != 0) && !buffs[(int)BuffType.Coolness].isActive;
+			// Invisibility buff is active.
+			Audible = (Velocity != Vector3.zero && AudibilityZone != Client.MonoBehaviours.AudibilityZone.Kind.None || (Buttons & Buttons.Fire) != 0) && !buffs[(int)BuffType.Invisibility].isActive;
 
 			if (stateChanged && prevState == State.Knee && currentState == State.Foot) {
 				avatarManager.gameManager.LocalPlayerStandup();
@@ -3092,26 +3091,26 @@ namespace Client.Game
 			if (buffs[(int)BuffType.Slow].isActive) {
 				velocityModifier.value -= attributes.GetCalculatedValue(AttributeType.PlayerVelocity) * (buffs[(int)BuffType.Slow].amount * .01f);
 			}
-			if (buffs[(int)BuffType.Haste].isActive) {
-				velocityModifier.value += attributes.GetCalculatedValue(AttributeType.PlayerVelocity) * (buffs[(int)BuffType.Haste].amount * .01f);
+			if (buffs[(int)BuffType.Speed].isActive) {
+				velocityModifier.value += attributes.GetCalculatedValue(AttributeType.PlayerVelocity) * (buffs[(int)BuffType.Speed].amount * .01f);
 			}
 			if (buffs[(int)BuffType.Drone].isActive) {
 				velocityModifier.value -= attributes.GetCalculatedValue(AttributeType.PlayerVelocity) * buffs[(int)BuffType.Drone].amount;
 			}
-			if (LocalBuffs[(int)LocalBuffType.Speed] != null && LocalBuffs[(int)LocalBuffType.Speed].count > 0) {
-				velocityModifier.value += attributes.GetCalculatedValue(AttributeType.PlayerVelocity) * LocalBuffs[(int)LocalBuffType.Speed].amount * 0.01f;
+			if (LocalBuffs[(int)LocalBuffType.Withdraw] != null && LocalBuffs[(int)LocalBuffType.Withdraw].count > 0) {
+				velocityModifier.value += attributes.GetCalculatedValue(AttributeType.PlayerVelocity) * LocalBuffs[(int)LocalBuffType.Withdraw].amount * 0.01f;
 			}
-			if (LocalBuffs[(int)LocalBuffType.Endurance] != null && LocalBuffs[(int)LocalBuffType.Endurance].count > 0) {
-				velocityModifier.value += attributes.GetCalculatedValue(AttributeType.PlayerVelocity) * LocalBuffs[(int)LocalBuffType.Endurance].amount * 0.01f;
+			if (LocalBuffs[(int)LocalBuffType.Coward] != null && LocalBuffs[(int)LocalBuffType.Coward].count > 0) {
+				velocityModifier.value += attributes.GetCalculatedValue(AttributeType.PlayerVelocity) * LocalBuffs[(int)LocalBuffType.Coward].amount * 0.01f;
 			}
 
 			float actRes = 0.0f;
 			float protRes = 0.0f;
-			if (buffs[(int)BuffType.DamageDown].isActive) {
-				actRes += buffs[(int)BuffType.DamageDown].amount;
+			if (buffs[(int)BuffType.DamageReduction].isActive) {
+				actRes += buffs[(int)BuffType.DamageReduction].amount;
 			}
-			if (buffs[(int)BuffType.Anabolic].isActive) {
-				actRes += buffs[(int)BuffType.Anabolic].amount;
+			if (buffs[(int)BuffType.Berserk].isActive) {
+				actRes += buffs[(int)BuffType.Berserk].amount;
 			}
 			if (LocalBuffs[(int)LocalBuffType.Ambush] != null) {
 				var localBuff = LocalBuffs[(int)LocalBuffType.Ambush];
@@ -3119,9 +3118,9 @@ namespace Client.Game
 					actRes += localBuff.amount * localBuff.count * 0.01f;
 				}
 			}
-			if (LocalBuffs[(int)LocalBuffType.Berserk] != null) {
-				var localBuff = LocalBuffs[(int)LocalBuffType.Berserk];
-				if (LocalBuffs[(int)LocalBuffType.Berserk].count > 0) {
+			if (LocalBuffs[(int)LocalBuffType.Evolve] != null) {
+				var localBuff = LocalBuffs[(int)LocalBuffType.Evolve];
+				if (LocalBuffs[(int)LocalBuffType.Evolve].count > 0) {
 					actRes += localBuff.amount * localBuff.count * 0.01f;
 					protRes += localBuff.amount * localBuff.count * 0.006f;
 				}
@@ -3239,7 +3238,7 @@ namespace Client.Game
 				}
 			}
 
-			SetInvisibleFlag(InvisibleFlags.Skill, buffs[(int)BuffType.Coolness].isActive);
+			SetInvisibleFlag(InvisibleFlags.Skill, buffs[(int)BuffType.Invisibility].isActive);
 
 			switch (CurrentState) {
 			case State.Finishing:
@@ -3517,7 +3516,7 @@ namespace Client.Game
 								} else if (IsBot) {
 									SetBuffDuration(consumable.buff, consumable.buffTicks, consumable.buffPeriod, consumable.buffAmount);
 								}
-							} else if (consumable.effect == ConsumableEffect.Explosion) {
+							} else if (consumable.effect == ConsumableEffect.Damage) {
 								avatarManager.gameManager.RequestExplosion(id, chosenConsumable, character.transform.localPosition,
 									consumable.EffectRadius, (int)consumable.EffectHealth,
 									id, consumable.buff != BuffType.None);
@@ -3537,7 +3536,7 @@ namespace Client.Game
 						}
 					}
 
-					if (consumable.target == ConsumableTarget.Direction && consumable.effect == ConsumableEffect.Explosion && consumable.Projectile == false) {
+					if (consumable.target == ConsumableTarget.Direction && consumable.effect == ConsumableEffect.Damage && consumable.Projectile == false) {
 						Shoot(chosenConsumable, (int)consumable.EffectHealth, consumable.ReachDistance,
 							character.center.transform.position, HitType.Bow);
 						animator.WeaponState = CurWeaponState;
@@ -3648,8 +3647,8 @@ namespace Client.Game
 				CheckStealthEnemy();
 
 				animator.SetKneeState();
-				// Kneeling cancels Coolness invisibility and the target lock.
-				buffs[(int)BuffType.Coolness].isActive = false;
+				// Kneeling cancels the invisibility buff and the target lock.
+				buffs[(int)BuffType.Invisibility].isActive = false;
 				TargetLocked = false;
 				if (Time.time < avatarStoppedTime)
 					break;
@@ -3789,7 +3788,7 @@ namespace Client.Game
 			delayAfterUsage = false;
 			consumableUsageIndex++;
 
-			if (itemData.effect == ConsumableEffect.Explosion ||
+			if (itemData.effect == ConsumableEffect.Damage ||
 				itemData.effect == ConsumableEffect.Mine ||
 				itemData.effect == ConsumableEffect.Turret ||
 				itemData.effect == ConsumableEffect.Gush) {

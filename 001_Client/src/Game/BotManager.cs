@@ -194,7 +194,7 @@ namespace Client.Game
                 // The death animation always plays, but the log entry and packet counter only
                 // advance while a local avatar is alive and not spectating.
                 if (gameManager.AvatarManager.LocalAvatar == null ||
-                    gameManager.AvatarManager.LocalAvatar.CurrentState == AvatarController.State.Spectate)
+                    gameManager.AvatarManager.LocalAvatar.CurrentState == AvatarController.State.Dead)
                 {
                     return;
                 }
@@ -288,7 +288,7 @@ namespace Client.Game
 
             // Every 3 s, bush points within 10 m of the player are dropped so bots cannot later
             // pop out right next to the player.
-            if ((gameManager.AvatarManager.LocalAvatar != null) && (gameManager.AvatarManager.LocalAvatar.CurrentState != AvatarController.State.Spectate) && bushPointsCheckTimer <= 0F)
+            if ((gameManager.AvatarManager.LocalAvatar != null) && (gameManager.AvatarManager.LocalAvatar.CurrentState != AvatarController.State.Dead) && bushPointsCheckTimer <= 0F)
             {
                 Vector3 localPos = gameManager.AvatarManager.LocalAvatar.character.transform.position;
                 RemoveBushPointsNear(localPos, 10f);
@@ -299,7 +299,7 @@ namespace Client.Game
             // only repeats on the late-game path, which resets to 7.27, so the next spawn follows
             // after about 2.7 s.
             while ((gameManager.AvatarManager.LocalAvatar != null)
-                   && (gameManager.AvatarManager.LocalAvatar.CurrentState != AvatarController.State.Spectate) && botSpawnedCount < BotCount && initTimer > 10f)
+                   && (gameManager.AvatarManager.LocalAvatar.CurrentState != AvatarController.State.Dead) && botSpawnedCount < BotCount && initTimer > 10f)
             {
                 initTimer = 0f;
 
@@ -427,7 +427,7 @@ namespace Client.Game
                 if (bot.avatarController.lastReceivedTime > gameTime - 3f)
                 {
                     AvatarController avatarController = gameManager.AvatarManager.GetAvatar(bot.avatarController.peerId);
-                    if (avatarController != null && avatarController.Health > 0 && avatarController.CurrentState != AvatarController.State.Spectate)
+                    if (avatarController != null && avatarController.Health > 0 && avatarController.CurrentState != AvatarController.State.Dead)
                     {
                         if (bot.navAgent != null)
                         {
@@ -445,7 +445,7 @@ namespace Client.Game
                     bot.deathProcessed = true;
                     bot.navEnabled = false;
                     CreateBotDeathItems(bot);
-                    if (bot.avatarController.CurrentState != AvatarController.State.Spectate)
+                    if (bot.avatarController.CurrentState != AvatarController.State.Dead)
                     {
                         bot.avatarController.OnDeath(Vector3.zero);
                     }
@@ -641,7 +641,7 @@ namespace Client.Game
 
                 if (bot.surpriseAmbush)
                 {
-                    if (gameManager.AvatarManager.LocalAvatar != null && gameManager.AvatarManager.LocalAvatar.CurrentState != AvatarController.State.Spectate)
+                    if (gameManager.AvatarManager.LocalAvatar != null && gameManager.AvatarManager.LocalAvatar.CurrentState != AvatarController.State.Dead)
                     {
                         // The ambush check runs every 20th frame. On the other frames the hidden
                         // bot is parked off-map at (800, 0, 800) with navigation off.
@@ -998,7 +998,7 @@ namespace Client.Game
                             switch (consumableData.target)
                             {
                                 case ConsumableTarget.Self:
-                                    if (consumableData.effect == ConsumableEffect.Timable)
+                                    if (consumableData.effect == ConsumableEffect.Healing)
                                     {
                                         gameManager.consumablesManger.Consume(bot.avatarController);
                                     }
@@ -1116,7 +1116,7 @@ namespace Client.Game
         {
             foreach (BotController bot in bots)
             {
-                if (bot.avatarController.Health <= 0 || bot.avatarController.CurrentState == AvatarController.State.Spectate ||
+                if (bot.avatarController.Health <= 0 || bot.avatarController.CurrentState == AvatarController.State.Dead ||
                     bot.avatarController.CurrentState == AvatarController.State.Finishing)
                 {
                     continue;
@@ -1625,7 +1625,7 @@ namespace Client.Game
             }
 
             // Rolls and dashes grant immunity.
-            if (botAvatar.CurrentState == AvatarController.State.Spectate || botAvatar.CurrentState == AvatarController.State.Roll ||
+            if (botAvatar.CurrentState == AvatarController.State.Dead || botAvatar.CurrentState == AvatarController.State.Roll ||
                 botAvatar.CurrentState == AvatarController.State.Dash)
             {
                 return;
@@ -1657,7 +1657,7 @@ namespace Client.Game
                 }
 
                 // An active adrenaline shot feeds its amount into the armor calculation.
-                float BUFF_ADREN = (botAvatar.buffs[(int) BuffType.AdrenalineShot].isActive) ? botAvatar.buffs[(int) BuffType.AdrenalineShot].amount : 0f;
+                float BUFF_ADREN = (botAvatar.buffs[(int) BuffType.FinishingAdrenaline].isActive) ? botAvatar.buffs[(int) BuffType.FinishingAdrenaline].amount : 0f;
 
                 int resultingArmor;
                 damage = gameManager.PredictDamageWithArmor(weaponId, (int) damage, botAvatar.Armor, BUFF_ADREN, out resultingArmor);
@@ -1784,7 +1784,7 @@ namespace Client.Game
             bot.nearAvatars.Clear();
             foreach (AvatarController ac in gameManager.AvatarManager.avatars)
             {
-                if (ac.CurrentState == AvatarController.State.Spectate || ac == bot.avatarController)
+                if (ac.CurrentState == AvatarController.State.Dead || ac == bot.avatarController)
                 {
                     continue;
                 }
@@ -2193,7 +2193,7 @@ namespace Client.Game
             {
                 AvatarController ac = gameManager.AvatarManager.GetAvatar(anotherAvatar);
 
-                if (ac == null || ac.CurrentState == AvatarController.State.Spectate || ac.CurrentState == AvatarController.State.Knee)
+                if (ac == null || ac.CurrentState == AvatarController.State.Dead || ac.CurrentState == AvatarController.State.Knee)
                 {
                     continue;
                 }
@@ -2635,7 +2635,7 @@ namespace Client.Game
             foreach (int anotherAvatar in bot.visibleAvatars)
             {
                 AvatarController ac = gameManager.AvatarManager.GetAvatar(anotherAvatar);
-                if (ac == null || ac.CurrentState == AvatarController.State.Spectate || ac.CurrentState == AvatarController.State.Knee)
+                if (ac == null || ac.CurrentState == AvatarController.State.Dead || ac.CurrentState == AvatarController.State.Knee)
                 {
                     continue;
                 }
@@ -2733,7 +2733,7 @@ namespace Client.Game
                     AvatarController ac = gameManager.AvatarManager.GetAvatar(anotherAvatar);
 
                     if (ac == null
-                        || ac.CurrentState == AvatarController.State.Spectate
+                        || ac.CurrentState == AvatarController.State.Dead
                         || ac.CurrentState == AvatarController.State.Knee)
                     {
                         continue;
@@ -2810,7 +2810,7 @@ namespace Client.Game
                 {
                     AvatarController ac = gameManager.AvatarManager.GetAvatar(anotherAvatar);
 
-                    if (ac == null || ac.CurrentState == AvatarController.State.Spectate )
+                    if (ac == null || ac.CurrentState == AvatarController.State.Dead )
                     {
                         continue;
                     }
@@ -2883,7 +2883,7 @@ namespace Client.Game
             }
 
             AvatarController enemyAvatar = gameManager.AvatarManager.GetAvatar(bot.targetId);
-            if (enemyAvatar == null || enemyAvatar.CurrentState == AvatarController.State.Spectate)
+            if (enemyAvatar == null || enemyAvatar.CurrentState == AvatarController.State.Dead)
             {
                 bot.targetId = -1;
                 bot.tacticTimer = 99f;
@@ -2912,7 +2912,7 @@ namespace Client.Game
                 foreach (int anotherAvatar in bot.visibleAvatars)
                 {
                     AvatarController ac = gameManager.AvatarManager.GetAvatar(anotherAvatar);
-                    if (ac == null || ac.CurrentState == AvatarController.State.Spectate)
+                    if (ac == null || ac.CurrentState == AvatarController.State.Dead)
                     {
                         continue;
                     }

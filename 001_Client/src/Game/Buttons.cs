@@ -11,6 +11,8 @@ namespace Client.Game
         None = 0,
         Fire = 1,
         Melee = 2,
-        Seat = 4
+        Seat = 4,
+        Forward = 8,
+        Backward = 16
     }
 }

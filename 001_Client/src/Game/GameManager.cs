@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Client.Extensions;
-using Client.Factories;
-using Client.Factories.Interfaces;
 using Client.Game.Airdrop;
 using Client.Game.Buffs;
 using Client.Game.Chest;
@@ -12,8 +10,6 @@ using Client.Game.Items;
 using Client.Game.Vehicle;
 using Client.Game.Zone;
 using Client.MonoBehaviours;
-
-using Client.Views;
 
 using UnityEngine;
 

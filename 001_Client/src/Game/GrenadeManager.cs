@@ -106,7 +106,7 @@ namespace Client.Game
                 // effect if its owner is gone or dead.
                 if ((projectile.startTime > gameManager.GameTime) || projectileData.Dash || projectileData.Roll)
                 {
-                    if (!avatar || avatar.Health <= 0)
+                    if (avatar == null || avatar.Health <= 0)
                     {
                         DestroyProjectile(i, false);
                         continue;
@@ -249,7 +249,7 @@ namespace Client.Game
                 return;
             }
             AvatarController avatarController = gameManager.AvatarManager.GetAvatar(peer);
-            if (!avatarController || avatarController.Health <= 0)
+            if (avatarController == null || avatarController.Health <= 0)
             {
                 return;
             }
@@ -312,7 +312,7 @@ namespace Client.Game
                 case ConsumableEffect.Puddle:
                 {
                     // In single mode no avatar or vehicle is destroyed here.
-                    if (gameManager.gameMode != GameMode.Single)
+                    if (gameManager.gameMode != GameManager.GameMode.Tutorial)
                     {
                         #region Damage avatars
                         foreach (AvatarController avatarController in gameManager.AvatarManager.avatars)
@@ -464,7 +464,7 @@ namespace Client.Game
             for (int i = 0; i < this.gameManager.AvatarManager.avatars.Count; i++)
             {
                 AvatarController avatar = this.gameManager.AvatarManager.avatars[i];
-                if (avatar.id != excludeAvatar && avatar.Health > 0 && avatar.CurrentState != AvatarState.Revive)
+                if (avatar.id != excludeAvatar && avatar.Health > 0 && avatar.CurrentState != AvatarController.State.Dead)
                 {
                     // Dash and roll test the character root; projectiles test its center.
                     Vector3 point = dash ? avatar.character.transform.position : avatar.character.center.position;
@@ -502,7 +502,7 @@ namespace Client.Game
             for (int i = 0; i < gameManager.AvatarManager.avatars.Count; i++)
             {
                 AvatarController victimAvatar = gameManager.AvatarManager.avatars[i];
-                if (victimAvatar.CurrentState != AvatarState.Revive && victimAvatar.id != projectile.peer)
+                if (victimAvatar.CurrentState != AvatarController.State.Dead && victimAvatar.id != projectile.peer)
                 {
                     if (victimAvatar.id != projectile.peer || (!projectileData.Dash && !projectileData.Roll))
                     {
@@ -535,7 +535,7 @@ namespace Client.Game
                             }
 
                             AvatarController culpritAvatar = gameManager.AvatarManager.GetAvatar(projectile.peer);
-                            if (culpritAvatar && culpritAvatar.GetItemModifier(projectile.itemId, out ItemModifier itemModifier))
+                            if (culpritAvatar != null && culpritAvatar.GetItemModifier(projectile.itemId, out ItemModifier itemModifier))
                             {
                                 damage += itemModifier.damage;
                             }

@@ -719,9 +719,9 @@ namespace Client.Game
 				int bleedRemainings = dataRemainders & 255;
 				int burnRemainings = dataRemainders >> 8 & 255;
 				int stunRemainings = dataRemainders >> 16 & 255;
-				avatarController.SetBuffDuration(BuffType.Bleed, bleedRemainings);
-				avatarController.SetBuffDuration(BuffType.Burn, burnRemainings);
-				avatarController.SetBuffDuration(BuffType.Stun, stunRemainings);
+				avatarController.SetBuffDuration(BuffType.Bleed, bleedRemainings, avatarController.buffs[(int)BuffType.Bleed].period, avatarController.buffs[(int)BuffType.Bleed].amount);
+				avatarController.SetBuffDuration(BuffType.Burn, burnRemainings, avatarController.buffs[(int)BuffType.Burn].period, avatarController.buffs[(int)BuffType.Burn].amount);
+				avatarController.SetBuffDuration(BuffType.Stun, stunRemainings, avatarController.buffs[(int)BuffType.Stun].period, avatarController.buffs[(int)BuffType.Stun].amount);
 			}
 
 			avatarController.Health = health;
@@ -1308,7 +1308,7 @@ namespace Client.Game
 
 				if (shooterId != victimInstance)
 				{
-					float fakeConvertedValue;
+					int fakeConvertedValue;
 					int damageDone = PredictDamageWithArmor(weaponId, damage, victimInstance, out fakeConvertedValue);
 
 					QuestProgressManager.ProcessDamageCausedFake(weaponId, damageDone);
@@ -2055,7 +2055,7 @@ namespace Client.Game
 				if (buffApplied)
 					info |= 1;
 
-				IOutgoingPacket packet = gameNetwork.CreatePacket(PacketKind.RemoteBotHit, PacketDeliveryIntent.UnreliableSequenced, victim.peerId);
+				IOutgoingPacket packet = gameNetwork.CreatePacket(PacketKind.RemoteBotHit, PacketDeliveryIntent.UnreliableSequenced, new[] { victim.peerId });
 				packet.WriteInt(info);
 				packet.WriteInt(weaponId);
 				packet.WriteInt(shooterId);
@@ -2067,7 +2067,7 @@ namespace Client.Game
 					if (AvatarManager.LocalAvatar != null)
 						AvatarManager.LocalAvatar.DeathMark(victim.id, weaponId);
 
-					float fakeConvertedValue;
+					int fakeConvertedValue;
 					int damageDone = PredictDamageWithArmor(weaponId, damage, victimId, out fakeConvertedValue);
 
 					QuestProgressManager.ProcessDamageCausedFake(weaponId, damageDone);

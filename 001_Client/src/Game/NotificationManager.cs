@@ -130,7 +130,7 @@ namespace Client.Game {
 			// dropped. They are shown later if those conditions become true.
 			if (gameManager.AvatarManager.LocalAvatar == null) return;
 
-			if (gameManager.gameMode != GameManager.GameMode.Training) return;
+			if (gameManager.gameMode != GameManager.GameMode.Tutorial) return;
 
 			// The timer is only set when a message is actually shown. After an empty stretch, the
 			// next queued message therefore appears at once.

@@ -64,7 +64,7 @@ namespace Client.MainMenu
                 bool active = i == (int)type;
                 if (active)
                 {
-                    characterAnimators[i].Unlocked = isUnlocked;
+                    characterPrefabs[i].GetComponent<CustomizationItems3d.Builders.CharacterUI>().CharacterUnlocked = isUnlocked;
                     if (characterSkinOperation[i] == null)
                          characterSkinOperation[i] = CharacterSkinnedMeshCreator.RequestCreate(characterPrefabs[i].transform, skinName, true);
                     else

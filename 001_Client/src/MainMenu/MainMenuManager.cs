@@ -47,6 +47,7 @@ using RewardView = Client.MainMenu.UI.RewardView;
 namespace Client.MainMenu
 {
     using MessageWindow = Client.MainMenu.UI.MessageWindow;
+    using ComponentLocker = Client.MainMenu.UI.ComponentLocker;
 
     class MainMenuManager
     {
@@ -449,7 +450,7 @@ namespace Client.MainMenu
 
             // A failed match validation takes priority over the kicked message, so only one
             // message window opens.
-            if (Main.MatchValidationStatus != MatchValidationStatus.Success)
+            if (Main.MatchValidationStatus != Main.ValidatMatchStatus.Default)
             {
                 ShowMatchStartErrorScreen();
             }
@@ -935,7 +936,7 @@ namespace Client.MainMenu
                             screensHystory.SetCurScreen(MenuScreen.WorldMap);
                         }
 
-                        if (lobbyNetwork.RequestingProfileStatus == RequestingProfileStatus.Idle ||
+                        if (lobbyNetwork.RequestingProfileStatus == RequestingProfileStatus.Inactive ||
                             lobbyNetwork.RequestingProfileStatus == RequestingProfileStatus.Failed)
                         {
                             lobbyNetwork.UpdateProfile();
@@ -1069,7 +1070,7 @@ namespace Client.MainMenu
 
                 playerCreationTime = lobbyNetwork.PlayerCreationTime;
 
-                PassiveSkillSet passiveSkillSet = lobbyNetwork.LocalProfile.passiveSkillSet;
+                SkillSet passiveSkillSet = lobbyNetwork.LocalProfile.passiveSkillSet;
                 VirtualGoodsInfo vgInfo = lobbyNetwork.VirtualGoodsInfo;
 
                 if (landingPlacePopup.SetPassiveSkillSet(lobbyNetwork.LocalProfile.passiveSkillSet))
@@ -1190,7 +1191,7 @@ namespace Client.MainMenu
                 ProcessEscapeButton();
             }
 
-            type = customizationItems3d.IsEnabled ? BackType.CharCustomization : BackType.Default;
+            type = customizationItems3d.IsEnabled ? BackType.Character : BackType.NoCharacter;
 
             background.SetType(type);
 
@@ -1502,7 +1503,7 @@ namespace Client.MainMenu
             lobbyNetwork.SendAnalyticsEvent(new AnalyticsData("MatchResultViewHide"));
 
             var chest = lobbyNetwork.MatchResultInfo.chest;
-            lobbyNetwork.ReceiveCharacterCurrencyResources(false);
+            lobbyNetwork.ReceiveCharacterCurrencyResources(false, null);
             screensHystory.SetCurScreen(MenuScreen.Main);
 
             var charData = lobbyNetwork.LocalProfile.characterData[(int)lobbyNetwork.MatchResultInfo.charType];
@@ -2608,7 +2609,7 @@ namespace Client.MainMenu
                 // results open the error window, and every result is sent to analytics.
                 Main.AdvertisementProvider.ShowRewarded(result =>
                 {
-                    if (result is Client.Advertisements.AdvertisementShowResult.Success)
+                    if (result is Client.Advertisements.AdvertisementShowResult.Finished)
                     {
                         object lockObj = new object();
                         ComponentLocker.LockerObservable.Lock(lockObj, UI.ComponentLocker.LockCategory.LobbyRequest);

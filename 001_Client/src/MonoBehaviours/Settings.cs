@@ -745,7 +745,7 @@ namespace Client.MonoBehaviours
                 {
                     if (p.weaponType != weaponType) continue;
 
-                    if (p.weaponType != FinishingAnimWeapon.Knife || p.killerType == killerType)
+                    if (p.weaponType != FinishingAnimWeapon.Unique || p.killerType == killerType)
                     {
                         if (p.index == num)
                             return p;

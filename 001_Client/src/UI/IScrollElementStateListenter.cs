@@ -1,5 +1,3 @@
-using Client.Player;
-using Client.Utils;
 using UnityEngine;
 
 namespace Client.UI {

@@ -90,6 +90,8 @@ namespace UnityEngine {
 					if (c is T t) return t;
 				}
 			}
+			// Asked of a placeholder, the component is added blank on the object itself, as GetComponent does.
+			if (isPlaceholder) return (T)(object)Placeholders.AddBlankComponent(this, typeof(T));
 			return default(T);
 		}
 

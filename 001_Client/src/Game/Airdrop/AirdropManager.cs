@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Client.Game.Data;
 using Client.Game.HUD;
 using Client.Game.Items;
 using Client.Game.Vehicle;
@@ -86,7 +85,7 @@ namespace Client.Game.Airdrop
 
 			// Other game modes never load spawn points, and Update returns early for the same
 			// modes.
-			if (gameManager.gameMode != GameManager.GameMode.DefaultGame && gameManager.gameMode != GameManager.GameMode.SoundTest)
+			if (gameManager.gameMode != GameManager.GameMode.Normal && gameManager.gameMode != GameManager.GameMode.SoundTest)
 			{
 				return;
 			}
@@ -110,7 +109,7 @@ namespace Client.Game.Airdrop
 
 		internal void Update()
 		{
-			if (this.gameManager.gameMode != GameManager.GameMode.DefaultGame && this.gameManager.gameMode != GameManager.GameMode.SoundTest)
+			if (this.gameManager.gameMode != GameManager.GameMode.Normal && this.gameManager.gameMode != GameManager.GameMode.SoundTest)
 			{
 				return;
 			}

@@ -222,7 +222,7 @@ namespace Client.Game.Chest
 
 		internal void Update()
 		{
-			bool isGameMode = this.gameManager.gameMode == GameManager.GameMode.Game ||
+			bool isGameMode = this.gameManager.gameMode == GameManager.GameMode.Normal ||
 			                  this.gameManager.gameMode == GameManager.GameMode.SoundTest;
 			// Nothing is gathered or warned about once the local player holds the maximum number
 			// of anomalies.
@@ -269,7 +269,7 @@ namespace Client.Game.Chest
 				bool avatarAround = false;
 				foreach (var avatar in gameManager.AvatarManager.avatars)
 				{
-					if (avatar.isLocalAvatar || avatar.IsBot || avatar.CurrentState == AvatarController.State.Death)
+					if (avatar.isLocalAvatar || avatar.IsBot || avatar.CurrentState == AvatarController.State.Dead)
 					{
 						continue;
 					}

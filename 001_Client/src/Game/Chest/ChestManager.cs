@@ -213,7 +213,7 @@ namespace Client.Game.Chest
 
 		internal void Update()
 		{
-			if (gameManager.gameMode != GameManager.GameMode.Game &&
+			if (gameManager.gameMode != GameManager.GameMode.Normal &&
 				gameManager.gameMode != GameManager.GameMode.SoundTest)
 				return;
 

@@ -1,4 +1,3 @@
-using Client.Actors.Multiplayer;
 using UnityEngine;
 using UnityEngine.UI;
 

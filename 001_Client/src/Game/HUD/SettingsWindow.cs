@@ -25,7 +25,7 @@ namespace Client.Game.HUD
             {
                 this.window.SetActive(false);
                 hud.gameManager.SendAnalyticsExitMatch();
-                Main.LoadMainMenu(musicBool: true, true);
+                Main.LoadMainMenu(gameInterrupted: true, true);
             });
             this.window.transform.Find<UnityEngine.UI.Button>("Window/CloseButton").onClick.AddListener(() =>
             {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Client.Game.HUD;
 using Client.Game.Zone;
 using Client.UI;
-using Client.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -264,7 +263,7 @@ namespace Client.Game.Map
                     var avatar = gameManager.AvatarManager.avatars[index];
                     // Counts every other living avatar closer than 50 units; no team check is made
                     // here.
-                    if (avatar.isLocalAvatar || avatar.CurrentState == AvatarController.State.Die ||
+                    if (avatar.isLocalAvatar || avatar.CurrentState == AvatarController.State.Dead ||
                         playerAvatar.character.transform.position.SqrDistance(avatar.character.transform.position) >=
                         enemiesScanSqrDst) continue;
                     amount++;

@@ -16,6 +16,10 @@ namespace Client.Game.Zone
         Blue,
         BlueRedStatic,
         BlueRedDynamic,
-        ZoneLimited
+        ZoneLimited,
+        /// <summary>
+        /// Before the first zone: the match still waits for its players.
+        /// </summary>
+        WaitPlayers
     }
 }

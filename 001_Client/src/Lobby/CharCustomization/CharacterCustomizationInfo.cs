@@ -2,7 +2,6 @@ using System;
 using Client.Game;
 using Client.Lobby.CharLevel;
 using Client.MonoBehaviours;
-using Game.Items;
 using System.Collections.Generic;
 using UnityEngine;
 

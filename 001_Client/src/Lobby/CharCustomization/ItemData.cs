@@ -1,6 +1,5 @@
 using Client.Game;
 using UnityEngine;
-using Client.Game.Events;
 using Client.Game.Items;
 using Client.MonoBehaviours;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Client.Game.Items;
-using Client.Game.Items.SpecializationSkills;
 using Client.Lobby.Character;
 using Client.Network.Lobby.Skills;
 using UnityEngine;

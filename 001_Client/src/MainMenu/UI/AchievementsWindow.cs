@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Client.Network.Responses.Lobby;
 using Client.UI;
-using Main;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using Client.UI;
 using System;
 using Client.Game;
-using Client.Multiplayer.Social;
-using Client.Multiplayer;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Client.Multiplayer.Social;
 
 using Client.Game;
 using Client.Network.Lobby;

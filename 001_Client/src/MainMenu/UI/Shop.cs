@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Client.Analytics;
-using Client.Advertisements.Costs;
 using Client.Lobby;
 using Client.MainMenu.UI.EnergyDrinks;
 using Client.MainMenu.UI.VIPItems;
@@ -958,7 +957,7 @@ namespace Client.MainMenu.UI
 			{
 				Main.AdvertisementProvider.ShowRewarded(result =>
 				{
-					if (result == Client.Advertisements.AdvertisementShowResult.Succeeded)
+					if (result == Client.Advertisements.AdvertisementShowResult.Finished)
 					{
 						UpdateAfterShowAdvertisement();
 					}

@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
 using Client.Network.Lobby;
-using Client.Network.LoginService;
 using UnityEngine.UI;
-using Client.Utils;
 
 namespace Client.MainMenu.UI
 {

@@ -1,6 +1,4 @@
 using Client.Game;
-using Client.Game.Ammo;
-using Client.Game.Weapon;
 using Client.Lobby;
 using Client.MonoBehaviours;
 using System;
@@ -15,6 +13,6 @@ namespace Client.Network.Lobby
     [Serializable]
     public class _LevelsInfoData
     {
-        public CharLevel.LevelInfo[] levels;
+        public Client.Lobby.CharLevel.LevelInfo[] levels;
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using Client.Lobby;
 using Random = UnityEngine.Random;
-using Client.Game.Ammo;
-using Client.Game.Weapon;
 using Client.MonoBehaviours;
 using Client.Game;
 using Client.Game.Items;

@@ -3,14 +3,27 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 	public class Animator : Behaviour {
-		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+		readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
 
-		public void SetBool(string name, bool value) => parameters[name] = value;
-		public void SetInteger(string name, int value) => parameters[name] = value;
-		public void SetTrigger(string name) => parameters[name] = true;
+		public bool applyRootMotion { get; set; }
 
-		public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
-		public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
+		// A stable hash of the parameter name (FNV-1a), so names and their hashes address the same parameter.
+		public static int StringToHash(string name) {
+			unchecked {
+				uint hash = 2166136261;
+				foreach (char c in name) hash = (hash ^ c) * 16777619;
+				return (int)hash;
+			}
+		}
+
+		public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
+		public void SetBool(int id, bool value) => parameters[id] = value;
+		public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
+		public void SetInteger(int id, int value) => parameters[id] = value;
+		public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
+		public void SetFloat(int id, float value) => parameters[id] = value;
+		public void SetTrigger(string name) => SetTrigger(StringToHash(name));
+		public void SetTrigger(int id) => parameters[id] = true;
 
 		// Inverse kinematics only moves bones while a pose is computed; there is none here.
 		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) {

@@ -5,6 +5,12 @@ namespace UnityEngine {
 		public bool detectCollisions { get; set; } = true;
 		public Vector3 velocity { get; set; }
 
+		// The body's rotation is its transform's; nothing simulates it apart.
+		public Quaternion rotation {
+			get { return transform.rotation; }
+			set { transform.rotation = value; }
+		}
+
 		public void AddForce(Vector3 force, ForceMode mode) {
 			if (isKinematic)
 				return;

@@ -1,6 +1,7 @@
 namespace Client.MainMenu.CustomizationItems3d.Views
 {
 	using System;
+	using Builders;
 	using Lobby.CharCustomization;
 	using UI;
 	using UnityEngine;

@@ -53,12 +53,12 @@ namespace Client.MainMenu.UI.CharacterCustomization
         {
             // Indexing by the enum value assumes values match their Enum.GetValues positions; for
             // Bandit the slot is null and this throws.
-            buttons[(int)type].SetLocked(locked);
+            buttons[(int)type].SetUnlocked(!locked);
         }
 
         public bool GetIsLocked(CharacterType type)
         {
-            return buttons[(int)type].GetIsLocked();
+            return !buttons[(int)type].GetIsUnlocked();
         }
 
         public CharacterType GetSelected()
@@ -90,9 +90,9 @@ namespace Client.MainMenu.UI.CharacterCustomization
                 b.SetSelected(c == curChar);
                 // Choosed is set here in code as well, since the prefab does not leave it in the
                 // right state.
-                b.SetChoosed(c == curChar); // for some reason wasn't set properly it the Prefab itself
+                b.SetEquipped(c == curChar); // for some reason wasn't set properly it the Prefab itself
                 // Every character except SpecialForce starts locked.
-                b.SetLocked(c != CharacterType.SpecialForce);
+                b.SetUnlocked(c == CharacterType.SpecialForce);
                 b.CharacterType = c;
                 b.transform.SetSiblingIndex(charSiblingIndexes[i]);
                 // Capturing the loop-local c gives each lambda its own character.

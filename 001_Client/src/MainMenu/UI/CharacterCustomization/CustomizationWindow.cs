@@ -230,7 +230,7 @@ namespace Client.MainMenu.UI.CharacterCustomization
 			skillLockedPopup.OnGetCardsClick += delegate
 			{
 				this.OnGetCardsClicked?.Invoke(CharacterType);
-				skillLockedPopup.Hide(quick: true);
+				skillLockedPopup.Hide(instantly: true);
 			};
 			levelObj.OnGetCardsClicked += delegate
 			{
@@ -244,7 +244,7 @@ namespace Client.MainMenu.UI.CharacterCustomization
 			skillLockedPopup.OnUnlockClick += delegate(string name)
 			{
 				this.OnCharacterUpgradeClick?.Invoke(name);
-				skillLockedPopup.Hide(quick: true);
+				skillLockedPopup.Hide(instantly: true);
 			};
 			categories.OnCategorySelected += delegate
 			{
@@ -600,11 +600,11 @@ namespace Client.MainMenu.UI.CharacterCustomization
 				SkillsInventory.AddedSkill selectedAddedSkill = skillsInventory.selectedAddedSkill;
 				if (selectedAddedSkill != null)
 				{
-					equipObj.SetEquipMode(selectedAddedSkill.isEquipped, selectedAddedSkill.isUnlocked, isSpecTab: false, 0, -1, -1);
+					equipObj.SetEquipMode(selectedAddedSkill.isEquipped, selectedAddedSkill.isUnlocked, characterMode: false, 0, -1, -1);
 				}
 				else
 				{
-					equipObj.SetEquipMode(isEquipped: false, isUnlocked: false, isSpecTab: false, 0, -1, -1);
+					equipObj.SetEquipMode(isEquipped: false, isUnlocked: false, characterMode: false, 0, -1, -1);
 				}
 				return;
 			}
@@ -614,7 +614,7 @@ namespace Client.MainMenu.UI.CharacterCustomization
 				int count = characterData.unlockedItems.Count;
 				bool flag = count > 0;
 				bool isEquipped = flag && characterData != null && currentSpecialization == characterData.specialization;
-				equipObj.SetEquipMode(isEquipped, flag, isSpecTab: true, count, -1, -1);
+				equipObj.SetEquipMode(isEquipped, flag, characterMode: true, count, -1, -1);
 			}
 			else if (customizationInventory.IsVisible)
 			{
@@ -802,11 +802,11 @@ namespace Client.MainMenu.UI.CharacterCustomization
 				// character is shown at max level.
 				if (count < requirements.Count)
 				{
-					levelObj.SetCards(virtualGoodInfo.possessionAmount, requirements[count]);
+					levelObj.SetCards(virtualGoodInfo.possessionAmount, requirements[count], false);
 				}
 				else
 				{
-					levelObj.SetCards(virtualGoodInfo.possessionAmount, 0, isMax: true);
+					levelObj.SetCards(virtualGoodInfo.possessionAmount, 0, maxLevel: true);
 				}
 			}
 		}
@@ -897,7 +897,7 @@ namespace Client.MainMenu.UI.CharacterCustomization
 			List<int> requirements = characterUpgradeInfo.characterLevelMap[CharacterType].requirements;
 			equipObj.SetCharacterType(CharacterType);
 			// The card requirement passed here is always that of the first level.
-			equipObj.SetEquipMode(isEquipped, flag, isSpecTab: true, count2, virtualGoodInfo.possessionAmount, requirements[0]);
+			equipObj.SetEquipMode(isEquipped, flag, characterMode: true, count2, virtualGoodInfo.possessionAmount, requirements[0]);
 			((Component)categories).gameObject.SetActive(flag);
 		}
 	}

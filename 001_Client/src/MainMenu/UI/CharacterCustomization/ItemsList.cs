@@ -68,8 +68,8 @@ namespace Client.MainMenu.UI.CharacterCustomization
         {
             var b = GetButton();
             b.ItemData = item;
-            b.SetChoosed(equipped);
-            b.SetLocked(isLocked);
+            b.SetEquipped(equipped);
+            b.SetUnlocked(!isLocked);
             if (equipped)
             {
                 // If several equipped items are added, the last one becomes the selection.

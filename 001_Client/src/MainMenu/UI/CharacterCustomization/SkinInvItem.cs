@@ -10,7 +10,7 @@ namespace Client.MainMenu.UI.CharacterCustomization
         private GameObject nameLabelObj;
 
         [SerializeField]
-        private SkillSlotsPreview slotsPreview;
+        private SkillSlots slotsPreview;
 
         private ITextMeshProUGUIAdapter nameLabel;
 

@@ -122,7 +122,7 @@ namespace Client.MainMenu.UI.Craft
                     return;
                 }
                 mediator.ShowResourceDetailsPopup(res,
-                                                  isVGood ? RecipeCategory.vGood : RecipeCategory.Material,
+                                                  isVGood ? RecipeCategory.Drawing : RecipeCategory.Resource,
                                                   reqAmount);
             };
             descrBlock.OnSpeedUpClick += () =>

@@ -1,5 +1,4 @@
 using System;
-using Client.Base;
 using Client.Lobby.CraftSystem;
 using Client.Network.Lobby;
 using Client.UI;

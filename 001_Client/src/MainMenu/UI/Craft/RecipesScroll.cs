@@ -1,7 +1,6 @@
 using Client.Collections;
 using Client.Lobby;
 using Client.Lobby.CraftSystem;
-using Client.Lobby.Profile.Avatar;
 using Client.UI;
 using System;
 using UnityEngine;

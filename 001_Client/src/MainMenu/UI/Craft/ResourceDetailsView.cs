@@ -13,7 +13,7 @@ namespace Client.MainMenu.UI.Craft
     class ResourceDetailsView : MenuViewMonoBehaviour
     {
         [SerializeField]
-        private ResourceItemObj resourceItem;
+        private CharacterCustomization.ResourceElement resourceItem;
         [SerializeField]
         private GameObject nameLabelObj;
         [SerializeField]

@@ -3,7 +3,7 @@ using Client.Lobby;
 using Client.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using Main = ProjectConstants.Main;
+using Client.Game;
 using Client.Advertisements;
 
 namespace Client.MainMenu.UI.MatchResultView
@@ -228,7 +228,7 @@ namespace Client.MainMenu.UI.MatchResultView
 			{
 				// Claims the currency, doubled if an ad was watched, then tells listeners to leave
 				// the screen.
-				mainMenuManager.lobbyNetwork.ReceiveCharacterCurrencyResources(adsReward);
+				mainMenuManager.lobbyNetwork.ReceiveCharacterCurrencyResources(adsReward, null);
 				OnContinueClick?.Invoke();
 			}
 		}
@@ -303,7 +303,7 @@ namespace Client.MainMenu.UI.MatchResultView
 					Main.SendToAnalyticsAdvertisementShowResult(true, result, nameof(MatchResultView));
 					// Only a completed ad grants the double; the button is disabled so it cannot
 					// be granted twice.
-					if(result == AdvertisementShowResult.Showed)
+					if(result == AdvertisementShowResult.Finished)
 					{
 						advertisementButton.interactable = false;
 						rewardButtonAnimation.Play("AdvertisementDouble");

@@ -129,7 +129,7 @@ namespace Client.MainMenu.UI.PassiveSkills
             if (countLabel != null)
                 return;
 
-            countLabel = countLabelObj.GetComponent<UI.ITextMeshProUGUIAdapter>();
+            countLabel = countLabelObj.GetComponent<Client.UI.ITextMeshProUGUIAdapter>();
         }
     }
 }

@@ -48,7 +48,7 @@ namespace Client.MainMenu.UI.QuestCampaign
             var campaignsToShow = new List<ConfigEntity>();
             foreach (var campaign in availableCampaigns)
             {
-                var campaignCondition = ConditionEntity.GetCondition(EntityType.Campaign, campaign.Id, conditions: conditions);
+                var campaignCondition = ConditionEntity.GetCondition(EntityType.Campaign, campaign.Id, null, null, conditions);
                 // Only campaigns with no condition yet or one still NotStarted are listed; every
                 // other status hides the campaign.
                 if (campaignCondition == null || campaignCondition.Status == EntityStatus.NotStarted)
@@ -217,7 +217,7 @@ namespace Client.MainMenu.UI.QuestCampaign
                     if (child.GetIsLocked(campaignCond.Id, null, conditions, config, out var _, out var _, out var _))
                         continue;
 
-                    var condition = ConditionEntity.GetCondition(child.Type, child.Id, campaignCond.ConfigId, conditions: conditions);
+                    var condition = ConditionEntity.GetCondition(child.Type, child.Id, campaignCond.ConfigId, null, conditions);
                     if (condition != null && condition.Status != EntityStatus.NotStarted)
                         continue;
                     markedCampaignIds.Add(campaignConfig.Id);

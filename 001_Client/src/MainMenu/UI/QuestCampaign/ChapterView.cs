@@ -193,7 +193,7 @@ namespace Client.MainMenu.UI.QuestCampaign
             for (int i = 0; i < chapters.Length; i++)
             {
                 var id = ConditionEntity.CreateId(EntityType.Chapter, chapters[i],
-                                                                      campaignConfig.Id);
+                                                                      campaignConfig.Id, null);
                 
                 var condition = conditions.GetEntity(id);
 
@@ -286,7 +286,7 @@ namespace Client.MainMenu.UI.QuestCampaign
             // without a check.
             var chapterConfig = config.GetEntity(CurrentChapterId);
             var campaignId = campaignConfig.Id;
-            var chapterId = ConditionEntity.CreateId(EntityType.Chapter, chapterConfig.Id, campaignId);
+            var chapterId = ConditionEntity.CreateId(EntityType.Chapter, chapterConfig.Id, campaignId, null);
 
             var campaignCondition = conditions.GetEntity(chapterId);
 

@@ -1,4 +1,5 @@
 using System;
+using Client.Lobby;
 using Client.Lobby.QuestCampaign;
 using Client.UI;
 using UnityEngine;
@@ -242,5 +243,18 @@ namespace Client.MainMenu.UI.QuestCampaign
         }
         
         public event Action<ConfigEntity> OnAdditionalInfoClick;
+
+        /// <summary>
+        /// Locks the components observing the category for as long as this card holds it.
+        /// </summary>
+        public void Lock(ComponentLocker.LockCategory category)
+        {
+            ComponentLocker.LockerObservable.Lock(this, category);
+        }
+
+        public void Unlock(ComponentLocker.LockCategory category)
+        {
+            ComponentLocker.LockerObservable.Unlock(this, category);
+        }
     }
 }

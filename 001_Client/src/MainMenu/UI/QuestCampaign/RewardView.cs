@@ -1,7 +1,6 @@
 using System;
 using Client.Collections;
 using Client.Lobby;
-using Client.MainMenu.UI.DailyBonus;
 using Client.UI;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Client.UI.Fade;
 
 namespace Client.MainMenu.UI.ResourceView
 {

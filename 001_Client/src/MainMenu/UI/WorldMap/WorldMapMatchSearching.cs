@@ -1,6 +1,5 @@
 using Client.MonoBehaviours;
 using Client.Network.Lobby;
-using Client.Scriptables;
 using Client.UI;
 using UnityEngine;
 using UnityEngine.Events;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Client.Analytics;
 using Client.Game;
-using Client.Game.MatchConfig;
 using Client.MonoBehaviours;
 using Client.Network.Lobby;
 using Client.UI;

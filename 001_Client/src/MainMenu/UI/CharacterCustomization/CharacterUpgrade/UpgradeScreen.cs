@@ -1,5 +1,4 @@
 using System;
-using Client.Common;
 using Client.Game;
 using Client.Game.Items;
 using Client.Lobby;

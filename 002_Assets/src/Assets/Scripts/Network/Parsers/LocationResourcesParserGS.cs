@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Client.Lobby;
-using Client.Lobby.RestorableResources;
 using GameSparks.Core;
 using UnityEngine;
 
@@ -82,8 +81,8 @@ namespace Assets.Scripts.Network.Parsers
                     // e.g. 86400000 is 1970-01-02 UTC.
                     var refreshTime = privateData.GetDouble(PrivateDataSet.refreshTimeStamp) ?? 0;
                     var lastRefreshTime = startDateTime + TimeSpan.FromMilliseconds(refreshTime);
-                    info.SetAnomaliesInfo(index: i, currentCount: resourcesCount, maxCount: maxResourcesCount,
-                        perDay: restorationPerDay, lastRefreshTimestamp: lastRefreshTime);
+                    info.SetAnomaliesInfo(locationId: i, lastQuantity: resourcesCount, maxQuantity: maxResourcesCount,
+                        restorationRate: restorationPerDay, refreshTime: lastRefreshTime);
                 }
                 {//parts
 
@@ -93,8 +92,8 @@ namespace Assets.Scripts.Network.Parsers
                     var startDateTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
                     var refreshTime = privateData.GetDouble(PrivateDataSet.refreshTimeStamp) ?? 0;
                     var lastRefreshTime = startDateTime + TimeSpan.FromMilliseconds(refreshTime);
-                    info.SetPartsInfo(index: i, currentCount: resourcesCount, maxCount: maxResourcesCount,
-                        perDay: restorationPerDay, lastRefreshTimestamp: lastRefreshTime);
+                    info.SetPartsInfo(locationId: i, lastQuantity: resourcesCount, maxQuantity: maxResourcesCount,
+                        restorationRate: restorationPerDay, refreshTime: lastRefreshTime);
                 }
             }
             return info;

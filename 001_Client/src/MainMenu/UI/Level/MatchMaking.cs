@@ -1,0 +1,67 @@
+using Client.Network.Lobby;
+
+namespace Client.MainMenu.UI.Level
+{
+    /// <summary>
+    /// Runs the match search for the menu: starts it on the lobby, follows its status and loads
+    /// the match once it is found and the world map lets the game load.
+    /// </summary>
+    internal class MatchMaking
+    {
+        internal enum FakeState
+        {
+            None,
+            Search,
+            Found,
+            LoadGame
+        }
+
+        private const string matchShortCodePrefix = "Match";
+
+        private readonly MainMenuManager mainMenuManager;
+
+        internal FakeState State { get; private set; }
+        internal int location;
+        internal bool allowLoadGame;
+
+        internal bool MatchMakingAllowed => State == FakeState.None;
+
+        internal MatchMaking(MainMenuManager mainMenuManager)
+        {
+            this.mainMenuManager = mainMenuManager;
+        }
+
+        /// <summary>
+        /// The short code ends with the zero-based map index.
+        /// </summary>
+        internal void Play(int mapIndex)
+        {
+            allowLoadGame = false;
+            mainMenuManager.lobbyNetwork.StartMatchMaking(matchShortCodePrefix + mapIndex, location);
+            State = FakeState.Search;
+        }
+
+        internal void Update()
+        {
+            var lobbyNetwork = mainMenuManager.lobbyNetwork;
+            switch (State)
+            {
+                case FakeState.Search:
+                    if (lobbyNetwork.MatchMakingStatus == MatchMakingStatus.MatchFound)
+                        State = FakeState.Found;
+                    else if (lobbyNetwork.MatchMakingStatus != MatchMakingStatus.InProgress)
+                        State = FakeState.None;
+                    break;
+                case FakeState.Found:
+                    if (lobbyNetwork.MatchMakingStatus != MatchMakingStatus.MatchFound)
+                        State = FakeState.None;
+                    else if (allowLoadGame)
+                    {
+                        State = FakeState.LoadGame;
+                        Main.LoadGame(Main.GameType.Multiplayer, lobbyNetwork.MatchInfo.mapIndex);
+                    }
+                    break;
+            }
+        }
+    }
+}
