@@ -232,6 +232,7 @@ namespace GameSparks.Backend {
 			sd["LocationResourcesPrivateData"] = account["locationResources"].DeepClone();
 			if (account["vkAccount"].Type != JTokenType.Null) sd["VkAccount"] = account["vkAccount"];
 			sd["vipStatusEndTime"] = account["vipStatusEndTime"];
+			sd["vipStatusInfo"] = config["vipStatusInfo"].DeepClone();
 			sd["questCampaignConfig"] = new JArray();
 			sd["questCampaignConditions"] = new JArray();
 			ChestSlots(sd);
@@ -328,7 +329,7 @@ namespace GameSparks.Backend {
 		}
 
 		// Slots hold ChestInfo JSON or "null", with the time each chest opens.
-		static void ChestSlots(JObject sd) {
+		internal static void ChestSlots(JObject sd) {
 			var infos = new JArray();
 			var endTimes = new JArray();
 			foreach (var slot in (JArray)account["chestSlots"]) {
@@ -370,10 +371,10 @@ namespace GameSparks.Backend {
 			}
 		}
 
-		// Gives a reward in the RewardInfo form {currencies|items|vgoods:[{name,quantity}], experience?, battleTokens?}.
+		// Gives a reward in the RewardInfo form {currencies|items|vgoods|VGoods:[{name,quantity}], experience?, battleTokens?}.
 		internal static void Grant(JObject reward) {
 			foreach (var c in reward["currencies"] ?? new JArray()) AddCurrency((string)c["name"], (int)c["quantity"]);
-			foreach (var g in reward["items"] ?? reward["vgoods"] ?? new JArray()) AddGood((string)g["name"], (int)g["quantity"]);
+			foreach (var g in reward["items"] ?? reward["vgoods"] ?? reward["VGoods"] ?? new JArray()) AddGood((string)g["name"], (int)g["quantity"]);
 			if (reward["experience"] != null) AddExperience((int)reward["experience"]);
 			if (reward["battleTokens"] != null) account["season"]["battleTokens"] = (int)account["season"]["battleTokens"] + (int)reward["battleTokens"];
 		}

@@ -44,7 +44,12 @@ namespace GameSparks.Backend {
 			{ "StartCrafting", StartCrafting },
 			{ "ReceiveCraftingResult", ReceiveCraftingResult },
 			{ "StartQuestCampaignChapter", r => QuestCampaign(false) },
-			{ "FinishQuestCampaignEntity", r => QuestCampaign(true) }
+			{ "FinishQuestCampaignEntity", r => QuestCampaign(true) },
+			{ "get_server_time", r => LobbyBackend.Script(new JObject { ["serverTime"] = LobbyBackend.Now() }) },
+			{ "open_chest", OpenChest },
+			{ "set_skill_slot", SetSkillSlot },
+			{ "set_char_customization_item", SetCharCustomizationItem },
+			{ "activate_vip_item", ActivateVIPItem }
 		};
 
 		internal static GSData Handle(GSData request) {
@@ -476,6 +481,80 @@ namespace GameSparks.Backend {
 			craft["finishTimestamp"] = 0;
 			var sd = new JObject { ["result"] = true };
 			LobbyBackend.Currencies(sd);
+			return LobbyBackend.Script(sd);
+		}
+
+		// --- chests, boosters, customization, VIP ---
+
+		// A chest opens free once less than 5 minutes are left (as ChestSlotInfo.GetCrackingCost counts), earlier only forcibly
+		// for 0.14 gold a minute left, up to its crackingTime; its reward goes to the account. An emptied slot means an
+		// earlier request opened it.
+		static GSData OpenChest(GSData request) {
+			var slots = (JArray)Account["chestSlots"];
+			int slot = request.GetInt("slot") ?? -1;
+			if (slot < 0 || slot >= slots.Count) return LobbyBackend.Error("slot", "INVALID");
+			if (slots[slot].Type == JTokenType.Null) return LobbyBackend.Error("error", "concurrent_access");
+			var chest = (JObject)slots[slot]["chest"];
+			double left = Math.Max(0, ((long)slots[slot]["endTime"] - LobbyBackend.Now()) / 1000.0);
+			left = left < 5 * 60 ? 0 : Math.Min(left, (double)chest["crackingTime"]);
+			int gold = (int)Math.Ceiling((float)(left / 60) * 0.14f);
+			if (gold > 0 && request.GetInt("forcibly") != 1) return LobbyBackend.Error("error", "not_ready");
+			if (LobbyBackend.Currency("Gold") < gold) return LobbyBackend.Error("error", "not_enough_gold");
+			LobbyBackend.AddCurrency("Gold", -gold);
+			LobbyBackend.Grant((JObject)chest["reward"]);
+			slots[slot] = null;
+			var opened = Account["gameEvents"]["chestOpened"];
+			opened["count"] = (long)opened["count"] + 1;
+			var sd = new JObject();
+			LobbyBackend.ChestSlots(sd);
+			LobbyBackend.VirtualGoods(sd);
+			LobbyBackend.Currencies(sd);
+			return LobbyBackend.Script(sd);
+		}
+
+		// A booster the account holds goes into a slot (a negative one: the one holding it, else the first empty), leaving
+		// any other slot it was in; "" empties the slot.
+		static GSData SetSkillSlot(GSData request) {
+			var set = (JArray)Account["skillSet"];
+			string skill = request.GetString("skill") ?? "";
+			int slot = request.GetInt("slot") ?? -1;
+			var names = set.Select(s => (string)s).ToList();
+			if (skill != "" && LobbyBackend.Good(skill) < 1) return LobbyBackend.Error("skill", "NOT_OWNED");
+			if (skill != "" && slot < 0) slot = names.Contains(skill) ? names.IndexOf(skill) : names.IndexOf("");
+			if (slot < 0 || slot >= set.Count) return LobbyBackend.Error("slot", "INVALID");
+			for (int i = 0; i < set.Count; i++) {
+				if (names[i] == skill) set[i] = "";
+			}
+			set[slot] = skill;
+			var sd = new JObject();
+			LobbyBackend.SkillSet(sd);
+			return LobbyBackend.Script(sd);
+		}
+
+		// Items are listed per character in ItemType order; only an item the account holds can be put on.
+		static GSData SetCharCustomizationItem(GSData request) {
+			var characters = (JArray)Account["charactersCustomization"]["data"]["characters"];
+			int character = request.GetInt("characterType") ?? -1, itemType = request.GetInt("itemType") ?? -1;
+			string name = request.GetString("name") ?? "";
+			if (character < 0 || character >= characters.Count) return LobbyBackend.Error("characterType", "INVALID");
+			var items = (JArray)characters[character]["items"];
+			if (itemType < 0 || itemType >= items.Count) return LobbyBackend.Error("itemType", "INVALID");
+			if (LobbyBackend.Good(name) < 1) return LobbyBackend.Error("name", "NOT_OWNED");
+			items[itemType] = name;
+			return LobbyBackend.Script(new JObject { ["charactersCustomization"] = Account["charactersCustomization"].ToString(Newtonsoft.Json.Formatting.None) });
+		}
+
+		// A VIP item used up adds its minutes to the VIP status, from its end or, when it has run out, from now.
+		static GSData ActivateVIPItem(GSData request) {
+			string name = request.GetString("name") ?? "";
+			var item = Config["vipStatusInfo"]["items"].FirstOrDefault(i => (string)i["name"] == name);
+			if (item == null) return LobbyBackend.Error("name", "UNRECOGNISED");
+			if (LobbyBackend.Good(name) < 1) return LobbyBackend.Error("name", "NOT_OWNED");
+			LobbyBackend.AddGood(name, -1);
+			long from = Math.Max((long)Account["vipStatusEndTime"], LobbyBackend.Now());
+			Account["vipStatusEndTime"] = from + (long)((double)item["time"] * 60000);
+			var sd = new JObject { ["vipStatusEndTime"] = Account["vipStatusEndTime"] };
+			LobbyBackend.VirtualGoods(sd);
 			return LobbyBackend.Script(sd);
 		}
 

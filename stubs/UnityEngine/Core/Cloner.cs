@@ -55,6 +55,7 @@ namespace UnityEngine {
 			copy.layer = source.layer;
 			copy.hideFlags = source.hideFlags;
 			copy.isPlaceholder = source.isPlaceholder;
+			copy.childrenComplete = source.childrenComplete;
 			Transform st = source.transform;
 			if (st is RectTransform srt) {
 				RectTransform rt = Engine.ToRectTransform(copy);

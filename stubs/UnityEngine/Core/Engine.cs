@@ -457,6 +457,7 @@ namespace UnityEngine {
 					Time.LevelLoaded();
 				}
 				sceneLoadedOnce = true;
+				Resources.AddSceneObjects(load.name, scene.handle);
 			}
 		}
 

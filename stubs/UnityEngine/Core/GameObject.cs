@@ -9,6 +9,8 @@ namespace UnityEngine {
 		internal int sceneHandle;
 		internal bool isAsset;
 		internal string resourcePath;
+		// Set on a placeholder whose JSON lists all its children ("m_NoOtherChildren"): a look-up of another child finds none, as in a written prefab.
+		internal bool childrenComplete;
 		string tagValue = "Untagged";
 
 		public GameObject() : this("New Game Object") {

@@ -33,6 +33,21 @@ namespace UnityEngine {
 			}
 		}
 
+		// The class a JSON "m_Script" names (full or short name), of the given base type.
+		internal static Type FindType(string name, Type baseType) {
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies()) {
+				Type[] types;
+				try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
+				foreach (Type t in types) {
+					if (t != null && (t.FullName == name || t.Name == name) && baseType.IsAssignableFrom(t)) return t;
+				}
+			}
+			return null;
+		}
+
+		// While above zero (Resources filling a blank from its JSON), a data asset written in place in the JSON is made, as the prefab would hold it.
+		internal static int readingAsset;
+
 		public static void FromJsonOverwrite(string json, object objectToOverwrite) {
 			if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));
 			if (string.IsNullOrEmpty(json)) return;
@@ -124,9 +139,26 @@ namespace UnityEngine {
 					serializer.Populate(reader, existingValue);
 					return existingValue;
 				}
+				if (reader.TokenType == JsonToken.StartObject && readingAsset > 0 && typeof(ScriptableObject).IsAssignableFrom(objectType)) return ReadDataAsset(JObject.Load(reader), objectType, serializer);
 				reader.Skip();
 				return existingValue;
 			}
+
+			// A data asset the prefab holds, written in place: {"m_Script": "SkinItemData", "m_Name": "...", fields...}; m_Script names the class when it is a subclass of the field's type.
+			static object ReadDataAsset(JObject json, Type objectType, JsonSerializer serializer) {
+				Type type = objectType;
+				string script = (string)json["m_Script"];
+				if (script != null) type = FindType(script, objectType);
+				if (type == null || type.IsAbstract) return null;
+				ScriptableObject so = Placeholders.BlankScriptableObject(type, (string)json["m_Name"] ?? type.Name);
+				json.Remove("m_Script");
+				json.Remove("m_Name");
+				using (JsonReader fields = json.CreateReader()) serializer.Populate(fields, so);
+				Placeholders.Refill(so);
+				ScriptableObject.Wake(so);
+				return so;
+			}
+
 		}
 	}
 }

@@ -1,7 +1,16 @@
 // Stand-in for the Unity engine (UnityEngine.Resources): the repository has no assets, so a load gives a blank placeholder, filled from <resources root>/<path>.json when that file exists; not Unity's code.
+// The JSON holds the serialized fields of the component asked for; for a prefab it may also hold "m_Children", the prefab's child objects in order:
+// each {"m_Name": "...", "m_Children": [...]} plus any properties of the child's RectTransform (e.g. "anchoredPosition": {"x": 0, "y": -40}).
+// A child named as one the blank already has (a serialized field's object) is that child. Other children are still made blank when looked up,
+// unless the object says "m_NoOtherChildren": true (its list is complete, as where the code walks children until one is missing).
+// An object may list its components too, "m_Components": [{"m_Script": "WorldMapTextureRenderer", fields...}], each added blank, then filled from its fields.
+// A scene has no JSON of its own in Unity; here <resources root>/Scenes/<scene name>.json, when it exists, lists the objects the loaded scene holds
+// ({"m_Children": [root objects]}), for scene objects that nothing looks up by name but whose behaviours the game relies on.
+// A data asset (ScriptableObject) the prefab holds in a field or array is written in place: {"m_Script": "SkinItemData", "m_Name": "BaseBigGuySkin", fields...}.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine {
 	public static class Resources {
@@ -51,7 +60,69 @@ namespace UnityEngine {
 			if (root == null) return;
 			string file = Path.Combine(root, path + ".json");
 			if (!File.Exists(file)) return;
-			JsonUtility.FromJsonOverwrite(File.ReadAllText(file), target);
+			FillFromJson(target, File.ReadAllText(file));
+		}
+
+		static void FillFromJson(Object target, string json) {
+			JsonUtility.readingAsset++;
+			try {
+				JsonUtility.FromJsonOverwrite(json, target);
+			} finally {
+				JsonUtility.readingAsset--;
+			}
+			Placeholders.Refill(target);
+		}
+
+		// The prefab's children from the "m_Children" of <path>.json, made once, when the prefab is first loaded.
+		internal static void AddChildrenFromJson(string path, GameObject prefab) {
+			string root = Root;
+			if (root == null) return;
+			string file = Path.Combine(root, path + ".json");
+			if (!File.Exists(file)) return;
+			if (JToken.Parse(File.ReadAllText(file)) is JObject json && json["m_Children"] is JArray children) AddChildren(prefab.transform, children);
+		}
+
+		// The objects a loaded scene holds, from <resources root>/Scenes/<scene name>.json: its "m_Children" are the scene's root objects.
+		internal static void AddSceneObjects(string sceneName, int sceneHandle) {
+			string root = Root;
+			if (root == null) return;
+			string file = Path.Combine(root, "Scenes", sceneName + ".json");
+			if (!File.Exists(file)) return;
+			if (!(JToken.Parse(File.ReadAllText(file)) is JObject json && json["m_Children"] is JArray roots)) return;
+			foreach (JToken token in roots) {
+				GameObject go = Placeholders.CreateRoot((string)token["m_Name"] ?? "GameObject");
+				Engine.SetScene(go, sceneHandle);
+				Fill(go.transform, (JObject)token.DeepClone());
+				Engine.SetActive(go, true);
+			}
+		}
+
+		static void AddChildren(Transform parent, JArray specs) {
+			foreach (JToken token in specs) {
+				JObject spec = (JObject)token.DeepClone();
+				string name = (string)spec["m_Name"] ?? "Child" + parent.childCount;
+				Fill(parent.FindDirect(name) ?? Placeholders.CreateChild(parent, name), spec);
+			}
+		}
+
+		static void Fill(Transform t, JObject spec) {
+			if (spec["m_Children"] is JArray children) AddChildren(t, children);
+			if (spec["m_Components"] is JArray components) {
+				foreach (JToken c in components) {
+					JObject fields = (JObject)c.DeepClone();
+					Type type = JsonUtility.FindType((string)fields["m_Script"] ?? "", typeof(Component));
+					if (type == null) throw new ArgumentException("No component class " + fields["m_Script"]);
+					fields.Remove("m_Script");
+					Component component = t.owner.GetComponentPlain(type) ?? Placeholders.AddBlankComponent(t.owner, type, false);
+					FillFromJson(component, fields.ToString());
+				}
+			}
+			if ((bool?)spec["m_NoOtherChildren"] == true) t.owner.childrenComplete = true;
+			spec.Remove("m_Name");
+			spec.Remove("m_Children");
+			spec.Remove("m_Components");
+			spec.Remove("m_NoOtherChildren");
+			if (spec.Count > 0) JsonUtility.FromJsonOverwrite(spec.ToString(), t);
 		}
 
 		// CLIENT_RESOURCES_ROOT when set, else 002_Assets/Resources of the first folder above the working or program directory that has 002_Assets.

@@ -178,7 +178,12 @@ namespace UnityEngine {
 			Engine.HierarchyChanged(owner, wasActive);
 		}
 
-		public Transform GetChild(int index) => children[index];
+		// Under a placeholder object, a child index past the last child is made of blank placeholder children, as Find makes a missing child.
+		public Transform GetChild(int index) {
+			while (owner.isPlaceholder && !owner.childrenComplete && index >= children.Count && index >= 0)
+				Placeholders.CreateChild(this, "Child" + children.Count);
+			return children[index];
+		}
 
 		internal Transform FindDirect(string childName) {
 			foreach (Transform child in children) {
@@ -187,7 +192,7 @@ namespace UnityEngine {
 			return null;
 		}
 
-		// Finds a child by name or path "a/b" (inactive ones too). Under a placeholder object a missing child is a blank placeholder.
+		// Finds a child by name or path "a/b" (inactive ones too). Under a placeholder object a missing child is a blank placeholder (unless its JSON lists all its children).
 		public Transform Find(string n) {
 			if (n == null) return null;
 			Transform t = this;
@@ -195,7 +200,7 @@ namespace UnityEngine {
 				if (part.Length == 0) continue;
 				Transform next = t.FindDirect(part);
 				if (next == null) {
-					if (!t.owner.isPlaceholder) return null;
+					if (!t.owner.isPlaceholder || t.owner.childrenComplete) return null;
 					next = Placeholders.CreateChild(t, part);
 				}
 				t = next;

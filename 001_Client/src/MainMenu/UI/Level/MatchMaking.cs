@@ -3,8 +3,9 @@ using Client.Network.Lobby;
 namespace Client.MainMenu.UI.Level
 {
     /// <summary>
-    /// Runs the match search for the menu: starts it on the lobby, follows its status and loads
-    /// the match once it is found and the world map lets the game load.
+    /// Runs the match search for the menu: starts it on the lobby, follows its status, and once
+    /// the match is found and the world map lets the game load, connects to the match server and
+    /// loads the match.
     /// </summary>
     internal class MatchMaking
     {
@@ -58,6 +59,7 @@ namespace Client.MainMenu.UI.Level
                     else if (allowLoadGame)
                     {
                         State = FakeState.LoadGame;
+                        Main.ConnectToGamesparksRT();
                         Main.LoadGame(Main.GameType.Multiplayer, lobbyNetwork.MatchInfo.mapIndex);
                     }
                     break;
