@@ -12,7 +12,7 @@ using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace Boot {
-	static class Program {
+	public static class Program {
 		static int Main(string[] args) {
 			int frames = args.Length > 0 ? int.Parse(args[0]) : 900;
 			var taps = new System.Collections.Generic.List<(int frame, string path)>();
@@ -21,24 +21,7 @@ namespace Boot {
 				taps.Add((int.Parse(args[i].Substring(0, colon)), args[i].Substring(colon + 1)));
 			}
 
-			// The build sets the application id before the boot scene loads.
-			Client.Main.ApplicationId = Application.identifier;
-
-			// The boot scene: Settings awakes first, since Main's Awake reads Settings.Instance.
-			Object.Instantiate(Resources.Load<Settings>("Settings")).name = "Settings";
-
-			var boot = new GameObject("Main");
-			boot.SetActive(false);
-			var main = boot.AddComponent<Client.Main>();
-			// The mixer assets the scene links (blank: the repository holds no audio).
-			main.masterAudioMixer = Resources.Load<AudioMixer>("Audio/MasterMixer");
-			main.musicAudioMixerGroup = Resources.Load<AudioMixerGroup>("Audio/Music");
-			main.soundEffectAudioMixerGroup = Resources.Load<AudioMixerGroup>("Audio/SoundEffects");
-			boot.AddComponent<NotificationsManager>();
-			boot.AddComponent<PushNotifications>();
-			boot.AddComponent<GameSparksRTUnity>();
-			boot.AddComponent<GameSparksInitializer>();
-			boot.SetActive(true);
+			LoadBootScene();
 
 			// Frames come at the player's pace (the game times trips and timers by the clock as well as by frames).
 			var clock = System.Diagnostics.Stopwatch.StartNew();
@@ -57,6 +40,28 @@ namespace Boot {
 				}
 			}
 			return 0;
+		}
+
+		// The boot scene, as Unity would load it (the tests load it the same way).
+		public static void LoadBootScene() {
+			// The build sets the application id before the boot scene loads.
+			Client.Main.ApplicationId = Application.identifier;
+
+			// The boot scene: Settings awakes first, since Main's Awake reads Settings.Instance.
+			Object.Instantiate(Resources.Load<Settings>("Settings")).name = "Settings";
+
+			var boot = new GameObject("Main");
+			boot.SetActive(false);
+			var main = boot.AddComponent<Client.Main>();
+			// The mixer assets the scene links (blank: the repository holds no audio).
+			main.masterAudioMixer = Resources.Load<AudioMixer>("Audio/MasterMixer");
+			main.musicAudioMixerGroup = Resources.Load<AudioMixerGroup>("Audio/Music");
+			main.soundEffectAudioMixerGroup = Resources.Load<AudioMixerGroup>("Audio/SoundEffects");
+			boot.AddComponent<NotificationsManager>();
+			boot.AddComponent<PushNotifications>();
+			boot.AddComponent<GameSparksRTUnity>();
+			boot.AddComponent<GameSparksInitializer>();
+			boot.SetActive(true);
 		}
 
 		// A tap on a button: the click the event system would send it.

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Client.MainMenu;
+using Client.Network.Lobby;
+using Client.Network.Responses;
+using GameSparks.Backend;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Client.Tests.Jobs {
+	// The game boots once a process (its static managers refuse a second start): one boot for these jobs.
+	public class BootedGame : IDisposable {
+		public readonly List<string> BootFailures = new List<string>();
+		public readonly ILobbyNetwork Lobby;
+
+		public BootedGame() {
+			EngineHost.Reset();
+			LobbyBackend.Reset();
+			PlayerPrefs.DeleteAll();
+			Application.logMessageReceived += OnLog;
+			Boot.Program.LoadBootScene();
+			for (int i = 0; i < 300 && Main.CurrentState != Main.State.MainMenu; i++)
+				EngineHost.RunFrame();
+			EngineHost.RunFrames(30);
+			Lobby = Object.FindObjectOfType<GameSparksInitializer>();
+			Application.logMessageReceived -= OnLog;
+		}
+
+		void OnLog(string message, string stackTrace, LogType type) {
+			if (type == LogType.Exception || type == LogType.Error)
+				BootFailures.Add(message);
+		}
+
+		public void Dispose() {
+			StandInStore.PayNextPurchase = false;
+			EngineHost.Reset();
+			LobbyBackend.Reset();
+			PlayerPrefs.DeleteAll();
+		}
+	}
+
+	// The jobs as the program runs them: the start program's boot scene, then frames.
+	public class BootJobsTests : IClassFixture<BootedGame> {
+		readonly BootedGame game;
+
+		public BootJobsTests(BootedGame game) {
+			this.game = game;
+		}
+
+		static void RunUntil(Func<bool> done) {
+			for (int i = 0; i < 300 && !done(); i++)
+				EngineHost.RunFrame();
+			Assert.True(done());
+		}
+
+		[Fact]
+		public void BootReachesTheMainMenuSignedInWithTheProfileLoaded() {
+			var lobby = game.Lobby;
+			Assert.Equal(Main.State.MainMenu, Main.CurrentState);
+			Assert.Equal(LobbyNetworkStatus.Connected, lobby.NetworkStatus);
+			Assert.Equal(20u, lobby.LocalProfile.gold);
+			Assert.Equal(1000u, lobby.LocalProfile.silver);
+			Assert.Empty(game.BootFailures);
+		}
+
+		[Fact]
+		public void AReadyChestOpensFreeAndAClosedOneOnlyForItsGoldPrice() {
+			var lobby = game.Lobby;
+			uint silver = lobby.LocalProfile.silver, gold = lobby.LocalProfile.gold;
+			OpenChestResponse opened = null;
+			lobby.OpenChestRequest(0, false, r => opened = r);
+			RunUntil(() => opened != null);
+			Assert.False(opened.HasError);
+			Assert.Equal(silver + 100, lobby.LocalProfile.silver);
+			Assert.Equal(gold, lobby.LocalProfile.gold);
+
+			OpenChestResponse early = null;
+			lobby.OpenChestRequest(1, false, r => early = r);
+			RunUntil(() => early != null);
+			Assert.True(early.HasError);
+
+			OpenChestResponse forced = null;
+			lobby.OpenChestRequest(1, true, r => forced = r);
+			RunUntil(() => forced != null);
+			Assert.False(forced.HasError);
+			Assert.Equal(gold - 9, lobby.LocalProfile.gold);
+		}
+
+		[Fact]
+		public void AMatchSearchFindsAMatch() {
+			var lobby = game.Lobby;
+			lobby.StartMatchMaking("Match0", 0);
+			Assert.Equal(MatchMakingStatus.InProgress, lobby.MatchMakingStatus);
+			RunUntil(() => lobby.MatchMakingStatus != MatchMakingStatus.InProgress);
+			Assert.Equal(MatchMakingStatus.MatchFound, lobby.MatchMakingStatus);
+			Assert.False(string.IsNullOrEmpty(lobby.MatchInfo.matchId));
+			lobby.ResetMatchMakingStatus();
+		}
+
+		[Fact]
+		public void GoldPacksStayUnpaidAndAnUnsignedReceiptIsRefused() {
+			var lobby = game.Lobby;
+			var main = Object.FindObjectOfType<Main>();
+			var menu = (MainMenuManager)typeof(Main).GetField("mainMenuManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+			var store = menu.googlePurchaseManager;
+			uint gold = lobby.LocalProfile.gold;
+
+			bool? unpaid = null;
+			store.BuyProduct("gold_pack_1", 0, ok => unpaid = ok);
+			Assert.False(unpaid);
+
+			StandInStore.PayNextPurchase = true;
+			bool? paid = null;
+			store.BuyProduct("gold_pack_1", 0, ok => paid = ok);
+			RunUntil(() => paid != null);
+			Assert.False(paid);
+			Assert.Equal(gold, lobby.LocalProfile.gold);
+		}
+	}
+}
