@@ -3,6 +3,9 @@
 // printing each state Main passes through. The player's taps, as the host's input delivers them, may follow the frame count:
 // each "frame:path" taps the active button at that hierarchy path (e.g. 60:MainCanvas/ButtonsGroup/Buttons/WorldMap) at that frame.
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
 using Client.MonoBehaviours;
 using Client.PushNotifications;
 using UnityEngine;
@@ -15,7 +18,7 @@ namespace Boot {
 	public static class Program {
 		static int Main(string[] args) {
 			int frames = args.Length > 0 ? int.Parse(args[0]) : 900;
-			var taps = new System.Collections.Generic.List<(int frame, string path)>();
+			var taps = new List<(int frame, string path)>();
 			for (int i = 1; i < args.Length; i++) {
 				int colon = args[i].IndexOf(':');
 				taps.Add((int.Parse(args[i].Substring(0, colon)), args[i].Substring(colon + 1)));
@@ -24,11 +27,11 @@ namespace Boot {
 			LoadBootScene();
 
 			// Frames come at the player's pace (the game times trips and timers by the clock as well as by frames).
-			var clock = System.Diagnostics.Stopwatch.StartNew();
+			var clock = Stopwatch.StartNew();
 			string state = null;
 			for (int frame = 1; frame <= frames; frame++) {
 				int wait = (int)(frame * EngineHost.FrameStep * 1000 - clock.ElapsedMilliseconds);
-				if (wait > 0) System.Threading.Thread.Sleep(wait);
+				if (wait > 0) Thread.Sleep(wait);
 				foreach (var tap in taps) {
 					if (tap.frame == frame) Tap(tap.path);
 				}
@@ -65,7 +68,7 @@ namespace Boot {
 		}
 
 		// A tap on a button: the click the event system would send it.
-		static void Tap(string path) {
+		public static void Tap(string path) {
 			foreach (Button button in Object.FindObjectsOfType<Button>()) {
 				if (PathOf(button.transform) == path) {
 					Console.WriteLine("tap " + path);

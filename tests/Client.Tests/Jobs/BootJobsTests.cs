@@ -18,6 +18,8 @@ namespace Client.Tests.Jobs {
 
 		public BootedGame() {
 			EngineHost.Reset();
+			// A new boot stands for a new process: the audio manager's once-a-process flag starts clear.
+			typeof(Main).Assembly.GetType("Client.GeneralAudioManager").GetField("initialzied", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			LobbyBackend.Reset();
 			PlayerPrefs.DeleteAll();
 			Application.logMessageReceived += OnLog;
