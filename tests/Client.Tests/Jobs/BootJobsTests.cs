@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using Client.Lobby.CraftSystem;
+using Client.Lobby.QuestCampaign;
 using Client.MainMenu;
 using Client.Network.Lobby;
 using Client.Network.Responses;
@@ -89,6 +91,63 @@ namespace Client.Tests.Jobs {
 			RunUntil(() => forced != null);
 			Assert.False(forced.HasError);
 			Assert.Equal(gold - 9, lobby.LocalProfile.gold);
+		}
+
+		[Fact]
+		public void ACraftLacksOnlyWhatTheProfileDoesNotHoldPricedInGold() {
+			var lobby = game.Lobby;
+			int silver = (int)lobby.LocalProfile.silver;
+			int anomalies = lobby.VirtualGoodsInfo.GetVirtualGoodInfo("Anomaly").possessionAmount;
+			KeyValuePair<string, int>[] missing;
+			int goldCost;
+
+			bool enough = CraftResourcesChecker.GetHasResources(new[] {
+				new KeyValuePair<string, int>("Silver", silver + 7), new KeyValuePair<string, int>("Anomaly", anomalies)
+			}, lobby, out missing, out goldCost);
+			Assert.False(enough);
+			Assert.Equal(new[] { new KeyValuePair<string, int>("Silver", 7) }, missing);
+			Assert.Equal((int)Math.Ceiling(7.0 / lobby.GoldConvertationCost), goldCost);
+
+			Assert.True(CraftResourcesChecker.GetHasResources(new[] { new KeyValuePair<string, int>("Anomaly", anomalies) }, lobby, out missing, out goldCost));
+			Assert.Empty(missing);
+			Assert.Equal(0, goldCost);
+		}
+
+		static ConditionEntity Started(EntityType type, string configId, string campaign, string chapter, EntityStatus status, params EventCondition[] start) {
+			return new ConditionEntity {
+				Type = type, ConfigId = configId, ParentCampaignId = campaign, ParentChapterId = chapter, Status = status, StartEventConditions = start,
+				Id = ConditionEntity.CreateId(type, configId, campaign, chapter)
+			};
+		}
+
+		[Fact]
+		public void QuestsFinishOnTheGameEventsCountsAndChaptersOnTheirQuests() {
+			var kill = new EventCondition { eventName = "kill", amount = 1 };
+			var win = new EventCondition { eventName = "win", amount = 0 };
+			var config = new EntityCollection<ConfigEntity>(new[] {
+				new ConfigEntity { Type = EntityType.Quest, Id = "q1", EventConditions = new[] { kill } },
+				new ConfigEntity { Type = EntityType.Quest, Id = "q2", EventConditions = new[] { win } },
+				new ConfigEntity { Type = EntityType.Quest, Id = "q3", EventConditions = new[] { new EventCondition { eventName = "unknown" } } },
+				new ConfigEntity { Type = EntityType.Chapter, Id = "ch1", ChildEntities = new[] { "q2" } },
+				new ConfigEntity { Type = EntityType.Chapter, Id = "ch2", ChildEntities = new[] { "q1" } }
+			});
+			var zero = new EventCondition { amount = 0 };
+			var conditions = new EntityCollection<ConditionEntity>(new[] {
+				Started(EntityType.Quest, "q1", "c", "ch2", EntityStatus.InProgress, zero),
+				Started(EntityType.Quest, "q2", "c", "ch1", EntityStatus.Finished, zero),
+				Started(EntityType.Quest, "q3", "c", "ch1", EntityStatus.InProgress, zero),
+				Started(EntityType.Chapter, "ch1", "c", null, EntityStatus.InProgress),
+				Started(EntityType.Chapter, "ch2", "c", null, EntityStatus.InProgress)
+			});
+
+			var ready = new CanFinishEntitiesDefiner().GetCanFinishEntities(config, conditions);
+			Assert.Empty(ready.GetEntities(EntityType.Quest));
+			Assert.Equal(new[] { "ch1" }, Array.ConvertAll(ready.GetEntities(EntityType.Chapter), c => c.ConfigId));
+
+			conditions.AddEntity(Started(EntityType.Quest, "q2", "c", "ch1", EntityStatus.InProgress, zero));
+			ready = new CanFinishEntitiesDefiner().GetCanFinishEntities(config, conditions);
+			Assert.Equal(new[] { "q2" }, Array.ConvertAll(ready.GetEntities(EntityType.Quest), c => c.ConfigId));
+			Assert.Empty(ready.GetEntities(EntityType.Chapter));
 		}
 
 		[Fact]
