@@ -2,21 +2,16 @@ using UnityEngine;
 
 namespace Client.Network {
 	/// <summary>
-	/// VK community links. Init runs once from Main.Awake, before any news item can open a group.
+	/// VK community links. Init runs once from Main.Awake; no VK SDK is linked into this build, so
+	/// there is nothing for it to set up.
 	/// </summary>
 	public static class VkApi {
 		private const string GroupUrl = "https://vk.com/club";
-		private static bool initialized;
 
 		public static void Init() {
-			initialized = true;
 		}
 
 		public static void OpenGroup(int groupId) {
-			if (!initialized) {
-				Debug.LogWarning("VkApi is not initialized!");
-				return;
-			}
 			Application.OpenURL(GroupUrl + groupId);
 		}
 	}

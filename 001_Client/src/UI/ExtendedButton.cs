@@ -13,17 +13,17 @@ namespace Client.UI
 
         public bool IsPressed { get; private set; }
 
-        public void OnPointerDown(PointerEventData eventData)
+        public override void OnPointerDown(PointerEventData eventData)
         {
             IsPressed = IsInteractable();
         }
 
-        public void OnPointerUp(PointerEventData eventData)
+        public override void OnPointerUp(PointerEventData eventData)
         {
             IsPressed = false;
         }
 
-        public void OnPointerEnter(PointerEventData eventData)
+        public override void OnPointerEnter(PointerEventData eventData)
         {
             if (pressOnPointerEnter)
             {
@@ -31,7 +31,7 @@ namespace Client.UI
             }
         }
 
-        public void OnPointerExit(PointerEventData eventData)
+        public override void OnPointerExit(PointerEventData eventData)
         {
             IsPressed = false;
         }

@@ -8,7 +8,7 @@ namespace Client.UI
     /// </summary>
     public class PointerDownButton : Button
     {
-        public void OnPointerDown(PointerEventData eventData)
+        public override void OnPointerDown(PointerEventData eventData)
         {
             if (IsActive() && IsInteractable())
             {

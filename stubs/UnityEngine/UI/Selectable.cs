@@ -3,7 +3,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI {
 	[RequireComponent(typeof(RectTransform))]
-	public class Selectable : UIBehaviour {
+	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler {
 		public bool interactable { get; set; } = true;
 
 		// As Unity: not interactable if it is off, or an enabled CanvasGroup above it (or on it) is not interactable.
@@ -17,6 +17,19 @@ namespace UnityEngine.UI {
 				}
 			}
 			return true;
+		}
+
+		// The pointer's press and hover reach a control here; a plain control shows them only in its look, drawn by no one here.
+		public virtual void OnPointerDown(PointerEventData eventData) {
+		}
+
+		public virtual void OnPointerUp(PointerEventData eventData) {
+		}
+
+		public virtual void OnPointerEnter(PointerEventData eventData) {
+		}
+
+		public virtual void OnPointerExit(PointerEventData eventData) {
 		}
 	}
 }
