@@ -10,8 +10,8 @@ namespace Client.Analytics
 {
     /// <summary>
     /// Collects the local player's statistics during a multiplayer match and sends them as
-    /// analytics events: single events as they happen, and MatchFinished once, when the match
-    /// ends for the player.
+    /// analytics events: single events as they happen, and the MatchFinished events once, when the
+    /// match ends for the player.
     /// </summary>
     internal class AnalyticsSender
     {
@@ -197,28 +197,32 @@ namespace Client.Analytics
             }
             matchFinished = true;
 
+            // An event carries at most ten params, the lobby's session params included, so the
+            // match statistics go out as three events of eight.
             Send(NewEvent("MatchFinished")
                 .AddParam("Place", place)
                 .AddParam("Reason", reason.ToString())
                 .AddParam("Character", lobbyNetwork.LocalProfile.curCharacterType.ToString())
                 .AddParam("MatchTime", matchTime)
                 .AddParam("DistanceTraveled", distanceTraveled)
+                .AddParam("DisconnectTime", disconnectTime)
+                .AddParam("Latency", gameManager.Latency));
+            Send(NewEvent("MatchFinishedCombat")
                 .AddParam("Kills", kills)
                 .AddParam("BotKills", botKills)
                 .AddParam("KillerWeaponId", killerWeaponId)
                 .AddParam("InflictedDamage", inflictedDamage)
                 .AddParam("TakenDamage", takenDamage)
                 .AddParam("RestoredDamage", restoredDamage)
+                .AddParam("KnifeButtonPresses", knifeButtonPresses));
+            Send(NewEvent("MatchFinishedLoot")
                 .AddParam("PickedUpLoot", pickedUpLoot)
                 .AddParam("PickedUpConsumables", pickedUpConsumables)
                 .AddParam("PickedUpWeapons", pickedUpWeapons)
                 .AddParam("UsedConsumables", usedConsumables)
                 .AddParam("LocalPlayerKnees", localPlayerKnees)
                 .AddParam("LocalPlayerStandups", localPlayerStandups)
-                .AddParam("BotKneesByLocalPlayer", botKneesByLocalPlayer)
-                .AddParam("KnifeButtonPresses", knifeButtonPresses)
-                .AddParam("DisconnectTime", disconnectTime)
-                .AddParam("Latency", gameManager.Latency));
+                .AddParam("BotKneesByLocalPlayer", botKneesByLocalPlayer));
         }
 
         private AnalyticsData NewEvent(string name)

@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using GameSparks.Backend;
 using UnityEngine;
@@ -11,19 +12,29 @@ namespace Client.Tests.Jobs {
 			this.game = game;
 		}
 
-		[Fact]
-		public void TheWorldMapButtonFindsAMatchAndJoinsIt() {
-			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
-			// The world map's trip runs on the clock as well as on frames: frames come at their real pace.
-			for (int i = 0; i < 450 && Main.CurrentState != Main.State.Game; i++) {
+		// The world map's trip runs on the clock as well as on frames: frames come at their real pace.
+		static void RunAtPaceUntil(Func<bool> done) {
+			for (int i = 0; i < 450 && !done(); i++) {
 				Thread.Sleep((int)(EngineHost.FrameStep * 1000));
 				EngineHost.RunFrame();
 			}
-			Assert.Equal(Main.State.Game, Main.CurrentState);
-			Assert.Equal(game.Lobby.MatchInfo.matchId, (string)LobbyBackend.CurrentMatch["matchId"]);
+			Assert.True(done());
+		}
 
+		[Fact]
+		public void AMatchFromTheWorldMapIsJoinedAndLeftForTheMenuWithItsResult() {
+			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
+			RunAtPaceUntil(() => Main.CurrentState == Main.State.Game);
+			Assert.Equal(game.Lobby.MatchInfo.matchId, (string)LobbyBackend.CurrentMatch["matchId"]);
 			EngineHost.RunFrames(30);
 			Assert.Contains(1, RealTimeSession.Current.Received);
+
+			bool resultReceived = false;
+			game.Lobby.OnMatchResultReceived += () => resultReceived = true;
+			Boot.Program.Tap("HUD(Clone)/SettingsButton(Clone)");
+			Boot.Program.Tap("HUD(Clone)/Settings(Clone)/Window/MainMenuButton");
+			RunAtPaceUntil(() => Main.CurrentState == Main.State.MainMenu && resultReceived);
+			Assert.NotNull(game.Lobby.MatchResultInfo);
 		}
 	}
 }
