@@ -1,7 +1,7 @@
 // The start. Unity would load the boot scene and run its behaviours; this program does that host's part and no more:
 // it sets what the boot scene would, creates the boot objects with the components they need, and runs frames,
 // printing each state Main passes through. The player's taps, as the host's input delivers them, may follow the frame count:
-// each "frame:path" taps the active button at that hierarchy path (e.g. 60:MainCanvas/ButtonsGroup/Buttons/WorldMap) at that frame.
+// each "frame:path" taps the active button at that hierarchy path (e.g. 60:MainCanvas/ButtonsGroup/Buttons/WorldMap) at that frame, if a raycast reaches it.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -70,13 +70,23 @@ namespace Boot {
 		// A tap on a button: the click the event system would send it.
 		public static void Tap(string path) {
 			foreach (Button button in Object.FindObjectsOfType<Button>()) {
-				if (PathOf(button.transform) == path) {
+				if (PathOf(button.transform) == path && TakesRaycasts(button.transform)) {
 					Console.WriteLine("tap " + path);
 					button.OnPointerClick(new PointerEventData(EventSystem.current));
 					return;
 				}
 			}
 			Console.WriteLine("tap " + path + ": no active button there");
+		}
+
+		// The event system's raycast passes over controls under a CanvasGroup that blocks no raycasts (a hidden view).
+		static bool TakesRaycasts(Transform t) {
+			for (; t != null; t = t.parent) {
+				foreach (CanvasGroup group in t.GetComponents<CanvasGroup>()) {
+					if (group.enabled && !group.blocksRaycasts) return false;
+				}
+			}
+			return true;
 		}
 
 		static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;

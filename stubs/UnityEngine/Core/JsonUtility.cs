@@ -45,7 +45,7 @@ namespace UnityEngine {
 			return null;
 		}
 
-		// While above zero (Resources filling a blank from its JSON), a data asset written in place in the JSON is made, as the prefab would hold it.
+		// While above zero (Resources filling a blank from its JSON), a data asset or a named blank art asset written in place in the JSON is made, as the prefab would hold it.
 		internal static int readingAsset;
 
 		public static void FromJsonOverwrite(string json, object objectToOverwrite) {
@@ -140,8 +140,21 @@ namespace UnityEngine {
 					return existingValue;
 				}
 				if (reader.TokenType == JsonToken.StartObject && readingAsset > 0 && typeof(ScriptableObject).IsAssignableFrom(objectType)) return ReadDataAsset(JObject.Load(reader), objectType, serializer);
+				if (reader.TokenType == JsonToken.StartObject && readingAsset > 0 && IsArtAsset(objectType)) return ReadArtAsset(JObject.Load(reader), objectType, serializer);
 				reader.Skip();
 				return existingValue;
+			}
+
+			// Art the prefab links (a sprite, a texture, a clip): a blank of that name, written {"m_Name": "GoldStars", fields...}, as the game may tell assets by name.
+			static bool IsArtAsset(Type type) => !typeof(ScriptableObject).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && type != typeof(Object);
+
+			static object ReadArtAsset(JObject json, Type objectType, JsonSerializer serializer) {
+				Object asset = Placeholders.BlankAsset(objectType, (string)json["m_Name"] ?? objectType.Name);
+				json.Remove("m_Name");
+				if (asset != null) {
+					using (JsonReader fields = json.CreateReader()) serializer.Populate(fields, asset);
+				}
+				return asset;
 			}
 
 			// A data asset the prefab holds, written in place: {"m_Script": "SkinItemData", "m_Name": "...", fields...}; m_Script names the class when it is a subclass of the field's type.

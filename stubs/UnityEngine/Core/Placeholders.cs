@@ -169,6 +169,12 @@ namespace UnityEngine {
 			return so;
 		}
 
+		// A blank art asset (a sprite, a texture...) of the given name, as a prefab's JSON names it.
+		internal static Object BlankAsset(Type type, string name) {
+			if (filling.Count == 0) budget = MaxObjectsPerFill;
+			return CreateObject(type, name, null);
+		}
+
 		// The elements of an array or list (from JSON) of the game's own [Serializable] classes and structs, filled in turn.
 		static void FillElements(IList list, GameObject host, int depth) {
 			Type element = list.GetType().IsArray ? list.GetType().GetElementType() : list.GetType().GetGenericArguments()[0];

@@ -3,10 +3,13 @@
 // each {"m_Name": "...", "m_Children": [...]} plus any properties of the child's RectTransform (e.g. "anchoredPosition": {"x": 0, "y": -40}).
 // A child named as one the blank already has (a serialized field's object) is that child. Other children are still made blank when looked up,
 // unless the object says "m_NoOtherChildren": true (its list is complete, as where the code walks children until one is missing).
-// An object may list its components too, "m_Components": [{"m_Script": "WorldMapTextureRenderer", fields...}], each added blank, then filled from its fields.
+// An object may list its components too, "m_Components": [{"m_Script": "WorldMapTextureRenderer", fields...}], each added blank, then filled from its fields;
+// so may the prefab's root, for components other than the one asked for (e.g. the engine's own, whose fields the root's JSON does not fill).
 // A scene has no JSON of its own in Unity; here <resources root>/Scenes/<scene name>.json, when it exists, lists the objects the loaded scene holds
 // ({"m_Children": [root objects]}), for scene objects that nothing looks up by name but whose behaviours the game relies on.
 // A data asset (ScriptableObject) the prefab holds in a field or array is written in place: {"m_Script": "SkinItemData", "m_Name": "BaseBigGuySkin", fields...}.
+// Art it links (a Sprite, an AnimationClip...) may be written {"m_Name": "GoldStars", fields...}: a blank of that name, where the game tells assets by name;
+// e.g. an Animation's clips with their lengths: {"m_Script": "UnityEngine.Animation", "m_Animations": [{"m_Name": "ShowMenuView", "m_Length": 0.5}]}.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -79,7 +82,9 @@ namespace UnityEngine {
 			if (root == null) return;
 			string file = Path.Combine(root, path + ".json");
 			if (!File.Exists(file)) return;
-			if (JToken.Parse(File.ReadAllText(file)) is JObject json && json["m_Children"] is JArray children) AddChildren(prefab.transform, children);
+			if (!(JToken.Parse(File.ReadAllText(file)) is JObject json)) return;
+			if (json["m_Children"] is JArray children) AddChildren(prefab.transform, children);
+			if (json["m_Components"] is JArray components) AddComponents(prefab.transform, components);
 		}
 
 		// The objects a loaded scene holds, from <resources root>/Scenes/<scene name>.json: its "m_Children" are the scene's root objects.
@@ -107,22 +112,24 @@ namespace UnityEngine {
 
 		static void Fill(Transform t, JObject spec) {
 			if (spec["m_Children"] is JArray children) AddChildren(t, children);
-			if (spec["m_Components"] is JArray components) {
-				foreach (JToken c in components) {
-					JObject fields = (JObject)c.DeepClone();
-					Type type = JsonUtility.FindType((string)fields["m_Script"] ?? "", typeof(Component));
-					if (type == null) throw new ArgumentException("No component class " + fields["m_Script"]);
-					fields.Remove("m_Script");
-					Component component = t.owner.GetComponentPlain(type) ?? Placeholders.AddBlankComponent(t.owner, type, false);
-					FillFromJson(component, fields.ToString());
-				}
-			}
+			if (spec["m_Components"] is JArray components) AddComponents(t, components);
 			if ((bool?)spec["m_NoOtherChildren"] == true) t.owner.childrenComplete = true;
 			spec.Remove("m_Name");
 			spec.Remove("m_Children");
 			spec.Remove("m_Components");
 			spec.Remove("m_NoOtherChildren");
 			if (spec.Count > 0) JsonUtility.FromJsonOverwrite(spec.ToString(), t);
+		}
+
+		static void AddComponents(Transform t, JArray components) {
+			foreach (JToken c in components) {
+				JObject fields = (JObject)c.DeepClone();
+				Type type = JsonUtility.FindType((string)fields["m_Script"] ?? "", typeof(Component));
+				if (type == null) throw new ArgumentException("No component class " + fields["m_Script"]);
+				fields.Remove("m_Script");
+				Component component = t.owner.GetComponentPlain(type) ?? Placeholders.AddBlankComponent(t.owner, type, false);
+				FillFromJson(component, fields.ToString());
+			}
 		}
 
 		// CLIENT_RESOURCES_ROOT when set, else 002_Assets/Resources of the first folder above the working or program directory that has 002_Assets.

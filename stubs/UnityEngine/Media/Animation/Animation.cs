@@ -6,6 +6,10 @@ namespace UnityEngine {
 		[SerializeField]
 		AnimationClip m_Animation;
 
+		// The clips the component lists (a prefab's JSON may name them, with their lengths).
+		[SerializeField]
+		AnimationClip[] m_Animations;
+
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
 		public Animation() {
@@ -18,7 +22,7 @@ namespace UnityEngine {
 			set { m_Animation = value; }
 		}
 
-		// A state by name; a name with no clip (no animation assets here) gets a blank clip of that name.
+		// A state by name: the listed clip of that name, else a blank clip of that name (no animation assets here).
 		public AnimationState this[string name] => GetState(name);
 
 		public bool isPlaying {
@@ -70,7 +74,7 @@ namespace UnityEngine {
 
 		AnimationState GetState(string name) {
 			if (!states.TryGetValue(name, out AnimationState state)) {
-				AnimationClip source = clip != null && clip.name == name ? clip : new AnimationClip { name = name };
+				AnimationClip source = clip != null && clip.name == name ? clip : System.Array.Find(m_Animations ?? new AnimationClip[0], c => c != null && c.name == name) ?? new AnimationClip { name = name };
 				state = new AnimationState(source, name);
 				states[name] = state;
 			}

@@ -4,6 +4,10 @@ namespace UnityEngine {
 		internal AnimationClip() {
 		}
 
-		public float length { get; internal set; }
+		// The clip's length in seconds, as its curves would give it (a prefab's JSON may write it).
+		[SerializeField]
+		float m_Length;
+
+		public float length => m_Length;
 	}
 }
