@@ -11,8 +11,5 @@ namespace UnityEngine {
 
 		// Destroys every object at once and clears scenes, placeholders, coroutines, invokes, Time and Input.
 		public static void Reset() => Engine.Reset();
-
-		// True for the blank objects made where the repository lacks a scene object or a Resources asset.
-		public static bool IsPlaceholder(Object obj) => (object)obj != null && obj.isPlaceholder;
 	}
 }

@@ -29,8 +29,6 @@ namespace UnityEngine {
 			if (routine != null && routine.owner == this) routine.done = true;
 		}
 
-		public void StopAllCoroutines() => Engine.StopCoroutines(this);
-
 		public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, 0f);
 
 		public void InvokeRepeating(string methodName, float time, float repeatRate) {

@@ -3,7 +3,6 @@ namespace UnityEngine {
 	public static class Screen {
 		public static int width => 1920;
 		public static int height => 1080;
-		public static float dpi => 400f;
 		public static int sleepTimeout { get; set; } = -2;
 	}
 }

@@ -43,11 +43,6 @@ namespace UnityEngine {
 			set { rotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 localEulerAngles {
-			get { return localRotationValue.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 lossyScale => parentTransform == null ? localScaleValue : Vector3.Scale(parentTransform.lossyScale, localScaleValue);
 
 		public Vector3 forward {

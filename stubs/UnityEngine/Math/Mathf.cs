@@ -49,8 +49,5 @@ namespace UnityEngine {
 			float delta = Repeat(target - current, 360f);
 			if (delta > 180f) delta -= 360f;
 			return delta;
-		}
-		public static bool Approximately(float a, float b) =>
-			Math.Abs(b - a) < Max(1E-06f * Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
-	}
+		}	}
 }

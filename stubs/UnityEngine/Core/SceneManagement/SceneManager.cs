@@ -6,6 +6,5 @@ namespace UnityEngine.SceneManagement {
 		public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
 		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => Engine.QueueSceneLoad("Scene " + sceneBuildIndex, mode);
 
-		public static Scene GetActiveScene() => new Scene(Engine.activeScene);
 	}
 }
