@@ -33,6 +33,16 @@ namespace Client {
 		}
 
 		/// <summary>
+		/// Every bot runs on this device: a hit reaches it here.
+		/// </summary>
+		internal override void RequestHitBot(int victimId, int shooterId, int weaponId, int damage, int piercing, bool buffApplied) {
+			AvatarController victim = AvatarManager.GetAvatar(victimId);
+			if (victim != null && victim.IsBot) {
+				BotManager.HitBot(shooterId, victim, weaponId, damage, buffApplied);
+			}
+		}
+
+		/// <summary>
 		/// A bot victim takes the damage that ends its knee state; a bot killer gets the
 		/// adrenaline buff.
 		/// </summary>

@@ -150,6 +150,7 @@ namespace Client.Game
 				var gm = gameManager as MultiplayerGameManager;
 
 				landingScreen = new HUD.LandingScreen(this);
+				UnityEngine.Object.Instantiate(Resources.Load<DisconnectWindow>("Prefabs/UI/HUD/DisconnectWindow"), gm.HUD.canvas.transform, false).multiplayerGameManager = gm;
 
 				gm.playerNetworkPredictionManager = new PlayerNetworkPredictionManager(gm);
 				gm.vehicleNetworkSyncManager = new VehicleNetworkSyncManager(gm);

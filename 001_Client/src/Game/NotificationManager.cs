@@ -126,11 +126,11 @@ namespace Client.Game {
 
 			if (messageQueue.Count == 0) return;
 
-			// Without a local avatar or outside training, queued messages are held rather than
+			// Without a local avatar or outside a training match, queued messages are held rather than
 			// dropped. They are shown later if those conditions become true.
 			if (gameManager.AvatarManager.LocalAvatar == null) return;
 
-			if (gameManager.gameMode != GameManager.GameMode.Tutorial) return;
+			if (!gameManager.IsEasyMode) return;
 
 			// The timer is only set when a message is actually shown. After an empty stretch, the
 			// next queued message therefore appears at once.

@@ -1,13 +1,14 @@
 // Stand-in for the game's real-time server's packet decoding: reads the envelope OutgoingBufferPacket writes (protobuf-style:
 // a varint size, then field 1 the kind as a zigzag varint, field 4 target peers, field 14 the body) and the body's varint and
-// 32-bit fields by field number. It assumes the game's BitPacker (missing from the tree) writes protobuf varints and zigzag,
-// and floats as 4 little-endian IEEE bytes; length-delimited body fields (strings, vectors) are skipped; not the game's server code.
+// 32-bit fields by field number. The game's BitPacker writes protobuf varints and zigzag,
+// floats as 4 little-endian IEEE bytes, vectors as a nested field 2 of those floats; strings are skipped; not the game's server code.
 using System;
 using System.Collections.Generic;
 
 namespace GameSparks.Backend {
 	static class ClientPacketReader {
-		// The body's fields by number: varint fields as their zigzag-decoded long, 32-bit fields as float. Null if it can't be read.
+		// The body's fields by number: varint fields as their zigzag-decoded long, 32-bit fields as float, vectors as float[].
+		// Null if it can't be read.
 		internal static Dictionary<uint, object> ReadBody(byte[] buffer, int length) {
 			try {
 				int pos = 0;
@@ -39,6 +40,15 @@ namespace GameSparks.Backend {
 						if (pos + 4 > end) throw new IndexOutOfRangeException();
 						fields[field] = BitConverter.ToSingle(buffer, pos);
 						pos += 4;
+						break;
+					case 2 when pos + 1 < end && buffer[pos + 1] == (2 << 3 | 2):
+						int size = (int)ReadVarint(buffer, end, ref pos);
+						int vectorEnd = pos + size;
+						pos++;
+						var vector = new float[ReadVarint(buffer, end, ref pos) / 4];
+						for (int i = 0; i < vector.Length; i++, pos += 4) vector[i] = BitConverter.ToSingle(buffer, pos);
+						fields[field] = vector;
+						pos = vectorEnd;
 						break;
 					default:
 						Skip(buffer, end, ref pos, (int)(tag & 7));

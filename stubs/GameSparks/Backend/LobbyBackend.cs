@@ -467,6 +467,7 @@ namespace GameSparks.Backend {
 				["accessToken"] = Guid.NewGuid().ToString("N"),
 				["mapIndex"] = mapIndex,
 				["character"] = (int?)participantData["character"] ?? 0,
+				["participantData"] = participantData,
 				["startTime"] = Time.unscaledTime,
 				["finished"] = false
 			};

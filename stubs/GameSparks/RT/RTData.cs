@@ -16,6 +16,10 @@ namespace GameSparks.RT {
 
 		public RTData SetVector2(uint index, Vector2 value) => Put(index, new RTVector { x = value.x, y = value.y });
 
+		public RTData SetVector3(uint index, Vector3 value) => Put(index, new RTVector { x = value.x, y = value.y, z = value.z });
+
+		public RTData SetString(uint index, string value) => Put(index, value);
+
 		public int? GetInt(uint index) => Get(index) is long l ? (int)l : (int?)null;
 
 		public long? GetLong(uint index) => Get(index) is long l ? l : (long?)null;

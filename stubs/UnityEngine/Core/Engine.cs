@@ -400,6 +400,7 @@ namespace UnityEngine {
 			}
 			Coroutine.Resume(Coroutine.Phase.Update);
 			RunInvokes();
+			AI.NavMeshAgent.MoveAgents(Time.deltaTime);
 			foreach (MonoBehaviour b in behaviours.ToArray()) {
 				if (Updatable(b)) Call(b, b.Messages.LateUpdate);
 			}

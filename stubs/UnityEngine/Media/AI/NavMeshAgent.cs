@@ -1,9 +1,18 @@
-// Stand-in for the Unity engine (UnityEngine.AI.NavMeshAgent): keeps its settings and path; paths are straight lines (there is no navigation mesh), it is always on the mesh and never on a link, and nothing steers it along its path; Move and Warp move it; not Unity's code.
+// Stand-in for the Unity engine (UnityEngine.AI.NavMeshAgent): keeps its settings and path; paths are straight lines (there is no navigation mesh), it is always on the mesh and never on a link; each frame, after the behaviours' Update, an enabled agent walks its path at its speed; Move and Warp move it; not Unity's code.
+using System.Collections.Generic;
+
 namespace UnityEngine.AI {
 	public class NavMeshAgent : Behaviour {
+		static readonly List<NavMeshAgent> agents = new List<NavMeshAgent>();
+
 		bool followTransform = true;
 		Vector3 simulatedPosition;
 		NavMeshPath currentPath;
+		int nextCorner;
+
+		public NavMeshAgent() {
+			agents.Add(this);
+		}
 
 		public float speed { get; set; } = 3.5f;
 		public float angularSpeed { get; set; } = 120f;
@@ -52,6 +61,7 @@ namespace UnityEngine.AI {
 
 		public bool SetPath(NavMeshPath path) {
 			currentPath = new NavMeshPath { corners = (Vector3[])path.corners.Clone() };
+			nextCorner = 1;
 			return true;
 		}
 
@@ -77,6 +87,28 @@ namespace UnityEngine.AI {
 		}
 
 		public void CompleteOffMeshLink() {
+		}
+
+		// Every live agent takes its step of the frame.
+		internal static void MoveAgents(float deltaTime) {
+			agents.RemoveAll(a => a.isDestroyed);
+			foreach (NavMeshAgent agent in agents.ToArray()) agent.Walk(deltaTime);
+		}
+
+		// Toward the path's next corners, speed × deltaTime along them; its velocity is the step taken.
+		void Walk(float deltaTime) {
+			if (!isActiveAndEnabled || deltaTime <= 0) return;
+			Vector3 start = nextPosition, position = start;
+			float distance = isStopped ? 0 : speed * deltaTime;
+			while (currentPath != null && nextCorner < currentPath.corners.Length && distance > 0) {
+				Vector3 corner = currentPath.corners[nextCorner];
+				float toCorner = Vector3.Distance(position, corner);
+				position = Vector3.MoveTowards(position, corner, distance);
+				distance -= toCorner;
+				if (distance >= 0) nextCorner++;
+			}
+			velocity = (position - start) / deltaTime;
+			nextPosition = position;
 		}
 	}
 }
