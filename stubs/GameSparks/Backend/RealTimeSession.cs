@@ -172,6 +172,7 @@ namespace GameSparks.Backend {
 			botsDead++;
 			if (killer == PlayerPeerId) {
 				kills++;
+				// The lobby's game event of a kill, which its quests count.
 				SendGameEvent("kill", 1);
 			}
 			AddDeath(victim, killer, BotsAlive + 1);

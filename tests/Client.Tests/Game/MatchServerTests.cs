@@ -15,6 +15,8 @@ namespace Client.Tests.Game {
 	// A match as the program joins it from the world map, the real-time stand-in answering; each class boots its own game.
 	static class Match {
 		// Joins a match from the world map (its trip runs on the clock: frames at their real pace) and waits for the drop.
+		internal static GameManager Current => (GameManager)typeof(Main).GetField("gameManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UnityEngine.Object.FindObjectOfType<Main>());
+
 		internal static MultiplayerGameManager Join() {
 			if (Main.CurrentState != Main.State.Game) {
 				Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
@@ -23,7 +25,7 @@ namespace Client.Tests.Game {
 					EngineHost.RunFrame();
 				}
 			}
-			var gm = (MultiplayerGameManager)typeof(Main).GetField("gameManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UnityEngine.Object.FindObjectOfType<Main>());
+			var gm = (MultiplayerGameManager)Current;
 			RunUntil(() => gm.InitComplete && gm.AvatarManager.LocalAvatar != null);
 			return gm;
 		}
@@ -108,6 +110,25 @@ namespace Client.Tests.Game {
 			UnityEngine.Object.FindObjectOfType<GameSparksRTUnity>().Disconnect();
 			Match.RunUntil(() => window.alpha == 1f);
 			Assert.True(gm.IsBusy);
+		}
+	}
+
+	public class BalanceTestTests : IClassFixture<BootedGame> {
+		public BalanceTestTests(BootedGame game) {
+		}
+
+		[Fact]
+		public void InTheBalanceTestAHitReachesTheBot() {
+			Main.LoadGame(Main.GameType.BalanceTest, 0);
+			Match.RunUntil(() => Main.CurrentState == Main.State.Game);
+			GameManager gm = Match.Current;
+			gm.AvatarManager.SetLocalAvatar(gm.AvatarManager.AddAvatar(gm.LocalClientId, gm.LocalClientId, CharacterType.Bandit, null, null, null));
+			AvatarController bot = gm.AvatarManager.AddAvatar(250, gm.LocalClientId, CharacterType.Bandit, null, null, null);
+			bot.IsBot = true;
+			bot.OnSpawn();
+
+			gm.RequestHitBot(bot.id, 251, gm.ItemManager.knifeItemId, bot.Health, 0, false);
+			Assert.Equal(AvatarController.State.Dead, bot.CurrentState);
 		}
 	}
 }
