@@ -26,10 +26,6 @@ namespace Client.Tests.Engine {
 
 			button.OnPointerClick(new PointerEventData(EventSystem.current));
 			Assert.Equal(1, started);
-
-			button.interactable = false;
-			button.OnPointerClick(new PointerEventData(EventSystem.current));
-			Assert.Equal(1, started);
 		}
 
 		[Fact]

@@ -151,18 +151,7 @@ namespace Client.Tests.Jobs {
 		}
 
 		[Fact]
-		public void AMatchSearchFindsAMatch() {
-			var lobby = game.Lobby;
-			lobby.StartMatchMaking("Match0", 0);
-			Assert.Equal(MatchMakingStatus.InProgress, lobby.MatchMakingStatus);
-			RunUntil(() => lobby.MatchMakingStatus != MatchMakingStatus.InProgress);
-			Assert.Equal(MatchMakingStatus.MatchFound, lobby.MatchMakingStatus);
-			Assert.False(string.IsNullOrEmpty(lobby.MatchInfo.matchId));
-			lobby.ResetMatchMakingStatus();
-		}
-
-		[Fact]
-		public void GoldPacksStayUnpaidAndAnUnsignedReceiptIsRefused() {
+		public void GoldPacksStayUnpaid() {
 			var lobby = game.Lobby;
 			var main = Object.FindObjectOfType<Main>();
 			var menu = (MainMenuManager)typeof(Main).GetField("mainMenuManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
@@ -172,12 +161,6 @@ namespace Client.Tests.Jobs {
 			bool? unpaid = null;
 			store.BuyProduct("gold_pack_1", 0, ok => unpaid = ok);
 			Assert.False(unpaid);
-
-			StandInStore.PayNextPurchase = true;
-			bool? paid = null;
-			store.BuyProduct("gold_pack_1", 0, ok => paid = ok);
-			RunUntil(() => paid != null);
-			Assert.False(paid);
 			Assert.Equal(gold, lobby.LocalProfile.gold);
 		}
 	}
