@@ -156,6 +156,7 @@ namespace Client {
 				}
 
 				instance = this;
+				launchedByNotification = GetComponent<INotificationsManager>().LaunchedByNotification;
 
 				DontDestroyOnLoad(gameObject);
 

@@ -70,7 +70,7 @@ namespace Client.MainMenu
 
 			// Every five seconds the server version is requested again and ServerStateIsValid is
 			// cleared, so the version and status are re-checked periodically while connected.
-			if (Time.time > nextResetServerStateTime)
+			if (Time.time > nextResetServerStateTime && lobbyNetwork.NetworkStatus == LobbyNetworkStatus.Connected)
 				UpdateServerVersion();
 
 			if (lobbyNetwork.NetworkStatus == LobbyNetworkStatus.Connected && ServerStateIsValid)

@@ -9,6 +9,7 @@ namespace Client.PushNotifications {
     /// </summary>
     public interface INotificationsManager {
         bool Initialized { get; }
+        bool LaunchedByNotification { get; }
         /// <summary>
         /// With incrementalId set, ids are handed out starting at startId; when
         /// willHandleReceivedNotifications is true, the game handles notifications that arrive

@@ -7,6 +7,8 @@ namespace Client.PushNotifications {
 	/// The notifications manager on Main's object: it keeps the notifications posted and
 	/// scheduled on this device, and when one falls due while the game runs it is shown and,
 	/// if the game handles received notifications, reported through OnNotificationsReceived.
+	/// The phone (the start program) reports a tap on one through Click, and a launch from one
+	/// through Launch; the game hears of it through OnNotificationClicked.
 	/// </summary>
 	public class NotificationsManager : MonoBehaviour, INotificationsManager {
 		private class Notification : IReceivedNotification {
@@ -26,8 +28,10 @@ namespace Client.PushNotifications {
 		private bool notificationsEnabled = true;
 		private bool pushNotificationsEnabled = true;
 		private int badge;
+		private Notification launchNotification;
 
 		public bool Initialized { get; private set; }
+		public bool LaunchedByNotification { get; private set; }
 
 		public event OnInitializedHandler OnInitialized;
 		public event OnSendRegistrationIdHandler OnSendRegistrationId;
@@ -38,6 +42,34 @@ namespace Client.PushNotifications {
 			this.willHandleReceivedNotifications = willHandleReceivedNotifications;
 			Initialized = true;
 			OnInitialized?.Invoke();
+			if (launchNotification != null) {
+				OnNotificationClicked?.Invoke(launchNotification);
+				launchNotification = null;
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// The app was launched by a tap on a notification carrying this data: the click is
+		/// reported once the game initializes notifications.
+		/// </summary>
+		public void Launch(IDictionary<string, string> userData) {
+			launchNotification = Create(DateTime.Now, 0, null, null, 0, userData, null, -1);
+			LaunchedByNotification = true;
+		}
+
+		/// <summary>
+		/// The player taps the notification of this id, shown or waiting to fall due; false if
+		/// there is none.
+		/// </summary>
+		public bool Click(int id) {
+			var notification = shown.Find(n => n.Id == id) ?? scheduled.Find(n => n.Id == id);
+			if (notification == null) {
+				return false;
+			}
+			HideNotification(id);
+			CancelNotification(id);
+			OnNotificationClicked?.Invoke(notification);
 			return true;
 		}
 
@@ -154,6 +186,7 @@ namespace Client.PushNotifications {
 			}
 			CancelNotification(notification.Id);
 			scheduled.Add(notification);
+			Debug.Log("Notification " + notification.Id + " scheduled for " + notification.triggerTime + ": " + notification.Title);
 		}
 
 		private void Show(IList<Notification> notifications) {

@@ -30,6 +30,10 @@ namespace GameSparks.Core {
 
 		internal PlatformBase Platform { get; private set; } = new DefaultPlatform();
 
+		// Host-facing: the phone's network. While it is down the connection drops and can't come up, no request is answered
+		// (each times out) and the real-time session hears nothing; when it is back the connection comes up again, unless closed.
+		public bool NetworkDown { get; set; }
+
 		internal bool Available {
 			get {
 				EnsureStarted();
@@ -81,6 +85,7 @@ namespace GameSparks.Core {
 			deliveries.Clear();
 			available = false;
 			connectWanted = true;
+			NetworkDown = false;
 			Platform = new DefaultPlatform();
 			DefaultPlatform.connectAttempts = 0;
 		}
@@ -97,7 +102,11 @@ namespace GameSparks.Core {
 			int count = deliveries.Count;
 			for (int i = 0; i < count; i++) Run(deliveries.Dequeue());
 
-			if (!available && connectWanted) {
+			if (available && NetworkDown) {
+				available = false;
+				Run(() => GS.GameSparksAvailable?.Invoke(false));
+			}
+			if (!available && connectWanted && !NetworkDown) {
 				DefaultPlatform.connectAttempts++;
 				available = true;
 				Run(() => GS.GameSparksAvailable?.Invoke(true));

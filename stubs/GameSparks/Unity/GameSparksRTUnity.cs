@@ -1,8 +1,10 @@
 // Stand-in for the GameSparks Unity real-time component (GameSparksRTUnity, with the game's SendRTData): the client's end of a match's
-// real-time session, here the in-process session the lobby backend opened for the match; packets are handed out in Update; not GameSparks' code.
+// real-time session, here the in-process session the lobby backend opened for the match; packets are handed out in Update, and
+// none comes or goes while the phone's network is down (GSInstance.NetworkDown); not GameSparks' code.
 using System;
 using System.Collections.Generic;
 using GameSparks.Backend;
+using GameSparks.Core;
 using GameSparks.RT;
 using UnityEngine;
 
@@ -42,7 +44,7 @@ public class GameSparksRTUnity : MonoBehaviour {
 
 	// Sends one packet (buffer holds the game's encoded envelope) to the session; answers the bytes sent.
 	public int SendRTData(int opCode, GameSparksRT.DeliveryIntent intent, byte[] buffer, int length) {
-		if (session == null) return 0;
+		if (session == null || GSInstance.Current.NetworkDown) return 0;
 		session.Receive(opCode, buffer, length);
 		return length;
 	}
@@ -52,10 +54,11 @@ public class GameSparksRTUnity : MonoBehaviour {
 	void Update() {
 		if (connecting) {
 			connecting = false;
-			session = RealTimeSession.Join(accessToken, this);
+			session = GSInstance.Current.NetworkDown ? null : RealTimeSession.Join(accessToken, this);
 			PeerId = session?.LocalPeerId;
 			onReady?.Invoke(session != null);
 		}
+		if (GSInstance.Current.NetworkDown) incoming.Clear();
 		while (incoming.Count > 0 && session != null) {
 			onPacket?.Invoke(incoming.Dequeue());
 		}

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine.Application): an Android player not installed from a store, with log events; opens nothing; not Unity's code.
+// Stand-in for the Unity engine (UnityEngine.Application): an Android player not installed from a store (or the editor, with CLIENT_EDITOR=1),
+// with log events; opens nothing; not Unity's code.
 using System;
 using System.IO;
 
@@ -13,7 +14,7 @@ namespace UnityEngine {
 		public static string identifier => "com.example.client";
 		public static string installerName => null;
 		public static ApplicationInstallMode installMode => ApplicationInstallMode.Unknown;
-		public static bool isEditor => false;
+		public static bool isEditor => Environment.GetEnvironmentVariable("CLIENT_EDITOR") == "1";
 		public static bool isPlaying => true;
 		public static RuntimePlatform platform => RuntimePlatform.Android;
 		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;

@@ -66,15 +66,23 @@ namespace UnityEngine {
 
 		// ---------- messages ----------
 
-		internal static void Call(MonoBehaviour target, MethodInfo method) {
+		internal static void Call(MonoBehaviour target, MethodInfo method, params object[] args) {
 			if (method == null) return;
 			try {
-				object result = method.Invoke(target, null);
+				object result = method.Invoke(target, args);
 				if (result is IEnumerator routine && method.Name == "Start") target.StartCoroutine(routine);
 			} catch (TargetInvocationException e) {
 				Debug.LogException(e.InnerException ?? e, target);
 			} catch (Exception e) {
 				Debug.LogException(e, target);
+			}
+		}
+
+		// A message Unity sends every behaviour of an active object that defines it (OnApplicationFocus, OnApplicationPause, OnApplicationQuit).
+		internal static void SendToAll(string message, params object[] args) {
+			Type[] parameters = Array.ConvertAll(args, a => a.GetType());
+			foreach (MonoBehaviour b in behaviours.ToArray()) {
+				if (Alive(b) && b.owner.activeInHierarchy) Call(b, MessageTable.Find(b.GetType(), message, parameters), args);
 			}
 		}
 
@@ -386,7 +394,6 @@ namespace UnityEngine {
 
 		internal static void RunFrame() {
 			Time.BeginFrame(EngineHost.FrameStep);
-			Input.BeginFrame();
 			RunStarts();
 			while (Time.NextFixedStep()) {
 				foreach (MonoBehaviour b in behaviours.ToArray()) {

@@ -34,10 +34,10 @@ namespace UnityEngine {
 			return table;
 		}
 
-		// The most derived parameterless instance method of that name, public or not, declared below the engine's own base classes.
-		internal static MethodInfo Find(Type type, string name) {
+		// The most derived instance method of that name (parameterless, or taking the parameters given), public or not, declared below the engine's own base classes.
+		internal static MethodInfo Find(Type type, string name, params Type[] parameters) {
 			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(Object); t = t.BaseType) {
-				MethodInfo m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+				MethodInfo m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, parameters, null);
 				if (m != null) return m;
 			}
 			return null;
