@@ -1584,6 +1584,7 @@ namespace Client.MainMenu
             }
 
             HideView(chestView);
+            rewardView.onContinueButtonClick = HideRewardView;
             rewardView.Init(slotInfo.chest.reward, true);
 
             var settings =

@@ -151,6 +151,8 @@ namespace UnityEngine {
 			static object ReadArtAsset(JObject json, Type objectType, JsonSerializer serializer) {
 				Object asset = Placeholders.BlankAsset(objectType, (string)json["m_Name"] ?? objectType.Name);
 				json.Remove("m_Name");
+				if (asset is AnimationClip clip) clip.endValues = json["m_EndValues"] as JArray;
+				json.Remove("m_EndValues");
 				if (asset != null) {
 					using (JsonReader fields = json.CreateReader()) serializer.Populate(fields, asset);
 				}

@@ -116,7 +116,7 @@ namespace UnityEngine {
 			return c;
 		}
 
-		// Blank values for the serialized fields of the game's own types: Object fields get blank objects, strings "", arrays and lists empty,
+		// Blank values for the serialized fields of the game's own types: Object fields get blank objects, strings "", arrays and lists empty (null elements blank objects),
 		// nested [Serializable] classes and structs a blank instance (filled in turn, to Unity's nesting limit of 10).
 		internal static void Fill(object target, GameObject host, int depth) {
 			Type type = target.GetType();
@@ -140,7 +140,7 @@ namespace UnityEngine {
 				return;
 			}
 			if (value is Object existing ? existing : value != null) {
-				if (value is IList list) FillElements(list, host, depth);
+				if (value is IList list) FillElements(list, host, depth, f.Name);
 				else if (!(value is Object) && !ft.IsValueType && !(value is string) && depth < MaxNesting) Fill(value, host, depth + 1);
 				return;
 			}
@@ -176,9 +176,16 @@ namespace UnityEngine {
 		}
 
 		// The elements of an array or list (from JSON) of the game's own [Serializable] classes and structs, filled in turn.
-		static void FillElements(IList list, GameObject host, int depth) {
+		// An element of objects left null (an array sized by its initializer or by the JSON, as the prefab fills it) is a blank object too.
+		static void FillElements(IList list, GameObject host, int depth, string name) {
 			Type element = list.GetType().IsArray ? list.GetType().GetElementType() : list.GetType().GetGenericArguments()[0];
-			if (depth >= MaxNesting || typeof(Object).IsAssignableFrom(element) || !SerializedFields.IsSerializableType(element)) return;
+			if (typeof(Object).IsAssignableFrom(element)) {
+				for (int i = 0; i < list.Count; i++) {
+					if (!(list[i] is Object o && o)) list[i] = CreateObject(element, name + i, host);
+				}
+				return;
+			}
+			if (depth >= MaxNesting || !SerializedFields.IsSerializableType(element)) return;
 			if (!IsInlineStruct(element) && (element.IsValueType || element == typeof(string) || element.IsAbstract || element.GetConstructor(Type.EmptyTypes) == null)) return;
 			for (int i = 0; i < list.Count; i++) {
 				object item = list[i] ?? Activator.CreateInstance(element);

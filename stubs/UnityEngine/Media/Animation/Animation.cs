@@ -60,6 +60,10 @@ namespace UnityEngine {
 					state.Stop();
 			}
 			played.Start();
+			foreach (Newtonsoft.Json.Linq.JToken values in played.clip?.endValues ?? new Newtonsoft.Json.Linq.JArray()) {
+				Component target = gameObject.GetComponent(JsonUtility.FindType((string)values["m_Script"] ?? "", typeof(Component)) ?? typeof(Transform));
+				JsonUtility.FromJsonOverwrite(values.ToString(), target);
+			}
 			return true;
 		}
 

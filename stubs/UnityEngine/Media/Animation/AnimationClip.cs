@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.AnimationClip): a clip's name and length; holds no curves; not Unity's code.
+// Stand-in for the Unity engine (UnityEngine.AnimationClip): a clip's name and length, and what its curves leave set; holds no curves; not Unity's code.
 namespace UnityEngine {
 	public sealed class AnimationClip : Object {
 		internal AnimationClip() {
@@ -9,5 +9,9 @@ namespace UnityEngine {
 		float m_Length;
 
 		public float length => m_Length;
+
+		// The values its curves leave on the object's components once it has played, as a prefab's JSON may write them:
+		// "m_EndValues": [{"m_Script": "UnityEngine.CanvasGroup", "blocksRaycasts": false}]; set as the clip starts.
+		internal Newtonsoft.Json.Linq.JArray endValues;
 	}
 }
