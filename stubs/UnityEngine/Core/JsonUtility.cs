@@ -48,6 +48,9 @@ namespace UnityEngine {
 		// While above zero (Resources filling a blank from its JSON), a data asset or a named blank art asset written in place in the JSON is made, as the prefab would hold it.
 		internal static int readingAsset;
 
+		// Meanwhile, the object whose component is being filled: a reference to one of its children or components is written by its path, {"m_Path": "Content/Scrollbar"}.
+		internal static GameObject readingHost;
+
 		public static void FromJsonOverwrite(string json, object objectToOverwrite) {
 			if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));
 			if (string.IsNullOrEmpty(json)) return;
@@ -135,6 +138,17 @@ namespace UnityEngine {
 			}
 
 			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) {
+				if (reader.TokenType == JsonToken.StartObject && readingHost != null && (objectType == typeof(GameObject) || typeof(Component).IsAssignableFrom(objectType))) {
+					JObject json = JObject.Load(reader);
+					if (json["m_Path"] != null) {
+						Transform t = readingHost.transform.Find((string)json["m_Path"]);
+						return t == null ? existingValue : objectType == typeof(GameObject) ? t.gameObject : (object)t.GetComponent(objectType);
+					}
+					if (existingValue is Object found && found) {
+						using (JsonReader fields = json.CreateReader()) serializer.Populate(fields, existingValue);
+					}
+					return existingValue;
+				}
 				if (reader.TokenType == JsonToken.StartObject && existingValue is Object o && o) {
 					serializer.Populate(reader, existingValue);
 					return existingValue;

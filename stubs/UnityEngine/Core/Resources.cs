@@ -7,6 +7,7 @@
 // so may the prefab's root, for components other than the one asked for (e.g. the engine's own, whose fields the root's JSON does not fill).
 // A scene has no JSON of its own in Unity; here <resources root>/Scenes/<scene name>.json, when it exists, lists the objects the loaded scene holds
 // ({"m_Children": [root objects]}), for scene objects that nothing looks up by name but whose behaviours the game relies on.
+// A reference to an object of the prefab (a field, an engine property such as a ScrollRect's scrollbar) may be written by its path from the object being filled: {"m_Path": "Scrollbar"}.
 // A data asset (ScriptableObject) the prefab holds in a field or array is written in place: {"m_Script": "SkinItemData", "m_Name": "BaseBigGuySkin", fields...}.
 // Art it links (a Sprite, an AnimationClip...) may be written {"m_Name": "GoldStars", fields...}: a blank of that name, where the game tells assets by name;
 // e.g. an Animation's clips with their lengths: {"m_Script": "UnityEngine.Animation", "m_Animations": [{"m_Name": "ShowMenuView", "m_Length": 0.5}]}.
@@ -67,11 +68,14 @@ namespace UnityEngine {
 		}
 
 		static void FillFromJson(Object target, string json) {
+			GameObject host = JsonUtility.readingHost;
 			JsonUtility.readingAsset++;
+			JsonUtility.readingHost = (target as Component)?.owner ?? host;
 			try {
 				JsonUtility.FromJsonOverwrite(json, target);
 			} finally {
 				JsonUtility.readingAsset--;
+				JsonUtility.readingHost = host;
 			}
 			Placeholders.Refill(target);
 		}
