@@ -1,0 +1,127 @@
+using System;
+using System.Reflection;
+using Client.MainMenu;
+using Client.UI;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Client.Tests.Jobs {
+	// The menu windows' jobs as a player taps through them, on the main menu the boot scene builds.
+	public class MenuWindowJobsTests : IClassFixture<BootedGame> {
+		readonly BootedGame game;
+		readonly MainMenuManager menu;
+
+		public MenuWindowJobsTests(BootedGame game) {
+			this.game = game;
+			menu = (MainMenuManager)typeof(Main).GetField("mainMenuManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType<Main>());
+		}
+
+		static Transform At(string path) => GameObject.Find("MainCanvas").transform.Find(path);
+
+		static string Text(string path) => At(path).GetComponent<ITextMeshProUGUIAdapter>().Text;
+
+		static void Tap(string path) {
+			Boot.Program.Tap("MainCanvas/" + path);
+			EngineHost.RunFrame();
+		}
+
+		static void RunUntil(Func<bool> done) {
+			for (int i = 0; i < 900 && !done(); i++)
+				EngineHost.RunFrame();
+			Assert.True(done());
+		}
+
+		// The reward shows its slots one by one; Continue closes it once they are all out.
+		static void ContinueFromTheReward() {
+			var rewardGroup = At("RewardView").GetComponent<CanvasGroup>();
+			RunUntil(() => {
+				EngineHost.RunFrames(30);
+				Tap("RewardView/ContinueButton");
+				return !rewardGroup.blocksRaycasts;
+			});
+		}
+
+		[Fact]
+		public void TheCharactersButtonShowsTheCharacterStatsAndItsEquippedKnife() {
+			Tap("ButtonsGroup/Buttons/Characters");
+			Assert.True(menu.customizationWindow.IsVisible);
+			Assert.Equal("Health", Text("CustomizationWindow(Clone)/stats/stats0/statNameLabelObj"));
+			Assert.Equal("100", Text("CustomizationWindow(Clone)/stats/stats0/statValLabelObj"));
+
+			Tap("CustomizationWindow(Clone)/categories/grid/Knife/button");
+			Tap("CustomizationWindow(Clone)/customizationInventory/firstColLayout/itemPrefab(Clone)/button");
+			Assert.Equal("Knife equipped", Text("CustomizationWindow(Clone)/equipObj/Button/Text"));
+
+			Tap("CustomizationWindow(Clone)/levelObj/trainButton");
+			Assert.True(menu.charactersUpgradeScreen.IsVisible);
+			Assert.NotNull(menu.charactersUpgradeScreen.contentRoot.Find("Tank1"));
+		}
+
+		[Fact]
+		public void TheChestSlotsOpenTheReadyChestFreeAndSpeedTheOtherUpForGold() {
+			var lobby = game.Lobby;
+			uint silver = lobby.LocalProfile.silver, gold = lobby.LocalProfile.gold;
+			Assert.Equal("Ready", Text("ChestSlots/Slots/Slot0/TimerText"));
+			Assert.True(At("ChestSlots/Slots/Slot2/Empty").gameObject.activeSelf);
+
+			Tap("ChestSlots/Slots/Slot0");
+			Tap("ChestView/Group/ButtonOpenFree");
+			ContinueFromTheReward();
+			Assert.Equal(silver + 100, lobby.LocalProfile.silver);
+
+			Tap("ChestSlots/Slots/Slot1");
+			Tap("ChestView/Group/ButtonOpenGold");
+			ContinueFromTheReward();
+			Assert.True(lobby.LocalProfile.gold < gold);
+			Assert.Equal(silver + 300, lobby.LocalProfile.silver);
+		}
+
+		[Fact]
+		public void AStatusCardShowsItsCharacterAndItsEnergyOpensTheEnergyDrinks() {
+			Assert.Equal("Big Guy", Text("CharStatuses(Clone)/statusObjects0/nameLabelObj"));
+			Assert.Equal("100/100", Text("CharStatuses(Clone)/statusObjects0/energySlider/energyLabelObj"));
+			Tap("CharStatuses(Clone)/statusObjects0/energySliderButton");
+			Assert.Equal("Big Guy", Text("EnergyDrinkPopup(Clone)/nameLabelObj"));
+			Assert.True(At("EnergyDrinkPopup(Clone)/itemsFiller/layout/objPrefab(Clone)/useButton").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void TheLandingPopupSelectsOnlyAnOwnedCharacter() {
+			menu.ShowLandingPlacePopup(1);
+			EngineHost.RunFrame();
+			Tap("LandingPlacePopup(Clone)/characterSelect/buttons1/button");
+			Assert.False(At("LandingPlacePopup(Clone)/readyButton").gameObject.activeSelf);
+			Tap("LandingPlacePopup(Clone)/characterSelect/buttons0/button");
+			EngineHost.RunFrames(31);
+			Assert.True(At("LandingPlacePopup(Clone)/characterSelect/buttons0/selectedObj").gameObject.activeSelf);
+			Assert.True(At("LandingPlacePopup(Clone)/readyButton").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void TheMusicSwitchMutesTheMixerAndIsKept() {
+			Tap("Head/Content/IconSettings");
+			Tap("Settings/Window/MusicButton");
+			Main.MasterAudioMixer.GetFloat("MusicVolume", out float music);
+			Assert.Equal(-100f, music);
+			Assert.Equal(0, PlayerPrefs.GetInt("MusicVolume", 1));
+			Tap("Settings/Window/MusicButton");
+			Main.MasterAudioMixer.GetFloat("MusicVolume", out music);
+			Assert.Equal(0f, music);
+		}
+
+		[Fact]
+		public void TheNewsWindowSwitchesTabsAndTheFeedOpensItsScreen() {
+			Tap("ButtonsGroup/Buttons/Messages");
+			Tap("NewsWindow/Buttons/RatingSystem");
+			Assert.True(At("NewsWindow/Buttons/RatingSystem/Selected").gameObject.activeSelf);
+			Assert.True(At("NewsWindow/Screens/RatingSystem").gameObject.activeSelf);
+			Assert.False(At("NewsWindow/Screens/News").gameObject.activeSelf);
+
+			Assert.True(At("Newsfeed/welcome").gameObject.activeSelf);
+			Tap("Newsfeed/welcome");
+			Assert.True(At("NewsWindow/Screens/News").gameObject.activeSelf);
+			Assert.True(menu.GetNewsScreenSeen(Client.MainMenu.UI.NewsWindow.NewsScreenTheme.News));
+		}
+	}
+}
