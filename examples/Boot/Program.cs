@@ -85,6 +85,7 @@ namespace Boot {
 				foreach (CanvasGroup group in t.GetComponents<CanvasGroup>()) {
 					if (group.enabled && !group.blocksRaycasts) return false;
 				}
+				if (Array.Exists(t.GetComponents<CanvasGroup>(), group => group.enabled && group.ignoreParentGroups)) return true;
 			}
 			return true;
 		}

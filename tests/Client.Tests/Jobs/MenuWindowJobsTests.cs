@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Threading;
 using Client.MainMenu;
 using Client.UI;
 using UnityEngine;
@@ -122,6 +123,50 @@ namespace Client.Tests.Jobs {
 			Tap("Newsfeed/welcome");
 			Assert.True(At("NewsWindow/Screens/News").gameObject.activeSelf);
 			Assert.True(menu.GetNewsScreenSeen(Client.MainMenu.UI.NewsWindow.NewsScreenTheme.News));
+		}
+	}
+
+	// A level reached in a match: its window opens over the match result, on a boot of its own (two matches are played).
+	public class MatchLevelUpJobTests : IClassFixture<BootedGame> {
+		public MatchLevelUpJobTests(BootedGame game) {
+		}
+
+		// The world map's trip runs on the clock as well as on frames: frames come at their real pace.
+		static void RunAtPaceUntil(Func<bool> done) {
+			for (int i = 0; i < 900 && !done(); i++) {
+				Thread.Sleep((int)(EngineHost.FrameStep * 1000));
+				EngineHost.RunFrame();
+			}
+			Assert.True(done());
+		}
+
+		static void PlayAndLeaveForTheResult() {
+			RunAtPaceUntil(() => Main.CurrentState == Main.State.Game);
+			EngineHost.RunFrames(30);
+			Boot.Program.Tap("HUD(Clone)/SettingsButton(Clone)");
+			Boot.Program.Tap("HUD(Clone)/Settings(Clone)/Window/MainMenuButton");
+			RunAtPaceUntil(() => Main.CurrentState == Main.State.MainMenu);
+		}
+
+		[Fact]
+		public void TheSecondMatchsLevelUpWindowTakesItsOkOverTheResult() {
+			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
+			PlayAndLeaveForTheResult();
+			// Continue: a player with fewer than three matches goes on into the next search.
+			RunAtPaceUntil(() => {
+				EngineHost.RunFrames(30);
+				Boot.Program.Tap("MainCanvas/MatchResultView/WindowBg/DefaultRewardButton");
+				return Main.CurrentState != Main.State.MainMenu;
+			});
+			PlayAndLeaveForTheResult();
+
+			var levelText = GameObject.Find("MainCanvas").transform.Find("MatchResultView/LevelUpWindow/Window/LevelText").GetComponent<ITextMeshProUGUIAdapter>();
+			RunAtPaceUntil(() => levelText.Text == "2");
+			var result = GameObject.Find("MainCanvas").transform.Find("MatchResultView").GetComponent<CanvasGroup>();
+			Assert.False(result.blocksRaycasts);
+			Boot.Program.Tap("MainCanvas/MatchResultView/LevelUpWindow/Window/OkButton");
+			EngineHost.RunFrame();
+			Assert.True(result.blocksRaycasts);
 		}
 	}
 }
