@@ -79,6 +79,17 @@ namespace Client.Tests.Jobs {
 		}
 
 		[Fact]
+		public void TheShopsFreeGiftShowsItsRewardAndContinueCloses() {
+			uint silver = game.Lobby.LocalProfile.silver;
+			Tap("ButtonsGroup/Buttons/Shop");
+			Tap("Shop/FrameHead/SilverButton");
+			// The gift's slot keeps the name of the Gold tab's first product.
+			Tap("Shop/FrameBody/Scroll View/Viewport/Content/gold_pack_1");
+			ContinueFromTheReward();
+			Assert.True(game.Lobby.LocalProfile.silver > silver);
+		}
+
+		[Fact]
 		public void AStatusCardShowsItsCharacterAndItsEnergyOpensTheEnergyDrinks() {
 			Assert.Equal("Big Guy", Text("CharStatuses(Clone)/statusObjects0/nameLabelObj"));
 			Assert.Equal("100/100", Text("CharStatuses(Clone)/statusObjects0/energySlider/energyLabelObj"));
