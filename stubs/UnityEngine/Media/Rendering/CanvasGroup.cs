@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.CanvasGroup): alpha and input switches for a UI subtree, up to a group that ignores its parents (Selectable reads interactable); not Unity's code.
+// Stand-in for the Unity engine (UnityEngine.CanvasGroup): alpha and input switches for a UI subtree (Selectable reads interactable), and whether it ignores the groups above it; not Unity's code.
 namespace UnityEngine {
 	public sealed class CanvasGroup : Behaviour {
 		float groupAlpha = 1f;
