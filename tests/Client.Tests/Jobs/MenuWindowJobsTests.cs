@@ -143,7 +143,7 @@ namespace Client.Tests.Jobs {
 		}
 
 		// The world map's trip runs on the clock as well as on frames: frames come at their real pace.
-		static void RunAtPaceUntil(Func<bool> done) {
+		internal static void RunAtPaceUntil(Func<bool> done) {
 			for (int i = 0; i < 900 && !done(); i++) {
 				Thread.Sleep((int)(EngineHost.FrameStep * 1000));
 				EngineHost.RunFrame();
@@ -151,7 +151,7 @@ namespace Client.Tests.Jobs {
 			Assert.True(done());
 		}
 
-		static void PlayAndLeaveForTheResult() {
+		internal static void PlayAndLeaveForTheResult() {
 			RunAtPaceUntil(() => Main.CurrentState == Main.State.Game);
 			EngineHost.RunFrames(30);
 			Boot.Program.Tap("HUD(Clone)/SettingsButton(Clone)");
@@ -178,6 +178,37 @@ namespace Client.Tests.Jobs {
 			Boot.Program.Tap("MainCanvas/MatchResultView/LevelUpWindow/Window/OkButton");
 			EngineHost.RunFrame();
 			Assert.True(result.blocksRaycasts);
+		}
+	}
+
+	// An achievement the first match completes: its reward, then Continue back to the achievements.
+	public class MatchAchievementJobTests : IClassFixture<BootedGame> {
+		readonly BootedGame game;
+
+		public MatchAchievementJobTests(BootedGame game) {
+			this.game = game;
+		}
+
+		[Fact]
+		public void AMatchsAchievementPaysItsRewardAndContinueReturnsToTheAchievements() {
+			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
+			MatchLevelUpJobTests.PlayAndLeaveForTheResult();
+			MatchLevelUpJobTests.RunAtPaceUntil(() => game.Lobby.MatchResultInfo != null);
+			EngineHost.RunFrames(60);
+			var menu = (MainMenuManager)typeof(Main).GetField("mainMenuManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType<Main>());
+			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/Achievements");
+			Assert.True(menu.achievementsWindow.IsVisible);
+			EngineHost.RunFrames(20);
+			var rewardGroup = GameObject.Find("MainCanvas").transform.Find("RewardView").GetComponent<CanvasGroup>();
+			Boot.Program.Tap("MainCanvas/AchievementsWindow/Body/AchievementScrollView/Viewport/Content/Achievement(Clone)/ReceiveRewardButton");
+			MatchLevelUpJobTests.RunAtPaceUntil(() => rewardGroup.blocksRaycasts);
+			Assert.False(menu.achievementsWindow.IsVisible);
+			MatchLevelUpJobTests.RunAtPaceUntil(() => {
+				EngineHost.RunFrames(30);
+				Boot.Program.Tap("MainCanvas/RewardView/ContinueButton");
+				return !rewardGroup.blocksRaycasts;
+			});
+			Assert.True(menu.achievementsWindow.IsVisible);
 		}
 	}
 }
