@@ -56,7 +56,7 @@ namespace Client.Tests.Jobs {
 
 			Tap("CustomizationWindow(Clone)/levelObj/trainButton");
 			Assert.True(menu.charactersUpgradeScreen.IsVisible);
-			Assert.NotNull(menu.charactersUpgradeScreen.contentRoot.Find("Tank1"));
+			Assert.Contains(menu.charactersUpgradeScreen.contentRoot.GetComponentsInChildren<Client.MainMenu.UI.CharacterCustomization.CharacterUpgrade.UpgradeScreenUnit>(), unit => unit.name == "Tank1");
 		}
 
 		[Fact]
