@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.CanvasGroup): alpha and input switches for a UI subtree (Selectable reads interactable); not Unity's code.
+// Stand-in for the Unity engine (UnityEngine.CanvasGroup): alpha and input switches for a UI subtree (Selectable reads interactable), and whether it ignores the groups above it; not Unity's code.
 namespace UnityEngine {
 	public sealed class CanvasGroup : Behaviour {
 		float groupAlpha = 1f;
@@ -10,5 +10,6 @@ namespace UnityEngine {
 
 		public bool interactable { get; set; } = true;
 		public bool blocksRaycasts { get; set; } = true;
+		public bool ignoreParentGroups { get; set; }
 	}
 }
