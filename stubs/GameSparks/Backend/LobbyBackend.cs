@@ -16,6 +16,7 @@ namespace GameSparks.Backend {
 		static JObject account;
 		static JObject config;
 		static string sessionToken;
+		static string sessionDevice;
 		static int matchCount;
 		static JObject search;
 		static readonly List<KeyValuePair<float, Action>> timers = new List<KeyValuePair<float, Action>>();
@@ -46,6 +47,7 @@ namespace GameSparks.Backend {
 			config = null;
 			EnsureLoaded();
 			sessionToken = null;
+			sessionDevice = null;
 			search = null;
 			timers.Clear();
 			CurrentMatch = null;
@@ -135,12 +137,23 @@ namespace GameSparks.Backend {
 
 		internal static GSData Error(string key, string value) => Answer("Response", new JObject { ["error"] = new JObject { [key] = value } });
 
-		// Server state: the version (the client's own, Application.version) and the stack status, read by ServerStateParserGS.
-		static JObject ServerState() => new JObject { ["serverVersion"] = Application.version, ["stackStatus"] = config["stackStatus"] };
+		// Server state: the version a client must have and the stack status, read by ServerStateParserGS.
+		static JObject ServerState() => new JObject { ["serverVersion"] = config["serverVersion"], ["stackStatus"] = config["stackStatus"] };
 
 		static GSData Registration() => Answer("RegistrationResponse", new JObject { ["error"] = ServerState() });
 
-		static GSData SignIn() {
+		// The one device that signs in without naming another (the SDK names this device by itself).
+		const string ThisDevice = "this-device";
+
+		// A sign-in on another device ends the session this connection holds, as the server tells it with SessionTerminatedMessage.
+		// The account's creation time is its first sign-in.
+		static GSData SignIn(string device = ThisDevice) {
+			if (sessionToken != null && device != sessionDevice) {
+				var ended = (GSData)GSData.FromJToken(new JObject { ["@class"] = ".SessionTerminatedMessage" });
+				GSInstance.Current.Post(() => SessionTerminatedMessage.Listener?.Invoke(new SessionTerminatedMessage(ended)));
+			}
+			sessionDevice = device;
+			if ((long)account["playerCreationTime"] == 0) account["playerCreationTime"] = Now();
 			sessionToken = Guid.NewGuid().ToString("N");
 			account["sessionNum"] = (int)account["sessionNum"] + 1;
 			account["matchCountInSession"] = 0;
@@ -169,7 +182,7 @@ namespace GameSparks.Backend {
 					["scriptData"] = new JObject { ["AccountUserName"] = account["userName"], ["AccountPassword"] = account["password"] }
 				});
 			}
-			return SignIn();
+			return SignIn(request.GetString("deviceId") ?? ThisDevice);
 		}
 
 		static GSData Authentication(GSData request) {
@@ -233,8 +246,8 @@ namespace GameSparks.Backend {
 			if (account["vkAccount"].Type != JTokenType.Null) sd["VkAccount"] = account["vkAccount"];
 			sd["vipStatusEndTime"] = account["vipStatusEndTime"];
 			sd["vipStatusInfo"] = config["vipStatusInfo"].DeepClone();
-			sd["questCampaignConfig"] = new JArray();
-			sd["questCampaignConditions"] = new JArray();
+			sd["questCampaignConfig"] = LobbyEvents.QuestCampaignConfig();
+			sd["questCampaignConditions"] = account["questCampaignConditions"].DeepClone();
 			ChestSlots(sd);
 			Level(sd);
 			SkillSet(sd);
@@ -307,25 +320,46 @@ namespace GameSparks.Backend {
 			}.ToString(Newtonsoft.Json.Formatting.None);
 		}
 
-		// The running weekly tournament ends at the end of the current period; the player is in it once signed up.
+		// A weekly tournament runs each period of durationMs, its id the period's number. The one the player signed up for ends
+		// at its end time and becomes the last one, whose reward (by place) waits to be claimed.
+		internal static JObject WeeklyState() {
+			var weekly = (JObject)account["weekly"];
+			var current = weekly["current"];
+			if (current.Type != JTokenType.Null && Now() >= (long)current["endTime"]) {
+				weekly["last"] = new JObject { ["id"] = current["id"], ["score"] = current["score"], ["rewardReceived"] = false };
+				weekly["current"] = null;
+			}
+			return weekly;
+		}
+
+		// The reward of the smallest place requirement the player's place (alone, the first) meets, or null.
+		internal static JToken WeeklyReward() => config["weeklyEvent"]["rewardsInfo"].OrderBy(r => (int)r["placeRequirement"]).FirstOrDefault(r => (int)r["placeRequirement"] >= 1);
+
 		internal static void Weekly(JObject sd) {
+			var weekly = WeeklyState();
+			long period = (long)config["weeklyEvent"]["durationMs"], id = Now() / period;
+			var current = weekly["current"];
+			sd["curWeeklyEventInfo"] = WeeklyInfo(id, (id + 1) * period, current.Type == JTokenType.Null ? null : current, false);
+			var last = weekly["last"];
+			sd["lastWeeklyEventInfo"] = last.Type == JTokenType.Null ? "null"
+				: WeeklyInfo((long)last["id"], ((long)last["id"] + 1) * period, last, !(bool)last["rewardReceived"] && WeeklyReward() != null);
+		}
+
+		static string WeeklyInfo(long id, long endTime, JToken entry, bool reward) {
 			var weekly = (JObject)config["weeklyEvent"];
-			long period = (long)weekly["durationMs"];
 			var participants = new JArray();
-			if ((bool)account["weekly"]["signedUp"]) participants.Add(Participant(1, (int)account["weekly"]["score"]));
-			var current = new JObject {
-				["id"] = weekly["id"],
+			if (entry != null) participants.Add(Participant(1, (int)entry["score"]));
+			return new JObject {
+				["id"] = id,
 				["leaderboardNames"] = weekly["leaderboardNames"].DeepClone(),
 				["leaderboardWeights"] = weekly["leaderboardWeights"].DeepClone(),
 				["participants"] = participants,
 				["participantsGlobalScore"] = new JArray(participants.Select(p => p["score"])),
-				["endTime"] = (Now() / period + 1) * period,
-				["reward"] = false,
+				["endTime"] = endTime,
+				["reward"] = reward,
 				["rewardsInfo"] = weekly["rewardsInfo"].DeepClone(),
 				["totalPlayers"] = participants.Count
-			};
-			sd["curWeeklyEventInfo"] = current.ToString(Newtonsoft.Json.Formatting.None);
-			sd["lastWeeklyEventInfo"] = "null";
+			}.ToString(Newtonsoft.Json.Formatting.None);
 		}
 
 		// Slots hold ChestInfo JSON or "null", with the time each chest opens.
@@ -494,18 +528,26 @@ namespace GameSparks.Backend {
 			GSInstance.Current.Post(() => MatchFoundMessage.Raise(new MatchFoundMessage(data)));
 		}
 
-		// The local player played alone, so took first place; the match's silver waits for ReceiveCharacterCurrencyResources.
+		// The place and kills the real-time session recorded (first place and no kill when it recorded none) count as game events
+		// and in the weekly tournament, by its weights for kills and wins; the match's silver waits for ReceiveCharacterCurrencyResources.
 		static GSData MatchResult(JObject match, float lifeTime) {
+			int place = (int?)match["place"] ?? 1, kills = (int?)match["kills"] ?? 0, wins = place == 1 ? 1 : 0;
 			var reward = (JObject)config["matchResult"];
 			int silver = (int)reward["silver"], experience = (int)reward["experience"], rating = (int)reward["rating"];
 			AddExperience(experience);
 			account["rating"]["score"] = (int)account["rating"]["score"] + rating;
 			account["pendingMatchSilver"] = silver;
-			foreach (string gameEvent in new[] { "matchPlayed", "win" }) {
-				var events = (JObject)account["gameEvents"];
-				if (events[gameEvent] == null) events[gameEvent] = new JObject { ["count"] = 0 };
-				events[gameEvent]["count"] = (long)events[gameEvent]["count"] + 1;
+			var events = (JObject)account["gameEvents"];
+			foreach (var gameEvent in new Dictionary<string, int> { ["matchPlayed"] = 1, ["win"] = wins, ["kill"] = kills }) {
+				if (events[gameEvent.Key] == null) events[gameEvent.Key] = new JObject { ["count"] = 0 };
+				events[gameEvent.Key]["count"] = (long)events[gameEvent.Key]["count"] + gameEvent.Value;
 			}
+			var tournament = WeeklyState()["current"];
+			if (tournament.Type != JTokenType.Null) {
+				var weights = config["weeklyEvent"]["leaderboardWeights"];
+				tournament["score"] = (int)tournament["score"] + kills * (int)weights[0] + wins * (int)weights[1];
+			}
+			TripHome(match);
 			int characterTypes = ((JArray)config["characterLevelMap"]).Count;
 			var data = new JObject {
 				["matchId"] = match["matchId"],
@@ -520,8 +562,8 @@ namespace GameSparks.Backend {
 				}.ToString(Newtonsoft.Json.Formatting.None),
 				["killedCharacterTypes"] = new JArray(Enumerable.Repeat(0, characterTypes)),
 				["characterCards"] = new JArray(Enumerable.Range(0, characterTypes).Select(i => Good("Character" + i))),
-				["place"] = 1,
-				["killsCount"] = 0,
+				["place"] = place,
+				["killsCount"] = kills,
 				["lifeTime"] = lifeTime,
 				["damage"] = 0,
 				["allSlotsBusy"] = account["chestSlots"].All(s => s.Type != JTokenType.Null),
@@ -533,6 +575,23 @@ namespace GameSparks.Backend {
 			Rating(data);
 			Currencies(data);
 			return (GSData)GSData.FromJToken(new JObject { ["@class"] = ".ScriptMessage", ["extCode"] = "MatchResultMessage", ["data"] = data });
+		}
+
+		// The character goes home from the match's location (location 0 is the base, map i is location i + 1), taking the
+		// location's travel time, with the resources it picked up (item ids named by config resourceItems).
+		static void TripHome(JObject match) {
+			int mapIndex = (int)match["mapIndex"];
+			var character = (JObject)account["charactersData"][(int)match["character"]];
+			var travelTimes = (JArray)config["locationTravelTimeMs"];
+			character["moveSourceLocation"] = mapIndex + 1;
+			character["moveTargetLocation"] = 0;
+			character["moveStartTime"] = Now();
+			character["moveFinishTime"] = Now() + (long)travelTimes[Mathf.Clamp(mapIndex, 0, travelTimes.Count - 1)];
+			var goods = (JObject)character["resources"]["vGoods"];
+			foreach (var picked in (JObject)match["resources"] ?? new JObject()) {
+				string name = (string)config["resourceItems"][picked.Key];
+				if (name != null) goods[name] = ((int?)goods[name] ?? 0) + (int)picked.Value;
+			}
 		}
 	}
 }

@@ -43,8 +43,8 @@ namespace GameSparks.Backend {
 			{ "SetSpecialDay1RetSent", SetSpecialDay1RetSent },
 			{ "StartCrafting", StartCrafting },
 			{ "ReceiveCraftingResult", ReceiveCraftingResult },
-			{ "StartQuestCampaignChapter", r => QuestCampaign(false) },
-			{ "FinishQuestCampaignEntity", r => QuestCampaign(true) },
+			{ "StartQuestCampaignChapter", StartQuestCampaignChapter },
+			{ "FinishQuestCampaignEntity", FinishQuestCampaignEntity },
 			{ "get_server_time", r => LobbyBackend.Script(new JObject { ["serverTime"] = LobbyBackend.Now() }) },
 			{ "open_chest", OpenChest },
 			{ "set_skill_slot", SetSkillSlot },
@@ -148,16 +148,19 @@ namespace GameSparks.Backend {
 
 		// --- season ---
 
-		static int ReachedTiers() {
-			int tiers = (int)Account["season"]["battleTokens"] / (int)Config["season"]["tokensPerTier"];
-			return Math.Min(tiers, ((JArray)Config["season"]["rewards"]).Count);
-		}
+		static int TokensPerTier => (int)Config["season"]["tokensPerTier"];
 
+		static int TierCount => ((JArray)Config["season"]["rewards"]).Count;
+
+		static int ReachedTiers() => Math.Min((int)Account["season"]["battleTokens"] / TokensPerTier, TierCount);
+
+		// The current tier and the tokens towards it, as the client reads them: once every tier is reached, the last tier full.
 		static GSData GetSeasonData(GSData request) {
 			var season = Account["season"];
+			bool allReached = ReachedTiers() == TierCount;
 			var sd = new JObject {
-				["battle_token_amount"] = season["battleTokens"],
-				["current_tier"] = ReachedTiers(),
+				["battle_token_amount"] = allReached ? TokensPerTier : (int)season["battleTokens"] % TokensPerTier,
+				["current_tier"] = allReached ? TierCount - 1 : ReachedTiers(),
 				["received_reward_tier_count"] = new JObject { ["basicPass"] = season["receivedBasic"], ["battlePass"] = season["receivedBattlePass"] },
 				["is_battle_pass_received"] = (bool)season["battlePass"] ? 1 : 0
 			};
@@ -192,11 +195,12 @@ namespace GameSparks.Backend {
 			return LobbyBackend.Script(new JObject { ["result"] = given });
 		}
 
+		// Packs are keyed by the tiers they add (the Shop's tierAdd).
 		static GSData PurchaseSeasonTier(GSData request) {
 			var pack = Config["seasonTierPacks"][(request.GetInt("pack") ?? 0).ToString()];
 			if (pack == null || LobbyBackend.Currency("Gold") < (int)pack["gold"]) return LobbyBackend.Script(new JObject { ["result"] = 0 });
 			LobbyBackend.AddCurrency("Gold", -(int)pack["gold"]);
-			LobbyBackend.Grant(new JObject { ["battleTokens"] = (int)pack["tiers"] * (int)Config["season"]["tokensPerTier"] });
+			LobbyBackend.Grant(new JObject { ["battleTokens"] = (request.GetInt("pack") ?? 0) * TokensPerTier });
 			return LobbyBackend.Script(new JObject { ["result"] = 1 });
 		}
 
@@ -366,13 +370,23 @@ namespace GameSparks.Backend {
 			return LobbyBackend.Script(sd);
 		}
 
+		// Signs the player up for the tournament running now, unless already in it.
 		static GSData WeeklyEventSignUp(GSData request) {
-			Account["weekly"]["signedUp"] = true;
+			var weekly = LobbyBackend.WeeklyState();
+			if (weekly["current"].Type == JTokenType.Null) {
+				long period = (long)Config["weeklyEvent"]["durationMs"], id = LobbyBackend.Now() / period;
+				weekly["current"] = new JObject { ["id"] = id, ["endTime"] = (id + 1) * period, ["score"] = 0 };
+			}
 			return Weekly();
 		}
 
-		// No earlier tournament has ended with this player in it, so there is nothing to give.
+		// The last tournament's reward, by the player's place, is paid once.
 		static GSData GetWeeklyEventReward(GSData request) {
+			var last = LobbyBackend.WeeklyState()["last"];
+			var reward = LobbyBackend.WeeklyReward();
+			if (last.Type == JTokenType.Null || (bool)last["rewardReceived"] || reward == null) return LobbyBackend.Error("error", "NO_REWARD");
+			LobbyBackend.Grant((JObject)reward["reward"]);
+			last["rewardReceived"] = true;
 			var sd = new JObject();
 			LobbyBackend.VirtualGoods(sd);
 			LobbyBackend.Currencies(sd);
@@ -558,16 +572,78 @@ namespace GameSparks.Backend {
 			return LobbyBackend.Script(sd);
 		}
 
-		// --- quest campaign: its configuration is not in the data (the game's QuestCampaignParserGS is missing) ---
+		// --- quest campaign ---
 
-		static GSData QuestCampaign(bool finish) {
-			var sd = new JObject { ["questCampaignConditions"] = new JArray() };
-			if (finish) {
-				LobbyBackend.VirtualGoods(sd);
-				LobbyBackend.Currencies(sd);
-				LobbyBackend.Level(sd);
-			}
+		// The campaigns, chapters and quests of the config, each reward as RewardInfo JSON (QuestCampaignParserGS reads them).
+		internal static JArray QuestCampaignConfig() {
+			var entities = (JArray)Config["questCampaign"].DeepClone();
+			foreach (var entity in entities) entity["rewardInfo"] = entity["rewardInfo"]?.ToString(Newtonsoft.Json.Formatting.None);
+			return entities;
+		}
+
+		static JArray Conditions => (JArray)Account["questCampaignConditions"];
+
+		static JToken CampaignEntity(string id, string type) => Config["questCampaign"].FirstOrDefault(e => (string)e["id"] == id && (string)e["type"] == type);
+
+		// A chapter's condition is kept per campaign, a quest's per campaign and chapter.
+		static JToken Condition(string type, string id, string campaign, string chapter) => Conditions.FirstOrDefault(c => (string)c["type"] == type
+			&& (string)c["configId"] == id && (type == "Campaign" || (string)c["parentCampaignId"] == campaign) && (type != "Quest" || (string)c["parentChapterId"] == chapter));
+
+		static bool IsFinished(JToken condition) => (string)condition?["status"] == "Finished";
+
+		static long EventCount(string name) => (long?)Account["gameEvents"][name]?["count"] ?? 0;
+
+		// A new condition in progress, with the counts of its game events now.
+		static void AddCondition(JToken entity, string campaign, string chapter) {
+			var startCounts = (entity["eventConditions"] ?? new JArray()).Select(e => new JObject { ["eventName"] = e["eventName"], ["amount"] = EventCount((string)e["eventName"]) });
+			var condition = new JObject {
+				["configId"] = entity["id"], ["type"] = entity["type"], ["parentCampaignId"] = campaign, ["parentChapterId"] = chapter,
+				["status"] = "InProgress", ["startEventConditions"] = new JArray(startCounts)
+			};
+			if ((long?)entity["timeLimit"] > 0) condition["endTime"] = LobbyBackend.Now() + (long)entity["timeLimit"];
+			Conditions.Add(condition);
+		}
+
+		static GSData CampaignAnswer(params Action<JObject>[] blocks) {
+			var sd = new JObject { ["questCampaignConditions"] = Conditions.DeepClone() };
+			foreach (var block in blocks) block(sd);
 			return LobbyBackend.Script(sd);
+		}
+
+		// A chapter of the campaign, not yet started and unlocked (each entity it waits for finished, its time reached), starts
+		// with its quests; the campaign starts with its first chapter.
+		static GSData StartQuestCampaignChapter(GSData request) {
+			string id = request.GetString("entityId"), campaignId = request.GetString("parentCampaignId");
+			var campaign = CampaignEntity(campaignId, "Campaign");
+			var chapter = CampaignEntity(id, "Chapter");
+			if (campaign == null || chapter == null || !campaign["childEntities"].Any(c => (string)c == id)) return LobbyBackend.Error("entityId", "UNRECOGNISED");
+			if (Condition("Chapter", id, campaignId, null) != null) return LobbyBackend.Error("entityId", "ALREADY_STARTED");
+			foreach (var constraint in chapter["unlockConstraints"] ?? new JArray()) {
+				bool locked = (string)constraint["type"] == "ReachTime" ? LobbyBackend.Now() < (long)constraint["unlockTime"]
+					: !Config["questCampaign"].Any(e => (string)e["id"] == (string)constraint["entityId"] && IsFinished(Condition((string)e["type"], (string)e["id"], campaignId, null)));
+				if (locked) return LobbyBackend.Error("entityId", "LOCKED");
+			}
+			if (Condition("Campaign", campaignId, null, null) == null) AddCondition(campaign, null, null);
+			AddCondition(chapter, campaignId, null);
+			foreach (string quest in chapter["childEntities"]) AddCondition(CampaignEntity(quest, "Quest"), campaignId, id);
+			return CampaignAnswer();
+		}
+
+		// An entity in progress finishes once it is done (a quest: each game event counted up to its amount since it started; a
+		// chapter or campaign: each child finished), and pays its reward.
+		static GSData FinishQuestCampaignEntity(GSData request) {
+			string id = request.GetString("entityId"), campaignId = request.GetString("parentCampaignId"), chapterId = request.GetString("parentChapterId");
+			string type = chapterId != null ? "Quest" : campaignId != null ? "Chapter" : "Campaign";
+			var entity = CampaignEntity(id, type);
+			var condition = Condition(type, id, campaignId, chapterId);
+			if (entity == null || (string)condition?["status"] != "InProgress") return LobbyBackend.Error("entityId", "NOT_IN_PROGRESS");
+			bool done = type == "Quest"
+				? entity["eventConditions"].All(e => EventCount((string)e["eventName"]) - (long)condition["startEventConditions"].First(s => (string)s["eventName"] == (string)e["eventName"])["amount"] >= (long)e["amount"])
+				: entity["childEntities"].All(c => IsFinished(type == "Chapter" ? Condition("Quest", (string)c, campaignId, id) : Condition("Chapter", (string)c, id, null)));
+			if (!done) return LobbyBackend.Error("entityId", "NOT_DONE");
+			condition["status"] = "Finished";
+			LobbyBackend.Grant((JObject)entity["rewardInfo"]);
+			return CampaignAnswer(LobbyBackend.VirtualGoods, LobbyBackend.Currencies, LobbyBackend.Level);
 		}
 	}
 }

@@ -8,5 +8,8 @@ namespace GameSparks.Api.Requests {
 		}
 
 		public DeviceAuthenticationRequest SetSegments(GSRequestData value) => Set("segments", value);
+
+		// The device signing in; unset, it is this one.
+		public DeviceAuthenticationRequest SetDeviceId(string value) => Set("deviceId", value);
 	}
 }

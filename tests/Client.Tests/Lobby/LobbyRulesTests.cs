@@ -1,0 +1,168 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Client.Lobby;
+using Client.Game;
+using Client.Lobby.QuestCampaign;
+using Client.MainMenu;
+using Client.Network;
+using Client.Network.Lobby;
+using Client.Network.Responses;
+using Client.Network.Responses.Lobby;
+using Client.Tests.Jobs;
+using GameClient.UI.MainMenu;
+using GameSparks.Api.Requests;
+using GameSparks.Backend;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Client.Tests.Lobby {
+	// The lobby's rules as the menu's jobs reach them, through the booted game's ILobbyNetwork.
+	public class LobbyRulesTests : IClassFixture<BootedGame> {
+		readonly ILobbyNetwork lobby;
+
+		public LobbyRulesTests(BootedGame game) {
+			lobby = game.Lobby;
+		}
+
+		static T Await<T>(Action<Action<T>> send) {
+			T result = default(T);
+			bool done = false;
+			send(r => { result = r; done = true; });
+			for (int i = 0; i < 300 && !done; i++)
+				EngineHost.RunFrame();
+			Assert.True(done);
+			return result;
+		}
+
+		static MainMenuManager Menu => (MainMenuManager)typeof(Main).GetField("mainMenuManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType<Main>());
+
+		[Fact]
+		public void AClientOfAnotherVersionIsToldToUpdate() {
+			Assert.Equal(Application.version, lobby.ServerVersion);
+			Environment.SetEnvironmentVariable("CLIENT_APP_VERSION", "1.0.1");
+			try {
+				Menu.lobbyNetworkManager.UpdateServerVersion();
+				EngineHost.RunFrames(10);
+				Assert.False(LobbyNetworkManager.ServerStateIsValid);
+				Assert.Equal("1.0.0", lobby.ServerVersion);
+			} finally {
+				Environment.SetEnvironmentVariable("CLIENT_APP_VERSION", null);
+			}
+		}
+
+		[Fact]
+		public void AMatchEndSendsTheCharacterHomeWithWhatItGatheredAndScoresTheTournament() {
+			Await<WeeklyEventSignUpResponse>(lobby.WeeklyEventSignUpRequest);
+			int score = lobby.LocalProfile.curWeeklyEventInfo.participants[0].score;
+			lobby.StartMatchMaking("Match1", 1);
+			for (int i = 0; i < 300 && lobby.MatchMakingStatus != MatchMakingStatus.MatchFound; i++)
+				EngineHost.RunFrame();
+			lobby.ResetMatchMakingStatus();
+			var match = LobbyBackend.CurrentMatch;
+			int character = (int)match["character"];
+			match["place"] = 1;
+			match["kills"] = 2;
+			match["resources"] = new JObject { ["8"] = 3 };
+			LobbyBackend.FinishMatch();
+			lobby.UpdateProfile();
+			lobby.UpdateWeeklyEventInfo();
+			EngineHost.RunFrames(5);
+
+			var data = lobby.LocalProfile.characterData[character];
+			Assert.Equal(2, data.moveSourceLocation);
+			Assert.Equal(TimeSpan.FromMinutes(2), data.moveFinishTime - data.moveStartTime);
+			Assert.Equal(3, data.anomaliesAmount);
+			Assert.Equal(score + 2 * 1 + 10, lobby.LocalProfile.curWeeklyEventInfo.participants[0].score);
+
+			var collected = Await<ReceiveCharacterResourcesResponse>(c => lobby.ReceiveCharacterResourcesRequest((CharacterType)character, c));
+			Assert.Equal("AnomalyResource", collected.reward.VGoods.Single().name);
+			Assert.True(Await<bool>(c => lobby.SpeedUpCharacterRequest((CharacterType)character, c)));
+		}
+
+		[Fact]
+		public void TheWeeklyTournamentEndsAtItsEndTimeAndPaysItsRewardOnce() {
+			Await<WeeklyEventSignUpResponse>(lobby.WeeklyEventSignUpRequest);
+			LobbyBackend.Account["weekly"]["current"]["endTime"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 1;
+			lobby.UpdateWeeklyEventInfo();
+			EngineHost.RunFrames(3);
+			Assert.True(lobby.LocalProfile.lastWeeklyEventInfo.reward);
+
+			uint gold = lobby.LocalProfile.gold;
+			Assert.False(Await<GetWeeklyEventRewardResponse>(lobby.GetWeeklyEventRewardRequest).HasError);
+			Assert.Equal(gold + 10, lobby.LocalProfile.gold);
+			Assert.False(lobby.LocalProfile.lastWeeklyEventInfo.reward);
+			Assert.True(Await<GetWeeklyEventRewardResponse>(lobby.GetWeeklyEventRewardRequest).HasError);
+		}
+
+		[Fact]
+		public void AnEnergyDrinkIsGivenForAnAdOnceItsTimeHasCome() {
+			var adsDrink = lobby.VirtualGoodsInfo.GetVirtualGoods(VirtualGoodInfo.Tags.energyDrink).Single(g => g.GetHasTag(VirtualGoodInfo.Tags.adsReward));
+			Assert.Equal(adsDrink.name, Await<RewardInfo>(lobby.GiveEnergyDrinkAdsReward).VGoods.Single().name);
+			Assert.Equal(adsDrink.possessionAmount + 1, lobby.VirtualGoodsInfo.GetVirtualGoodInfo(adsDrink.name).possessionAmount);
+			Assert.Null(Await<RewardInfo>(lobby.GiveEnergyDrinkAdsReward));
+		}
+
+		[Fact]
+		public void EverySilverPackSellsAtTheShopsPriceWhileTheGoldLasts() {
+			foreach (var pack in SilverVirtualGoods.VirtualGoods)
+				Assert.Equal(pack.price, (int)LobbyBackend.Config["silverPacks"][pack.name]["gold"]);
+			LobbyBackend.Account["currencies"]["Gold"] = 300;
+			uint silver = lobby.LocalProfile.silver;
+			Assert.NotNull(Await<RewardInfo>(c => lobby.ConvertCurrencyRequest("silver_pack_1", c)));
+			Assert.Equal(silver + 1000, lobby.LocalProfile.silver);
+			Assert.Null(Await<RewardInfo>(c => lobby.ConvertCurrencyRequest("silver_pack_1", c)));
+		}
+
+		[Fact]
+		public void TheSpecialOfferRunsFromTheFirstSignInWithItsContentsAndStaysUnpaid() {
+			Assert.True(DateTime.Now - lobby.PlayerCreationTime < TimeSpan.FromDays(7));
+			var offers = Await<VirtualGood[]>(c => lobby.GetVirtualGoods("SpecialOffer", c));
+			Assert.Equal(new[] { "special_offer_1", "special_offer_2", "special_offer_3" }, offers.Select(o => o.code).OrderBy(c => c));
+			Assert.All(offers, o => Assert.NotEmpty(o.content));
+			bool? paid = null;
+			Menu.googlePurchaseManager.BuyProduct("special_offer_1", 0, ok => paid = ok);
+			Assert.False(paid);
+		}
+
+		[Fact]
+		public void ATierPackAddsTheTiersTheShopSellsItFor() {
+			var season = Await<SeasonDataResponse>(c => lobby.SeasonDataRequest(true, c));
+			var pack = BattlePassVirtualGoods.VirtualGoods[0];
+			int gold = (int)LobbyBackend.Account["currencies"]["Gold"];
+			Assert.True(Await<bool>(c => lobby.PurchaseSeasonTier(pack.tierAdd, c)));
+			Assert.Equal(gold - pack.price, (int)LobbyBackend.Account["currencies"]["Gold"]);
+			Assert.Equal(season.currentTier + pack.tierAdd, Await<SeasonDataResponse>(c => lobby.SeasonDataRequest(false, c)).currentTier);
+		}
+
+		[Fact]
+		public void ACampaignQuestFinishesOnItsCountsAndItsChapterOnItsQuestsThenTheNextChapterStarts() {
+			Assert.Contains(lobby.LocalProfile.QuestCampaignConditions.GetEntities(EntityType.Quest), q => q.ConfigId == "quest_first_match" && q.Status == EntityStatus.InProgress);
+			Assert.True(Await<QuestCampaignEntityResponse>(c => lobby.FinishQuestCampaignEntity("chapter_1", "campaign_1", null, c)).HasError);
+
+			var played = LobbyBackend.Account["gameEvents"]["matchPlayed"];
+			played["count"] = (long)played["count"] + 1;
+			uint silver = lobby.LocalProfile.silver;
+			Assert.False(Await<QuestCampaignEntityResponse>(c => lobby.FinishQuestCampaignEntity("quest_first_match", "campaign_1", "chapter_1", c)).HasError);
+			Assert.False(Await<QuestCampaignEntityResponse>(c => lobby.FinishQuestCampaignEntity("chapter_1", "campaign_1", null, c)).HasError);
+			Assert.Equal(silver + 100 + 300, lobby.LocalProfile.silver);
+
+			var started = Await<QuestCampaignEntityResponse>(c => lobby.StartQuestCampaignChapter("chapter_2", "campaign_1", c)).questConditions;
+			var kills = started.GetEntity(ConditionEntity.CreateId(EntityType.Quest, "quest_kills", "campaign_1", "chapter_2"));
+			Assert.Equal(EntityStatus.InProgress, kills.Status);
+			Assert.Equal((int)(long)LobbyBackend.Account["gameEvents"]["kill"]["count"], kills.StartEventConditions.Single().amount);
+		}
+	}
+
+	// A session ended by the server leaves the game inactive for good: its own boot.
+	public class SessionEndTests : IClassFixture<BootedGame> {
+		[Fact]
+		public void SigningInOnAnotherDeviceEndsThisSession() {
+			new DeviceAuthenticationRequest().SetDeviceId("another-device").Send(null);
+			EngineHost.RunFrames(3);
+			Assert.Equal(Main.State.Inactive, Main.CurrentState);
+		}
+	}
+}
