@@ -1,11 +1,13 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Client.Lobby;
 using Client.Game;
 using Client.Lobby.QuestCampaign;
 using Client.MainMenu;
 using Client.Network;
+using Client.Network.Game;
 using Client.Network.Lobby;
 using Client.Network.Responses;
 using Client.Network.Responses.Lobby;
@@ -51,35 +53,6 @@ namespace Client.Tests.Lobby {
 			} finally {
 				Environment.SetEnvironmentVariable("CLIENT_APP_VERSION", null);
 			}
-		}
-
-		[Fact]
-		public void AMatchEndSendsTheCharacterHomeWithWhatItGatheredAndScoresTheTournament() {
-			Await<WeeklyEventSignUpResponse>(lobby.WeeklyEventSignUpRequest);
-			int score = lobby.LocalProfile.curWeeklyEventInfo.participants[0].score;
-			lobby.StartMatchMaking("Match1", 1);
-			for (int i = 0; i < 300 && lobby.MatchMakingStatus != MatchMakingStatus.MatchFound; i++)
-				EngineHost.RunFrame();
-			lobby.ResetMatchMakingStatus();
-			var match = LobbyBackend.CurrentMatch;
-			int character = (int)match["character"];
-			match["place"] = 1;
-			match["kills"] = 2;
-			match["resources"] = new JObject { ["8"] = 3 };
-			LobbyBackend.FinishMatch();
-			lobby.UpdateProfile();
-			lobby.UpdateWeeklyEventInfo();
-			EngineHost.RunFrames(5);
-
-			var data = lobby.LocalProfile.characterData[character];
-			Assert.Equal(2, data.moveSourceLocation);
-			Assert.Equal(TimeSpan.FromMinutes(2), data.moveFinishTime - data.moveStartTime);
-			Assert.Equal(3, data.anomaliesAmount);
-			Assert.Equal(score + 2 * 1 + 10, lobby.LocalProfile.curWeeklyEventInfo.participants[0].score);
-
-			var collected = Await<ReceiveCharacterResourcesResponse>(c => lobby.ReceiveCharacterResourcesRequest((CharacterType)character, c));
-			Assert.Equal("AnomalyResource", collected.reward.VGoods.Single().name);
-			Assert.True(Await<bool>(c => lobby.SpeedUpCharacterRequest((CharacterType)character, c)));
 		}
 
 		[Fact]
@@ -153,6 +126,59 @@ namespace Client.Tests.Lobby {
 			var kills = started.GetEntity(ConditionEntity.CreateId(EntityType.Quest, "quest_kills", "campaign_1", "chapter_2"));
 			Assert.Equal(EntityStatus.InProgress, kills.Status);
 			Assert.Equal((int)(long)LobbyBackend.Account["gameEvents"]["kill"]["count"], kills.StartEventConditions.Single().amount);
+		}
+	}
+
+	// A match played from the world map: the game leaves for it and comes back to the menu, its own boot.
+	public class MatchEndTests : IClassFixture<BootedGame> {
+		readonly ILobbyNetwork lobby;
+
+		public MatchEndTests(BootedGame game) {
+			lobby = game.Lobby;
+		}
+
+		static void RunAtPaceUntil(Func<bool> done) {
+			for (int i = 0; i < 450 && !done(); i++) {
+				Thread.Sleep((int)(EngineHost.FrameStep * 1000));
+				EngineHost.RunFrame();
+			}
+			Assert.True(done());
+		}
+
+		[Fact]
+		public void AMatchEndSendsTheCharacterHomeWithWhatItPickedUpAndScoresTheTournament() {
+			bool signedUp = false;
+			lobby.WeeklyEventSignUpRequest(r => signedUp = true);
+			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
+			RunAtPaceUntil(() => signedUp && Main.CurrentState == Main.State.Game && RealTimeSession.Current != null);
+			var match = LobbyBackend.CurrentMatch;
+			int character = (int)match["character"];
+			// A secure packet goes out more than once with its serial: the server counts it once.
+			for (int i = 0; i < 2; i++) {
+				var pickUp = ((IGameNetwork)lobby).CreatePacket(PacketKind.ResourcePickUp, PacketDeliveryIntent.UnreliableSequenced, true);
+				pickUp.WriteInt(3 << 16 | 8);
+				pickUp.WriteInt(1000);
+				pickUp.Send();
+			}
+			Boot.Program.Tap("HUD(Clone)/SettingsButton(Clone)");
+			Boot.Program.Tap("HUD(Clone)/Settings(Clone)/Window/MainMenuButton");
+			RunAtPaceUntil(() => Main.CurrentState == Main.State.MainMenu && lobby.LocalProfile.characterData[character].anomaliesAmount > 0);
+
+			var home = lobby.LocalProfile.characterData[character];
+			Assert.Equal((int)match["mapIndex"] + 1, home.moveSourceLocation);
+			Assert.Equal(TimeSpan.FromMilliseconds((long)LobbyBackend.Config["locationTravelTimeMs"][(int)match["mapIndex"]]), home.moveFinishTime - home.moveStartTime);
+			Assert.Equal(3, home.anomaliesAmount);
+			lobby.UpdateWeeklyEventInfo();
+			EngineHost.RunFrames(3);
+			Assert.Equal(10, lobby.LocalProfile.curWeeklyEventInfo.participants[0].score);
+
+			bool? fastTravel = null;
+			lobby.SpeedUpCharacterRequest((CharacterType)character, ok => fastTravel = ok);
+			ReceiveCharacterResourcesResponse collected = null;
+			lobby.ReceiveCharacterResourcesRequest((CharacterType)character, r => collected = r);
+			EngineHost.RunFrames(3);
+			Assert.True(fastTravel);
+			Assert.Equal("AnomalyResource", collected.reward.VGoods.Single().name);
 		}
 	}
 
