@@ -2,8 +2,8 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using Client.Lobby;
 using Client.Game;
+using Client.Lobby;
 using Client.Lobby.QuestCampaign;
 using Client.MainMenu;
 using Client.Network;
@@ -29,13 +29,21 @@ namespace Client.Tests.Lobby {
 			lobby = game.Lobby;
 		}
 
+		// Frames until done; at their real pace where the world map's trip runs on the clock.
+		internal static void RunUntil(Func<bool> done, bool atPace = false) {
+			for (int i = 0; i < 450 && !done(); i++) {
+				if (atPace)
+					Thread.Sleep((int)(EngineHost.FrameStep * 1000));
+				EngineHost.RunFrame();
+			}
+			Assert.True(done());
+		}
+
 		static T Await<T>(Action<Action<T>> send) {
 			T result = default(T);
 			bool done = false;
 			send(r => { result = r; done = true; });
-			for (int i = 0; i < 300 && !done; i++)
-				EngineHost.RunFrame();
-			Assert.True(done);
+			RunUntil(() => done);
 			return result;
 		}
 
@@ -137,20 +145,12 @@ namespace Client.Tests.Lobby {
 			lobby = game.Lobby;
 		}
 
-		static void RunAtPaceUntil(Func<bool> done) {
-			for (int i = 0; i < 450 && !done(); i++) {
-				Thread.Sleep((int)(EngineHost.FrameStep * 1000));
-				EngineHost.RunFrame();
-			}
-			Assert.True(done());
-		}
-
 		[Fact]
 		public void AMatchEndSendsTheCharacterHomeWithWhatItPickedUpAndScoresTheTournament() {
 			bool signedUp = false;
 			lobby.WeeklyEventSignUpRequest(r => signedUp = true);
 			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
-			RunAtPaceUntil(() => signedUp && Main.CurrentState == Main.State.Game && RealTimeSession.Current != null);
+			LobbyRulesTests.RunUntil(() => signedUp && Main.CurrentState == Main.State.Game && RealTimeSession.Current != null, true);
 			var match = LobbyBackend.CurrentMatch;
 			int character = (int)match["character"];
 			// A secure packet goes out more than once with its serial: the server counts it once.
@@ -162,7 +162,7 @@ namespace Client.Tests.Lobby {
 			}
 			Boot.Program.Tap("HUD(Clone)/SettingsButton(Clone)");
 			Boot.Program.Tap("HUD(Clone)/Settings(Clone)/Window/MainMenuButton");
-			RunAtPaceUntil(() => Main.CurrentState == Main.State.MainMenu && lobby.LocalProfile.characterData[character].anomaliesAmount > 0);
+			LobbyRulesTests.RunUntil(() => Main.CurrentState == Main.State.MainMenu && lobby.LocalProfile.characterData[character].anomaliesAmount > 0, true);
 
 			var home = lobby.LocalProfile.characterData[character];
 			Assert.Equal((int)match["mapIndex"] + 1, home.moveSourceLocation);
