@@ -52,13 +52,17 @@ namespace Client.Tests.Lobby {
 		[Fact]
 		public void AClientOfAnotherVersionIsToldToUpdate() {
 			Assert.Equal(Application.version, lobby.ServerVersion);
+			string opened = null;
+			Application.LogCallback onLog = (message, stackTrace, type) => opened = message.StartsWith("Application.OpenURL") ? message : opened;
 			Environment.SetEnvironmentVariable("CLIENT_APP_VERSION", "1.0.1");
+			Application.logMessageReceived += onLog;
 			try {
 				Menu.lobbyNetworkManager.UpdateServerVersion();
 				EngineHost.RunFrames(10);
-				Assert.False(LobbyNetworkManager.ServerStateIsValid);
-				Assert.Equal("1.0.0", lobby.ServerVersion);
+				Boot.Program.Tap("LobbyConnectionCanvas(Clone)/Window/Border/ReconnectButton");
+				Assert.StartsWith("Application.OpenURL: market://", opened);
 			} finally {
+				Application.logMessageReceived -= onLog;
 				Environment.SetEnvironmentVariable("CLIENT_APP_VERSION", null);
 			}
 		}
