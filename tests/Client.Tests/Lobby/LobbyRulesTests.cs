@@ -174,7 +174,9 @@ namespace Client.Tests.Lobby {
 			Assert.Equal(3, home.anomaliesAmount);
 			lobby.UpdateWeeklyEventInfo();
 			EngineHost.RunFrames(3);
-			Assert.Equal(10, lobby.LocalProfile.curWeeklyEventInfo.participants[0].score);
+			// Scored by the place and kills the real-time session recorded (alone and without them: first, no kill).
+			int place = (int?)match["place"] ?? 1, kills = (int?)match["kills"] ?? 0;
+			Assert.Equal(kills * 1 + (place == 1 ? 10 : 0), lobby.LocalProfile.curWeeklyEventInfo.participants[0].score);
 
 			bool? fastTravel = null;
 			lobby.SpeedUpCharacterRequest((CharacterType)character, ok => fastTravel = ok);
