@@ -58,6 +58,9 @@ namespace GameSparks.Backend {
 				case InitKind:
 					SendInit();
 					break;
+				case ResourcePickUpKind:
+					RecordResourcePickUp(ClientPacketReader.ReadBody(buffer, length));
+					break;
 				case SyncKind:
 					var body = ClientPacketReader.ReadBody(buffer, length);
 					float clientTime = body != null && body.TryGetValue(1, out object t) && t is float f ? f : 0f;
@@ -66,22 +69,7 @@ namespace GameSparks.Backend {
 				case AvatarStateKind:
 					passivesReceived = true;
 					break;
-				case ResourcePickUpKind:
-					RecordResourcePickUp(ClientPacketReader.ReadBody(buffer, length));
-					break;
 			}
-		}
-
-		// ResourcePickUp (amount << 16 | item id, then the packet's serial, repeated): each serial counted once into the match's
-		// "resources" by item id, which the lobby gives the character at the match's end.
-		const int ResourcePickUpKind = 31;
-		readonly HashSet<long> pickUpSerials = new HashSet<long>();
-
-		void RecordResourcePickUp(Dictionary<uint, object> body) {
-			if (body == null || !body.TryGetValue(1, out object value) || !body.TryGetValue(2, out object serial) || !pickUpSerials.Add((long)serial)) return;
-			var resources = (JObject)(match["resources"] ?? (match["resources"] = new JObject()));
-			string item = ((long)value & 0xFFFF).ToString();
-			resources[item] = ((int?)resources[item] ?? 0) + (int)((long)value >> 16);
 		}
 
 		// Init: the zone centres of the match's map (count, then each), then the walls to disable (none).
@@ -106,6 +94,18 @@ namespace GameSparks.Backend {
 				.SetInt(3, passivesReceived ? 1 : 0)
 				.SetInt(4, 1);
 			client.Deliver(new RTPacket(SyncKind, ServerPeerId, data));
+		}
+
+		// ResourcePickUp (amount << 16 | item id, then the packet's serial, repeated): each serial counted once into the match's
+		// "resources" by item id, which the lobby gives the character at the match's end.
+		const int ResourcePickUpKind = 31;
+		readonly HashSet<long> pickUpSerials = new HashSet<long>();
+
+		void RecordResourcePickUp(Dictionary<uint, object> body) {
+			if (body == null || !body.TryGetValue(1, out object value) || !body.TryGetValue(2, out object serial) || !pickUpSerials.Add((long)serial)) return;
+			var resources = (JObject)(match["resources"] ?? (match["resources"] = new JObject()));
+			string item = ((long)value & 0xFFFF).ToString();
+			resources[item] = ((int?)resources[item] ?? 0) + (int)((long)value >> 16);
 		}
 	}
 }
