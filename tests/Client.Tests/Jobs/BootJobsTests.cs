@@ -65,7 +65,7 @@ namespace Client.Tests.Jobs {
 			var lobby = game.Lobby;
 			Assert.Equal(Main.State.MainMenu, Main.CurrentState);
 			Assert.Equal(LobbyNetworkStatus.Connected, lobby.NetworkStatus);
-			Assert.Equal(20u, lobby.LocalProfile.gold);
+			Assert.Equal(300u, lobby.LocalProfile.gold);
 			Assert.Equal(1000u, lobby.LocalProfile.silver);
 			Assert.Empty(game.BootFailures);
 		}
