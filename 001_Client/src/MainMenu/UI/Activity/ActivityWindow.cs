@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Client.Lobby;
 using Client.Network.Lobby;
 using Client.Network.Responses.Lobby;
+using Client.UI;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -10,8 +11,9 @@ namespace Client.MainMenu.UI.Activity
 {
     /// <summary>
     /// Window of daily quests and the season (battle pass). It keeps the player's quest and
-    /// season data for the small tiles of the main screen too, and claims the quest chest and
-    /// season rewards that are reached.
+    /// season data for the small tiles of the main screen too, lists the running quests with
+    /// their progress, and claims finished quests, the quest chests and season rewards that are
+    /// reached; the battle pass is bought through the store.
     /// </summary>
     internal sealed class ActivityWindow : MenuView
     {
@@ -31,12 +33,19 @@ namespace Client.MainMenu.UI.Activity
         private readonly GameObject seasonTab;
         private readonly Button receiveChestButton;
         private readonly Button receiveSeasonRewardButton;
+        private readonly Button receiveBattlePassRewardButton;
+        private readonly Button buyBattlePassButton;
+        private readonly Transform questTemplate;
+        private readonly List<Transform> questItems = new List<Transform>();
+        private readonly ITextMeshProUGUIAdapter dailyActivityPointsText;
+        private readonly ITextMeshProUGUIAdapter weeklyActivityPointsText;
 
         private TabType tab = TabType.Quest;
         private bool questDataRequested;
         private bool seasonDataRequested;
         private bool requestInProgress;
         private Dictionary<string, QuestDataResponse.QuestReward> questRewards;
+        private Dictionary<string, QuestDataResponse.Quest> quests;
         private RewardInfo[] basicRewards;
         private RewardInfo[] battlePassRewards;
         private int receivedBasicPassRewardTierCount;
@@ -74,6 +83,15 @@ namespace Client.MainMenu.UI.Activity
             receiveChestButton.onClick.AddListener(ReceiveChestReward);
             receiveSeasonRewardButton = seasonTab.transform.Find<Button>("ReceiveRewardButton");
             receiveSeasonRewardButton.onClick.AddListener(ReceiveSeasonReward);
+            receiveBattlePassRewardButton = seasonTab.transform.Find<Button>("ReceiveBattlePassRewardButton");
+            receiveBattlePassRewardButton.onClick.AddListener(ReceiveBattlePassReward);
+            buyBattlePassButton = seasonTab.transform.Find<Button>("BuyBattlePassButton");
+            buyBattlePassButton.onClick.AddListener(BuyBattlePass);
+            // The template quest stays hidden; each running quest gets a clone named after it.
+            questTemplate = questTab.transform.Find("Quests/Quest");
+            questTemplate.gameObject.SetActive(false);
+            dailyActivityPointsText = questTab.transform.Find<ITextMeshProUGUIAdapter>("DailyActivityPoints");
+            weeklyActivityPointsText = questTab.transform.Find<ITextMeshProUGUIAdapter>("WeeklyActivityPoints");
             SetTab(tab);
         }
 
@@ -105,7 +123,11 @@ namespace Client.MainMenu.UI.Activity
                 RequestSeasonData(true);
 
             receiveChestButton.interactable = !requestInProgress && RewardReceiveAvailable;
-            receiveSeasonRewardButton.interactable = !requestInProgress && IsSeasonRewardReceiveAvailable;
+            receiveSeasonRewardButton.interactable = !requestInProgress &&
+                                                     receivedBasicPassRewardTierCount < GetReachedTierCount();
+            receiveBattlePassRewardButton.interactable = !requestInProgress && isBattlePassReceived &&
+                                                         receivedBattlePassRewardTierCount < GetReachedTierCount();
+            buyBattlePassButton.interactable = !requestInProgress && IsSeasonRewardDataReceived && !isBattlePassReceived;
         }
 
         internal void ForceUpdateQuestList()
@@ -122,6 +144,79 @@ namespace Client.MainMenu.UI.Activity
                 PlayerQuestData = response.playerQuestData;
                 if (response.questRewards != null)
                     questRewards = response.questRewards;
+                if (response.quests != null)
+                    quests = response.quests;
+                RefreshQuestList();
+            });
+        }
+
+        private void RefreshQuestList()
+        {
+            var runningQuests = PlayerQuestData.runningQuests;
+            for (int i = 0; i < runningQuests.Length; i++)
+            {
+                if (i >= questItems.Count)
+                    questItems.Add(UnityEngine.Object.Instantiate(questTemplate, questTemplate.parent, false));
+                var quest = runningQuests[i];
+                var item = questItems[i];
+                item.name = quest.name;
+                item.gameObject.SetActive(true);
+                item.Find<ITextMeshProUGUIAdapter>("Name").Text = LocalizationManager.GetLocalizedValue(quest.name);
+                var button = item.Find<Button>("ReceiveButton");
+                button.interactable = !quest.received && RefreshQuestProgress(quest, item.Find<ITextMeshProUGUIAdapter>("Progress"));
+                button.onClick.RemoveAllListeners();
+                button.onClick.AddListener(() => ReceiveQuestReward(quest.name));
+            }
+            for (int i = runningQuests.Length; i < questItems.Count; i++)
+                questItems[i].gameObject.SetActive(false);
+            dailyActivityPointsText.Text = PlayerQuestData.dailyActivityPoints.ToString();
+            weeklyActivityPointsText.Text = PlayerQuestData.weeklyActivityPoints.ToString();
+        }
+
+        /// <summary>
+        /// Shows each game event of the quest counted since the quest started, out of the amount
+        /// its difficulty asks; true once all are reached.
+        /// </summary>
+        private bool RefreshQuestProgress(QuestDataResponse.PlayerQuestData.PlayerQuest quest,
+            ITextMeshProUGUIAdapter progressText)
+        {
+            QuestDataResponse.Quest questData;
+            if (quests == null || !quests.TryGetValue(quest.name, out questData))
+                return false;
+            bool done = true;
+            var progress = new List<string>();
+            foreach (var gameEvent in questData.difficulties[quest.difficulty].gameEvents)
+            {
+                int count = 0;
+                GameEventManager.GameEvent current;
+                if (Main.GameEventManager.TryGetDataByName(gameEvent.name, out current))
+                    count = (int)current.count;
+                foreach (var start in quest.gameEventsOnStart)
+                {
+                    if (start.name == gameEvent.name)
+                        count -= start.startCount;
+                }
+                done &= count >= gameEvent.amount;
+                progress.Add(Math.Min(count, gameEvent.amount) + "/" + gameEvent.amount);
+            }
+            progressText.Text = string.Join(" ", progress);
+            return done;
+        }
+
+        private void ReceiveQuestReward(string questName)
+        {
+            if (requestInProgress)
+                return;
+
+            requestInProgress = true;
+            mainMenuManager.lobbyNetwork.ReceiveDailyQuestReward(questName, result =>
+            {
+                requestInProgress = false;
+                if (!result)
+                    return;
+                // The quest's activity points and battle tokens are read back from the server.
+                ForceUpdateQuestList();
+                ForceUpdatePlayerSeasonData();
             });
         }
 
@@ -226,13 +321,21 @@ namespace Client.MainMenu.UI.Activity
 
         private QuestDataResponse.PlayerQuestData.Chest GetAvailableChest()
         {
-            if (PlayerQuestData == null || PlayerQuestData.dailyRewardChests == null)
+            if (PlayerQuestData == null)
                 return null;
-            foreach (var chest in PlayerQuestData.dailyRewardChests)
+            return GetAvailableChest(PlayerQuestData.dailyRewardChests, PlayerQuestData.dailyActivityPoints) ??
+                   GetAvailableChest(PlayerQuestData.weeklyRewardChests, PlayerQuestData.weeklyActivityPoints);
+        }
+
+        private QuestDataResponse.PlayerQuestData.Chest GetAvailableChest(
+            QuestDataResponse.PlayerQuestData.Chest[] chests, int activityPoints)
+        {
+            if (chests == null)
+                return null;
+            foreach (var chest in chests)
             {
                 var reward = GetQuestReward(chest.name);
-                if (!chest.received && reward != null &&
-                    reward.needPointsToReceive <= PlayerQuestData.dailyActivityPoints)
+                if (!chest.received && reward != null && reward.needPointsToReceive <= activityPoints)
                     return chest;
             }
             return null;
@@ -269,20 +372,56 @@ namespace Client.MainMenu.UI.Activity
                 requestInProgress = false;
                 if (!result)
                     return;
-                mainMenuManager.ShowSeasonRewardView(GetRewardSum(tier, count), false);
+                mainMenuManager.ShowSeasonRewardView(GetRewardSum(basicRewards, tier, count), false);
                 mainMenuManager.lobbyNetwork.UpdateProfile();
                 ForceUpdatePlayerSeasonData();
             });
         }
 
-        private RewardInfo GetRewardSum(int tier, int count)
+        /// <summary>
+        /// Claims the battle pass rewards of every tier reached and not yet claimed at once.
+        /// </summary>
+        private void ReceiveBattlePassReward()
+        {
+            int tier = receivedBattlePassRewardTierCount;
+            int count = GetReachedTierCount() - tier;
+            if (!isBattlePassReceived || count <= 0 || requestInProgress)
+                return;
+
+            requestInProgress = true;
+            mainMenuManager.lobbyNetwork.ReceiveAllBattlePassReward(result =>
+            {
+                requestInProgress = false;
+                if (!result)
+                    return;
+                mainMenuManager.ShowSeasonRewardView(GetRewardSum(battlePassRewards, tier, count), false);
+                mainMenuManager.lobbyNetwork.UpdateProfile();
+                ForceUpdatePlayerSeasonData();
+            });
+        }
+
+        private void BuyBattlePass()
+        {
+            if (requestInProgress)
+                return;
+
+            requestInProgress = true;
+            mainMenuManager.googlePurchaseManager.BuyProduct(GooglePurchaseManager.BattlePassProductName, 0, result =>
+            {
+                requestInProgress = false;
+                if (result)
+                    ForceUpdatePlayerSeasonData();
+            });
+        }
+
+        private RewardInfo GetRewardSum(RewardInfo[] rewards, int tier, int count)
         {
             var currencies = new List<RewardInfo.VirtualGood>();
             var vGoods = new List<RewardInfo.VirtualGood>();
             var sum = new RewardInfo();
             for (int i = tier; i < tier + count; i++)
             {
-                var reward = basicRewards[i];
+                var reward = rewards[i];
                 if (reward.currencies != null)
                     currencies.AddRange(reward.currencies);
                 if (reward.VGoods != null)

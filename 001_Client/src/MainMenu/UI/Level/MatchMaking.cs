@@ -37,6 +37,8 @@ namespace Client.MainMenu.UI.Level
         /// </summary>
         internal void Play(int mapIndex)
         {
+            if (!MatchMakingAllowed)
+                return;
             allowLoadGame = false;
             mainMenuManager.lobbyNetwork.StartMatchMaking(matchShortCodePrefix + mapIndex, location);
             State = FakeState.Search;
