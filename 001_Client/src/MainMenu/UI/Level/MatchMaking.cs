@@ -33,7 +33,8 @@ namespace Client.MainMenu.UI.Level
         }
 
         /// <summary>
-        /// The short code ends with the zero-based map index.
+        /// The short code ends with the zero-based map index. One search at a time: while one runs
+        /// or its match loads, Play does nothing, as the play button is then not interactable.
         /// </summary>
         internal void Play(int mapIndex)
         {
