@@ -33,10 +33,13 @@ namespace Client.MainMenu.UI.Level
         }
 
         /// <summary>
-        /// The short code ends with the zero-based map index.
+        /// The short code ends with the zero-based map index. One search at a time: while one runs
+        /// or its match loads, Play does nothing, as the play button is then not interactable.
         /// </summary>
         internal void Play(int mapIndex)
         {
+            if (!MatchMakingAllowed)
+                return;
             allowLoadGame = false;
             mainMenuManager.lobbyNetwork.StartMatchMaking(matchShortCodePrefix + mapIndex, location);
             State = FakeState.Search;
