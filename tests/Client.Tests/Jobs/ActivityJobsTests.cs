@@ -78,7 +78,7 @@ namespace Client.Tests.Jobs {
 		public void ClaimingAllBattlePassTiersPaysThemOnce() {
 			var season = account["season"];
 			season["battlePass"] = true;
-			season["battleTokens"] = 20;
+			season["battleTokens"] = 200;
 			int gold = (int)account["currencies"]["Gold"], silver = (int)account["currencies"]["Silver"];
 			Open(ActivityWindow.TabType.Season);
 			RunUntil(() => Interactable("SeasonTab/ReceiveBattlePassRewardButton"));
