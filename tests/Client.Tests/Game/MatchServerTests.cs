@@ -107,9 +107,11 @@ namespace Client.Tests.Game {
 			var gm = Match.Join();
 			var window = UnityEngine.Object.FindObjectOfType<DisconnectWindow>().GetComponent<CanvasGroup>();
 			Assert.Equal(0f, window.alpha);
-			UnityEngine.Object.FindObjectOfType<GameSparksRTUnity>().Disconnect();
+			GameSparks.Core.GS.Instance.NetworkDown = true;
 			Match.RunUntil(() => window.alpha == 1f);
 			Assert.True(gm.IsBusy);
+			GameSparks.Core.GS.Instance.NetworkDown = false;
+			Match.RunUntil(() => window.alpha == 0f);
 		}
 	}
 
