@@ -1,7 +1,7 @@
 // Stand-in for the game's real-time match server: the session of the match the lobby backend found, in-process. The local
 // player plays alone against the bots its client runs. The session answers what the client waits for (Init, Sync), and at
 // its tick sends the player's state (ClientState) computed from what the client reported: hits, medkits, armor, kills, the
-// bots' deaths, the zone; it knocks the player down, tells the deaths (DeathLog) and the kills' game events, and ends the
+// bots' deaths, mines, the zone; it knocks the player down, tells the deaths (DeathLog) and the kills' game events, and ends the
 // match when the player dies, is the last alive or leaves; not the game's server code.
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +15,7 @@ namespace GameSparks.Backend {
 		internal const int PlayerPeerId = 1;
 		const int ServerPeerId = 0;
 		const int InitKind = 1, ClientStateKind = 3, AvatarStateKind = 5, AvatarHitKind = 6, DeathLogKind = 7, GiveArmorKind = 8,
-			MedkitKind = 40, ApplyBuffKind = 45, BotHitKind = 61, BotDeathLogKind = 64, FinishingHitKind = 66, GameEventKind = 88, SyncKind = 99;
+			MedkitKind = 40, MineKind = 43, ApplyBuffKind = 45, TurretHitKind = 46, BotHitKind = 61, BotDeathLogKind = 64, FinishingHitKind = 66, GameEventKind = 88, SyncKind = 99;
 		// Players and bots a match holds.
 		const int MatchSize = 10;
 		const float TickSeconds = 0.1f;
@@ -33,6 +33,8 @@ namespace GameSparks.Backend {
 		readonly int maxHealth;
 		readonly HashSet<int> serials = new HashSet<int>();
 		readonly List<int> deathLog = new List<int>();
+		// The mines the client placed, by id, with their health (a mine's starts at 1, as the client's does).
+		readonly Dictionary<int, int> mines = new Dictionary<int, int>();
 		readonly ZoneRules zoneRules = Resources.Load<ZoneRules>("Settings");
 		bool passivesReceived;
 		bool over;
@@ -128,6 +130,12 @@ namespace GameSparks.Backend {
 				case ApplyBuffKind:
 					serials.Add(Int(1));
 					break;
+				case MineKind:
+					if (serials.Add(Int(4))) mines[Int(1)] = 1;
+					break;
+				case TurretHitKind:
+					if (mines.TryGetValue(Int(1), out int mineHealth) && (mines[Int(1)] = mineHealth - Int(3)) <= 0) mines.Remove(Int(1));
+					break;
 				case FinishingHitKind:
 					if ((Int(1) & 0xFFFF) == PlayerPeerId && Knocked) Die(Int(1) >> 16);
 					break;
@@ -220,7 +228,7 @@ namespace GameSparks.Backend {
 
 		// ClientState: the packet count, the players alive, then the player: peer, bot deaths acknowledged, kills and the bots
 		// its client runs; health and armor; how it died (the killer's weapon) or what marks it (nothing); its buffs (the
-		// knock-down alone); then the mines (none).
+		// knock-down alone); then the mines and their health.
 		void SendClientState() {
 			var data = new RTData();
 			uint index = 1;
@@ -242,7 +250,11 @@ namespace GameSparks.Backend {
 				data.SetFloat(index++, 1f);
 				data.SetFloat(index++, 0f);
 			}
-			data.SetInt(index, 0);
+			data.SetInt(index++, mines.Count);
+			foreach (var mine in mines) {
+				data.SetInt(index++, mine.Key);
+				data.SetInt(index++, mine.Value);
+			}
 			client.Deliver(new RTPacket(ClientStateKind, ServerPeerId, data));
 		}
 
