@@ -15,7 +15,8 @@ namespace GameSparks.Backend {
 		internal const int PlayerPeerId = 1;
 		const int ServerPeerId = 0;
 		const int InitKind = 1, ClientStateKind = 3, AvatarStateKind = 5, AvatarHitKind = 6, DeathLogKind = 7, GiveArmorKind = 8,
-			MedkitKind = 40, MineKind = 43, ApplyBuffKind = 45, TurretHitKind = 46, BotHitKind = 61, BotDeathLogKind = 64, FinishingHitKind = 66, GameEventKind = 88, SyncKind = 99;
+			MedkitKind = 40, MineKind = 43, ApplyBuffKind = 45, TurretHitKind = 46, BotHitKind = 61, BotDeathLogKind = 64,
+			FinishingHitKind = 66, GameEventKind = 88, SyncKind = 99;
 		// Players and bots a match holds.
 		const int MatchSize = 10;
 		const float TickSeconds = 0.1f;
