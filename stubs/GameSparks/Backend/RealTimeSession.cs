@@ -17,8 +17,8 @@ namespace GameSparks.Backend {
 		const int InitKind = 1, ClientStateKind = 3, AvatarStateKind = 5, AvatarHitKind = 6, DeathLogKind = 7, GiveArmorKind = 8,
 			MedkitKind = 40, MineKind = 43, ApplyBuffKind = 45, TurretHitKind = 46, BotHitKind = 61, BotDeathLogKind = 64,
 			FinishingHitKind = 66, GameEventKind = 88, SyncKind = 99;
-		// Players and bots a match holds.
-		const int MatchSize = 10;
+		// Players and bots a match holds (the client's Settings.totalPlayerCount, the count a match is filled to).
+		const int MatchSize = 50;
 		const float TickSeconds = 0.1f;
 		// The game's BuffType.KneeStateRegen and DamageSource.Zone.
 		const int KneeStateRegen = 13, ZoneDamageSource = -1;

@@ -49,7 +49,7 @@ namespace Client.Tests.Game {
 		public void ABotsHitsKnockThePlayerDownAndItsFinishingHitEndsTheMatchWithThePlayersPlace() {
 			var gm = Match.Join();
 			var avatar = gm.AvatarManager.LocalAvatar;
-			Assert.Equal(9, gm.BotManager.BotCount);
+			Assert.Equal(49, gm.BotManager.BotCount);
 			Assert.Equal(avatar.MaxHealth, avatar.Health);
 
 			PacketTemplates.SendBotHitPacket(gm.gameNetwork, avatar.id, 250, 60, 100, 0);
@@ -59,7 +59,7 @@ namespace Client.Tests.Game {
 
 			gm.RequestFinishingHit(250, avatar.id);
 			Match.RunUntil(() => gm.AvatarManager.LocalAvatar == null && (bool)LobbyBackend.CurrentMatch["finished"]);
-			Assert.Equal(10, (int)LobbyBackend.CurrentMatch["place"]);
+			Assert.Equal(50, (int)LobbyBackend.CurrentMatch["place"]);
 			Assert.Equal(0, (int)LobbyBackend.CurrentMatch["kills"]);
 		}
 	}
@@ -75,16 +75,16 @@ namespace Client.Tests.Game {
 			bool killQuestProgressed = false;
 			gm.QuestProgressManager.OnQuestProgress += quest => killQuestProgressed |= quest.QuestName == "kill_players";
 
-			gm.BotManager.KillBot(local, 290, 0);
+			gm.BotManager.KillBot(local, 250, 0);
 			Match.RunUntil(() => gm.LocalClient.kills == 1);
 			Assert.Contains(Match.Shown("KillMessenger"), text => text.Length > 0);
 			Assert.True(killQuestProgressed);
 
-			for (int bot = 291; bot < 299; bot++)
+			for (int bot = 251; bot < 299; bot++)
 				gm.BotManager.KillBot(local, bot, 0);
 			Match.RunUntil(() => (bool)LobbyBackend.CurrentMatch["finished"]);
 			Assert.Equal(1, (int)LobbyBackend.CurrentMatch["place"]);
-			Assert.Equal(9, (int)LobbyBackend.CurrentMatch["kills"]);
+			Assert.Equal(49, (int)LobbyBackend.CurrentMatch["kills"]);
 			Assert.NotNull(gm.AvatarManager.LocalAvatar);
 		}
 	}
