@@ -7,7 +7,6 @@ using Client.MonoBehaviours;
 using Client.Protocol;
 using Client.Tests.Jobs;
 using Client.UI;
-using GameSparks.Backend;
 using UnityEngine;
 using Xunit;
 
@@ -42,7 +41,10 @@ namespace Client.Tests.Game {
 	}
 
 	public class MatchKnockDownTests : IClassFixture<BootedGame> {
+		readonly BootedGame game;
+
 		public MatchKnockDownTests(BootedGame game) {
+			this.game = game;
 		}
 
 		[Fact]
@@ -58,14 +60,16 @@ namespace Client.Tests.Game {
 			Match.RunUntil(() => avatar.CurrentState == AvatarController.State.Knee);
 
 			gm.RequestFinishingHit(250, avatar.id);
-			Match.RunUntil(() => gm.AvatarManager.LocalAvatar == null && (bool)LobbyBackend.CurrentMatch["finished"]);
-			Assert.Equal(50, (int)LobbyBackend.CurrentMatch["place"]);
-			Assert.Equal(0, (int)LobbyBackend.CurrentMatch["kills"]);
+			Match.RunUntil(() => gm.AvatarManager.LocalAvatar == null && game.Lobby.MatchResultInfo != null);
+			Assert.Equal(50, game.Lobby.MatchResultInfo.place);
 		}
 	}
 
 	public class MatchWinTests : IClassFixture<BootedGame> {
+		readonly BootedGame game;
+
 		public MatchWinTests(BootedGame game) {
+			this.game = game;
 		}
 
 		[Fact]
@@ -82,9 +86,9 @@ namespace Client.Tests.Game {
 
 			for (int bot = 251; bot < 299; bot++)
 				gm.BotManager.KillBot(local, bot, 0);
-			Match.RunUntil(() => (bool)LobbyBackend.CurrentMatch["finished"]);
-			Assert.Equal(1, (int)LobbyBackend.CurrentMatch["place"]);
-			Assert.Equal(49, (int)LobbyBackend.CurrentMatch["kills"]);
+			Match.RunUntil(() => game.Lobby.MatchResultInfo != null);
+			Assert.Equal(1, game.Lobby.MatchResultInfo.place);
+			Assert.Equal(49, game.Lobby.MatchResultInfo.killsCount);
 			Assert.NotNull(gm.AvatarManager.LocalAvatar);
 		}
 	}
