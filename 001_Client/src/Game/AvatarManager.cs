@@ -78,6 +78,8 @@ namespace Client.Game
 			if (avatar != null)
 			{
 				avatar.isLocalAvatar = true;
+				// The client is position-authoritative: the local avatar moves itself and sends where it is.
+				avatar.IsEnabledLocalTransformSimulation = true;
 				LocalAvatarId = avatar.id;
 			}
 		}

@@ -1,8 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine.Texture): an image's size; not Unity's code.
 namespace UnityEngine {
 	public class Texture : Object {
-		protected int texWidth;
-		protected int texHeight;
+		[SerializeField] protected int texWidth;
+		[SerializeField] protected int texHeight;
 
 		protected Texture() {
 		}

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine.Texture2D): a pixel array read and written by GetPixel/SetPixel; uploads nothing; not Unity's code.
+// A prefab's JSON may give a texture's pixels, row by row from the bottom: {"m_Name": "LandingMask", "texWidth": 1, "texHeight": 1, "pixels": [{"r": 1, "g": 1, "b": 1, "a": 1}]}.
 namespace UnityEngine {
 	public class Texture2D : Texture {
-		Color[] pixels;
+		[SerializeField] Color[] pixels;
 
 		// The blank texture a missing asset stands as: no pixels.
 		internal Texture2D() {
