@@ -107,7 +107,6 @@ namespace Client.Game
 			}
 			items.Remove(instanceId);
 			flights.RemoveAll(f => f.itemInstance == itemInstance);
-			pickupTargets.RemoveAll(t => t.itemInstance == itemInstance);
 			Object.Destroy(itemInstance.gameObject);
 		}
 
@@ -163,8 +162,43 @@ namespace Client.Game
 			{
 				pickedUpCount = gameManager.localResourceDrop.PickUpResource(itemInstance.itemId);
 			}
+			else
+			{
+				TakeItem(localAvatar, itemInstance);
+			}
 			RemoveLootInstance(instanceId);
 			return itemInstance.itemId;
+		}
+
+		/// <summary>
+		/// As the bots take loot: a weapon goes into an empty weapon slot (a new one with three
+		/// clips of ammo, a known one adds a clip), armor is asked of the game, and a consumable
+		/// is counted in the inventory.
+		/// </summary>
+		private void TakeItem(AvatarController avatar, ItemInstance itemInstance)
+		{
+			int baseItem = Settings.Instance.itemSettings.Items[itemInstance.itemId].baseItem;
+			if (itemInstance.itemData is WeaponItemData weapon)
+			{
+				int clip = weapon.GetAmmoInClip();
+				avatar.Inventory[baseItem] = avatar.HasItem(baseItem) ? avatar.Inventory[baseItem] + clip : 3 * clip;
+				if (avatar.Equipment.PeekItem(EquipmentSlotType.PrimaryWeapon) < 0)
+				{
+					gameManager.RequestLocalPlayerEquip(itemInstance.itemId);
+				}
+				else if (avatar.Equipment.PeekItem(EquipmentSlotType.SecondaryWeapon) < 0)
+				{
+					gameManager.RequestLocalPlayerEquip(itemInstance.itemId, EquipmentSlotType.SecondaryWeapon);
+				}
+			}
+			else if (itemInstance.itemData is ArmorItemData armor)
+			{
+				gameManager.RequestGiveArmor(armor.armorAmount);
+			}
+			else if (itemInstance.itemData.slot == SlotType.Consumables)
+			{
+				avatar.Inventory[itemInstance.itemId] = avatar.HasItem(itemInstance.itemId) ? avatar.Inventory[itemInstance.itemId] + 1 : 1;
+			}
 		}
 
 		/// <summary>

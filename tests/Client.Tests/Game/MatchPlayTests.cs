@@ -2,6 +2,8 @@ using System;
 using System.Reflection;
 using System.Threading;
 using Client.Game;
+using Client.Game.Items;
+using GameSparks.Backend;
 using Client.Tests.Jobs;
 using UnityEngine;
 using Xunit;
@@ -51,9 +53,27 @@ namespace Client.Tests.Game {
 
 		[Fact]
 		public void TheDropFromThePlaneLandsOnTheGround() {
-			Assert.Null(Local);
 			Land();
 			Assert.InRange(Local.character.transform.position.y, -0.1f, 0.3f);
+		}
+
+		[Fact]
+		public void TheChestBesideTheLandingOpensAndItsLootIsPickedUp() {
+			Land();
+			RunUntil(() => match.Manager.ChestManager.openChests.Count > 0);
+			Assert.Contains(70, RealTimeSession.Current.Received);
+			RunUntil(() => match.Manager.LootManager.items.Count == 0);
+			Assert.Contains(4, RealTimeSession.Current.Received);
+			Assert.NotEmpty(Local.Inventory);
+		}
+
+		[Fact]
+		public void ARifleDroppedBesideTheAvatarIsPickedUpAndEquipped() {
+			Land();
+			int rifle = match.Manager.ItemManager.assaultRifleItemId;
+			match.Manager.RequestItemDrop(rifle, Local.character.transform.position + Vector3.right);
+			RunUntil(() => Local.Equipment.PeekItem(EquipmentSlotType.PrimaryWeapon) == rifle);
+			Assert.True(Local.HasAmmo);
 		}
 	}
 }

@@ -234,8 +234,8 @@ namespace Client.Game.Airdrop
 		}
 
 		/// <summary>
-		/// Partitions free points so those in the green zone come first and are claimed by
-		/// advancing the minimum index; points outside it stay free.
+		/// Partitions free points so those outside the green zone come first and are claimed by
+		/// advancing the minimum index; points in it stay free for the crates.
 		/// </summary>
 		private void RefreshSpawnPoints()
 		{
@@ -244,7 +244,7 @@ namespace Client.Game.Airdrop
 			for (int i = this.minAirdropAvailableSpawnPoint; i < this.airdropSpawnPoints.Length; i++)
 			{
 				Vector3 vector = this.airdropSpawnPoints[i];
-				if (!zoneInfoProcessor.IsPointInGreenZone(vector))
+				if (zoneInfoProcessor.IsPointInGreenZone(vector))
 				{
 					num++;
 				}
