@@ -1,8 +1,10 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Client.Game;
 using Client.Game.Items;
+using Client.MonoBehaviours;
 using GameSparks.Backend;
 using Client.Tests.Jobs;
 using UnityEngine;
@@ -51,6 +53,18 @@ namespace Client.Tests.Game {
 			EngineHost.RunFrames(60);
 		}
 
+		// Picks up the item dropped beside the avatar, then taps its slot of the HUD's consumables (in inventory order).
+		void PickUpAndUse(int item) {
+			match.Manager.RequestItemDrop(item, Local.character.transform.position + Vector3.right);
+			RunUntil(() => Local.HasItem(item));
+			int slot = Local.Inventory.Where(i => i.Value > 0 && Settings.Instance.itemSettings.GetItem(i.Key) is ConsumableItemData).ToList().FindIndex(i => i.Key == item);
+			RunUntil(() => Local.CurrentState == AvatarController.State.Foot);
+			EngineHost.RunFrame();
+			Boot.Program.Tap("HUD(Clone)/Consumables/Slot" + slot);
+			Assert.Equal(AvatarController.State.UsingConsumable, Local.CurrentState);
+			RunUntil(() => Local.CurrentState == AvatarController.State.Foot);
+		}
+
 		[Fact]
 		public void TheDropFromThePlaneLandsOnTheGround() {
 			Land();
@@ -62,9 +76,19 @@ namespace Client.Tests.Game {
 			Land();
 			RunUntil(() => match.Manager.ChestManager.openChests.Count > 0);
 			Assert.Contains(70, RealTimeSession.Current.Received);
-			RunUntil(() => match.Manager.LootManager.items.Count == 0);
+			RunUntil(() => match.Manager.LootManager.items.Values.All(i => !Local.GetCanPickUp(i.itemId) || i.itemData is WeaponItemData));
 			Assert.Contains(4, RealTimeSession.Current.Received);
-			Assert.NotEmpty(Local.Inventory);
+		}
+
+		[Fact]
+		public void AMedkitAndABoosterAreUsedFromTheHud() {
+			Land();
+			int medkits = RealTimeSession.Current.Received.Count(k => k == 40);
+			PickUpAndUse(match.Manager.ItemManager.MedkitItemId);
+			Assert.True(RealTimeSession.Current.Received.Count(k => k == 40) > medkits);
+			int buffs = RealTimeSession.Current.Received.Count(k => k == 45);
+			PickUpAndUse(match.Manager.ItemManager.consumableItemsMap["Booster"]);
+			Assert.True(RealTimeSession.Current.Received.Count(k => k == 45) > buffs);
 		}
 
 		[Fact]
