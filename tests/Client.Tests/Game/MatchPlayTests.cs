@@ -92,6 +92,16 @@ namespace Client.Tests.Game {
 		}
 
 		[Fact]
+		public void AGrenadeIsThrownAndAMolotovLeavesAMine() {
+			Land();
+			PickUpAndUse(match.Manager.ItemManager.GrenadeItemId);
+			Assert.Contains(41, RealTimeSession.Current.Received);
+			PickUpAndUse(match.Manager.ItemManager.MolotovItemId);
+			RunUntil(() => RealTimeSession.Current.Received.Contains(43));
+			Assert.NotEmpty(match.Manager.mineManager.mines);
+		}
+
+		[Fact]
 		public void ARifleDroppedBesideTheAvatarIsPickedUpAndEquipped() {
 			Land();
 			int rifle = match.Manager.ItemManager.assaultRifleItemId;
