@@ -7,7 +7,9 @@ using Client.Game.Items;
 using Client.MonoBehaviours;
 using GameSparks.Backend;
 using Client.Tests.Jobs;
+using Client.UI;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -95,10 +97,27 @@ namespace Client.Tests.Game {
 		public void AGrenadeIsThrownAndAMolotovLeavesAMine() {
 			Land();
 			PickUpAndUse(match.Manager.ItemManager.GrenadeItemId);
-			Assert.Contains(41, RealTimeSession.Current.Received);
+			RunUntil(() => RealTimeSession.Current.Received.Contains(41));
 			PickUpAndUse(match.Manager.ItemManager.MolotovItemId);
 			RunUntil(() => RealTimeSession.Current.Received.Contains(43));
 			Assert.NotEmpty(match.Manager.mineManager.mines);
+		}
+
+		[Fact]
+		public void HoldingTheFireButtonShootsTheRifle() {
+			Land();
+			int rifle = match.Manager.ItemManager.assaultRifleItemId;
+			if (Local.Equipment.PeekItem(EquipmentSlotType.PrimaryWeapon) != rifle) {
+				match.Manager.RequestItemDrop(rifle, Local.character.transform.position + Vector3.right);
+				RunUntil(() => Local.Equipment.PeekItem(EquipmentSlotType.PrimaryWeapon) == rifle);
+			}
+			RunUntil(() => Local.CurWeaponState == AvatarController.WeaponState.Ready && Local.Clips.ContainsKey(rifle));
+			int clip = Local.Clips[rifle];
+			var fire = Object.FindObjectsOfType<ExtendedButton>().First(b => b.name == "FireButton");
+			fire.OnPointerDown(new PointerEventData(EventSystem.current));
+			RunUntil(() => Local.Clips[rifle] < clip);
+			Assert.Equal(Buttons.Fire, Local.Buttons);
+			fire.OnPointerUp(new PointerEventData(EventSystem.current));
 		}
 
 		[Fact]
