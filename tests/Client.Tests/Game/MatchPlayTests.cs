@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Threading;
 using Client.Game;
 using Client.Game.Items;
+using Client.Game.Zone;
 using Client.MonoBehaviours;
 using GameSparks.Backend;
 using Client.Tests.Jobs;
@@ -118,6 +119,36 @@ namespace Client.Tests.Game {
 			RunUntil(() => Local.Clips[rifle] < clip);
 			Assert.Equal(Buttons.Fire, Local.Buttons);
 			fire.OnPointerUp(new PointerEventData(EventSystem.current));
+		}
+
+		[Fact]
+		public void TheAirdropLandsBesideTheAvatarAndItsCrateOpens() {
+			Land();
+			RunUntil(() => match.Manager.AirdropManager.Airdrops.Any(a => a.IsOpened), 3000);
+			RunUntil(() => RealTimeSession.Current.Received.Contains(65));
+		}
+
+		[Fact]
+		public void TheSafeZoneShowsAndTheChestOpensInTheMilitaryBase() {
+			Land();
+			var zone = match.Manager.ZoneInfoProcessor.GetZoneInfo(0f);
+			Assert.Equal(ZoneState.Blue, zone.state);
+			Assert.True(match.Manager.ZoneInfoProcessor.IsPointInGreenZone(Local.character.transform.position));
+			Assert.Equal(GameZoneType.MilitaryBase, match.Manager.gameZoneManager.GetZoneType(Local.character.transform.position));
+			RunUntil(() => match.Manager.gameEventManager.gameEventPool.ContainsKey(match.Manager.gameEventManager.gameEventIds["open_chest_in_militarybase"]));
+		}
+
+		[Fact]
+		public void TheMinimapOpensTheMapWithThePlayerAtItsPlaceOverTheWorld() {
+			Land();
+			Boot.Program.Tap("HUD(Clone)/Minimap");
+			EngineHost.RunFrame();
+			Assert.True(match.Manager.HUD.map.Enabled);
+			Vector3 p = Local.character.transform.position;
+			var marker = (RectTransform)GameObject.Find("HUD(Clone)/Map/Map/Marker").transform;
+			Assert.Equal(new Vector2(p.x / 200 * 400 - 200, p.z / 200 * 400 - 200), marker.anchoredPosition);
+			Boot.Program.Tap("HUD(Clone)/Map");
+			Assert.False(match.Manager.HUD.map.Enabled);
 		}
 
 		[Fact]
