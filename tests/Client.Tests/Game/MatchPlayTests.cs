@@ -79,7 +79,9 @@ namespace Client.Tests.Game {
 			Land();
 			RunUntil(() => match.Manager.ChestManager.openChests.Count > 0);
 			Assert.Contains(70, RealTimeSession.Current.Received);
-			RunUntil(() => match.Manager.LootManager.items.Values.All(i => !Local.GetCanPickUp(i.itemId) || i.itemData is WeaponItemData));
+			// What the avatar can take of the loot around it is taken (a third weapon stays).
+			RunUntil(() => match.Manager.LootManager.items.Values.All(i => (i.gameObject.transform.position - Local.character.transform.position).magnitude > 2.5f
+				|| !Local.GetCanPickUp(i.itemId) || i.itemData is WeaponItemData));
 			Assert.Contains(4, RealTimeSession.Current.Received);
 		}
 
@@ -149,6 +151,17 @@ namespace Client.Tests.Game {
 			Assert.Equal(new Vector2(p.x / 200 * 400 - 200, p.z / 200 * 400 - 200), marker.anchoredPosition);
 			Boot.Program.Tap("HUD(Clone)/Map");
 			Assert.False(match.Manager.HUD.map.Enabled);
+		}
+
+		[Fact]
+		public void InTheBushTheAvatarHidesAndOnGravelItsShotsAreHeard() {
+			Land();
+			RunUntil(() => Local.InStealthMode);
+			Assert.Equal(AudibilityZone.Kind.Noisy, Local.AudibilityZone);
+			var fire = Object.FindObjectsOfType<ExtendedButton>().First(b => b.name == "FireButton");
+			fire.OnPointerDown(new PointerEventData(EventSystem.current));
+			RunUntil(() => Local.Audible);
+			fire.OnPointerUp(new PointerEventData(EventSystem.current));
 		}
 
 		[Fact]

@@ -1,9 +1,13 @@
-// Stand-in for the Unity engine (UnityEngine.CharacterController): an upright capsule moved by Move/SimpleMove; it stops on ground below it and is grounded there, but slides through walls; not Unity's code.
+// Stand-in for the Unity engine (UnityEngine.CharacterController): an upright capsule moved by Move/SimpleMove; it stops on ground below it and is grounded there, but slides through walls;
+// a move into or out of a trigger collider sends OnTriggerEnter/OnTriggerExit to both objects, as Unity's physics does; not Unity's code.
+using System.Collections.Generic;
+
 namespace UnityEngine {
 	public class CharacterController : Collider {
 		const float skinWidth = 0.08f;
 
 		float fallSpeed;
+		List<Collider> triggers = new List<Collider>();
 
 		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
@@ -20,6 +24,21 @@ namespace UnityEngine {
 				isGrounded = true;
 			}
 			transform.position += motion;
+			UpdateTriggers();
+		}
+
+		void UpdateTriggers() {
+			Capsule.World(transform, center, radius, height, 1, out Vector3 a, out Vector3 b, out float r);
+			List<Collider> touching = Physics.TriggersTouching(this, a, b, r);
+			foreach (Collider t in touching) {
+				if (!triggers.Contains(t))
+					Physics.SendTrigger(t, this, "OnTriggerEnter");
+			}
+			foreach (Collider t in triggers) {
+				if (t != null && !touching.Contains(t))
+					Physics.SendTrigger(t, this, "OnTriggerExit");
+			}
+			triggers = touching;
 		}
 
 		// Moves at `speed` (its y is not used) for this frame, falling under gravity while not grounded.

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Physics): rays, lines, swept spheres and overlaps tested against the enabled colliders on active objects, by layer mask; simulates nothing; not Unity's code.
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine {
 	public static class Physics {
@@ -64,6 +65,36 @@ namespace UnityEngine {
 		// A sphere cast that does not see `self` (used by CharacterController for its own moves).
 		internal static bool CastExcluding(Collider self, Vector3 origin, float radius, Vector3 direction, float maxDistance, out RaycastHit hitInfo) {
 			return Cast(self, origin, direction, radius, maxDistance, DefaultRaycastLayers, false, out hitInfo);
+		}
+
+		// The trigger colliders a capsule (the points within r of the segment a-b) touches, `self` aside.
+		internal static List<Collider> TriggersTouching(Collider self, Vector3 a, Vector3 b, float r) {
+			List<Collider> result = new List<Collider>();
+			foreach (Collider c in Colliders(self, ~0, true)) {
+				if (!c.isTrigger)
+					continue;
+				Vector3 q = PhysicsShapes.ClosestOnSegment(c.ClosestPoint((a + b) * 0.5f), a, b);
+				if ((c.ClosestPoint(q) - q).sqrMagnitude <= r * r)
+					result.Add(c);
+			}
+			return result;
+		}
+
+		// A trigger message (OnTriggerEnter, OnTriggerExit) to the behaviours of both objects, each given the other's collider.
+		internal static void SendTrigger(Collider trigger, Collider other, string message) {
+			SendTrigger(trigger.gameObject, other, message);
+			SendTrigger(other.gameObject, trigger, message);
+		}
+
+		static void SendTrigger(GameObject target, Collider other, string message) {
+			foreach (MonoBehaviour b in target.GetComponents<MonoBehaviour>()) {
+				MethodInfo m = b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(Collider) }, null);
+				try {
+					m?.Invoke(b, new object[] { other });
+				} catch (TargetInvocationException e) {
+					Debug.LogException(e.InnerException ?? e, b);
+				}
+			}
 		}
 
 		// The nearest collider that a sphere of `radius` (0 for a ray) meets moving from origin along direction within maxDistance.
