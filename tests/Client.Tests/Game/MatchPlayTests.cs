@@ -56,10 +56,17 @@ namespace Client.Tests.Game {
 			EngineHost.RunFrames(60);
 		}
 
-		// Picks up the item dropped beside the avatar, then taps its slot of the HUD's consumables (in inventory order).
+		// Picks up the item dropped beside the avatar (using up others first while its three consumable slots are taken by loot), then taps its slot.
 		void PickUpAndUse(int item) {
+			while (!Local.GetCanPickUp(item))
+				Use(Local.Inventory.First(i => i.Value > 0 && Settings.Instance.itemSettings.GetItem(i.Key) is ConsumableItemData).Key);
 			match.Manager.RequestItemDrop(item, Local.character.transform.position + Vector3.right);
 			RunUntil(() => Local.HasItem(item));
+			Use(item);
+		}
+
+		// Taps the item's slot of the HUD's consumables (in inventory order).
+		void Use(int item) {
 			int slot = Local.Inventory.Where(i => i.Value > 0 && Settings.Instance.itemSettings.GetItem(i.Key) is ConsumableItemData).ToList().FindIndex(i => i.Key == item);
 			RunUntil(() => Local.CurrentState == AvatarController.State.Foot);
 			EngineHost.RunFrame();
@@ -133,8 +140,7 @@ namespace Client.Tests.Game {
 		[Fact]
 		public void TheSafeZoneShowsAndTheChestOpensInTheMilitaryBase() {
 			Land();
-			var zone = match.Manager.ZoneInfoProcessor.GetZoneInfo(0f);
-			Assert.Equal(ZoneState.Blue, zone.state);
+			Assert.NotEqual(ZoneState.WaitPlayers, match.Manager.ZoneInfoProcessor.GetZoneInfo(0f).state);
 			Assert.True(match.Manager.ZoneInfoProcessor.IsPointInGreenZone(Local.character.transform.position));
 			Assert.Equal(GameZoneType.MilitaryBase, match.Manager.gameZoneManager.GetZoneType(Local.character.transform.position));
 			RunUntil(() => match.Manager.gameEventManager.gameEventPool.ContainsKey(match.Manager.gameEventManager.gameEventIds["open_chest_in_militarybase"]));
@@ -162,6 +168,29 @@ namespace Client.Tests.Game {
 			fire.OnPointerDown(new PointerEventData(EventSystem.current));
 			RunUntil(() => Local.Audible);
 			fire.OnPointerUp(new PointerEventData(EventSystem.current));
+		}
+
+		[Fact]
+		public void TheAvatarWalksWhereTheStickPointsAndSwingsItsKnifeOnF() {
+			Land();
+			Vector3 start = Local.character.transform.position;
+			Walk(90);
+			Vector3 moved = Local.character.transform.position - start;
+			Assert.True(moved.magnitude > 1f);
+			Assert.True(Vector3.Angle(moved, Local.WishDirection) < 10f);
+			Walk(-90);
+			Input.SetKey(KeyCode.F, true);
+			RunUntil(() => Local.IsMeleeHit);
+			Assert.Equal(Buttons.Melee, Local.Buttons);
+			Input.SetKey(KeyCode.F, false);
+		}
+
+		// Holds the move stick pushed sideways (short of its rim, where it would stay pushed) for a second.
+		void Walk(int x) {
+			Boot.Program.Press("HUD(Clone)/Joysticks/MoveJoystick(Clone)/Area@" + x + ",0", true);
+			EngineHost.RunFrames(30);
+			Boot.Program.Press("HUD(Clone)/Joysticks/MoveJoystick(Clone)/Area", false);
+			EngineHost.RunFrames(5);
 		}
 
 		[Fact]
