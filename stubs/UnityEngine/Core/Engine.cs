@@ -399,6 +399,7 @@ namespace UnityEngine {
 				foreach (MonoBehaviour b in behaviours.ToArray()) {
 					if (Updatable(b)) Call(b, b.Messages.FixedUpdate);
 				}
+				Rigidbody.MoveBodies(Time.fixedDeltaTime);
 				Coroutine.Resume(Coroutine.Phase.FixedUpdate);
 			}
 			Time.EndFixedSteps();

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Threading;
 using Client.Game;
 using Client.Game.Items;
+using Client.Game.Vehicle;
 using Client.Game.Zone;
 using Client.MonoBehaviours;
 using GameSparks.Backend;
@@ -191,6 +192,37 @@ namespace Client.Tests.Game {
 			EngineHost.RunFrames(30);
 			Boot.Program.Press("HUD(Clone)/Joysticks/MoveJoystick(Clone)/Area", false);
 			EngineHost.RunFrames(5);
+		}
+
+		[Fact]
+		public void TheVehicleBesideTheLandingIsEnteredDrivenAndLeftWithEAndTheStick() {
+			Land();
+			Vehicle vehicle = match.Manager.VehicleManager.GetVehicle(1);
+			Vector3 start = vehicle.gameObject.transform.position;
+			PressE();
+			Assert.Equal(AvatarController.State.InVehicle, Local.CurrentState);
+			Assert.Equal(Local.id, vehicle.DriverId);
+			Drive(1f, 30);
+			Assert.True((vehicle.gameObject.transform.position - start).magnitude > 1f);
+			Drive(-1f, 60);
+			Drive(1f, 30);
+			PressE();
+			Assert.Equal(AvatarController.State.Foot, Local.CurrentState);
+			Assert.Equal(0, vehicle.DriverId);
+		}
+
+		static void PressE() {
+			Input.SetKey(KeyCode.E, true);
+			EngineHost.RunFrame();
+			Input.SetKey(KeyCode.E, false);
+			EngineHost.RunFrame();
+		}
+
+		// Holds the throttle (the vertical axis) for the frames given.
+		static void Drive(float throttle, int frames) {
+			Input.SetAxis("Vertical", throttle);
+			EngineHost.RunFrames(frames);
+			Input.SetAxis("Vertical", 0f);
 		}
 
 		[Fact]

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.CharacterController): an upright capsule moved by Move/SimpleMove; it stops on ground below it and is grounded there, but slides through walls;
-// a move into or out of a trigger collider sends OnTriggerEnter/OnTriggerExit to both objects, as Unity's physics does; not Unity's code.
+// a move into or out of a trigger collider sends OnTriggerEnter/OnTriggerExit to both objects, as Unity's physics does (a controller that its transform has placed elsewhere
+// since its last move starts its contacts afresh, with no exits); not Unity's code.
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -8,6 +9,7 @@ namespace UnityEngine {
 
 		float fallSpeed;
 		List<Collider> triggers = new List<Collider>();
+		Vector3 movedTo;
 
 		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
@@ -18,6 +20,8 @@ namespace UnityEngine {
 		public void Move(Vector3 motion) {
 			float down = Mathf.Max(0f, -motion.y);
 			isGrounded = false;
+			if (transform.position != movedTo)
+				triggers.Clear();
 			Capsule.World(transform, center, radius, height, 1, out Vector3 bottom, out Vector3 top, out float r);
 			if (down > 0f && Physics.CastExcluding(this, bottom, r, Vector3.down, down + skinWidth, out RaycastHit hit)) {
 				motion.y = -Mathf.Max(0f, hit.distance - skinWidth);
@@ -39,6 +43,7 @@ namespace UnityEngine {
 					Physics.SendTrigger(t, this, "OnTriggerExit");
 			}
 			triggers = touching;
+			movedTo = transform.position;
 		}
 
 		// Moves at `speed` (its y is not used) for this frame, falling under gravity while not grounded.

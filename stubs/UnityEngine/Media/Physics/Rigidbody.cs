@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine.Rigidbody): keeps its switches and velocity (AddForce changes it); its mass is 1; no simulation moves the body; not Unity's code.
+// Stand-in for the Unity engine (UnityEngine.Rigidbody): keeps its switches and velocity (AddForce changes it); its mass is 1; each physics step moves a body that is not kinematic by its velocity, and no more
+// (nothing falls or collides); not Unity's code.
 namespace UnityEngine {
 	public class Rigidbody : Component {
 		public bool isKinematic { get; set; }
@@ -9,6 +10,15 @@ namespace UnityEngine {
 		public Quaternion rotation {
 			get { return transform.rotation; }
 			set { transform.rotation = value; }
+		}
+
+		// Called by the engine's loop each physics step.
+		internal static void MoveBodies(float deltaTime) {
+			foreach (Object o in Engine.FindObjectsOfType(typeof(Rigidbody))) {
+				Rigidbody body = (Rigidbody)o;
+				if (!body.isKinematic && body.velocity != Vector3.zero)
+					body.transform.position += body.velocity * deltaTime;
+			}
 		}
 
 		public void AddForce(Vector3 force, ForceMode mode) {
