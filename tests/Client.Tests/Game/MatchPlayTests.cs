@@ -94,6 +94,14 @@ namespace Client.Tests.Game {
 		}
 
 		[Fact]
+		public void TheAnomalyBesideTheLandingIsGathered() {
+			Land();
+			RunUntil(() => match.Manager.anomalyManager.anomalies.Count == 0);
+			Assert.Contains(72, RealTimeSession.Current.Received);
+			Assert.True(match.Manager.localResourceDrop.GatheredAnomaliesCount > 0);
+		}
+
+		[Fact]
 		public void AMedkitAndABoosterAreUsedFromTheHud() {
 			Land();
 			int medkits = RealTimeSession.Current.Received.Count(k => k == 40);
