@@ -1,0 +1,245 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Client.Game;
+using Client.Game.Items;
+using Client.Game.Vehicle;
+using Client.Game.Zone;
+using Client.MonoBehaviours;
+using GameSparks.Backend;
+using Client.Tests.Jobs;
+using Client.UI;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Client.Tests.Game {
+	// A match joined from the world map as the program joins it, once for these jobs (joining runs at the player's pace).
+	public class MatchInPlay : IDisposable {
+		public readonly BootedGame Game = new BootedGame();
+		internal readonly GameManager Manager;
+
+		public MatchInPlay() {
+			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
+			for (int i = 0; i < 450 && Main.CurrentState != Main.State.Game; i++) {
+				Thread.Sleep((int)(EngineHost.FrameStep * 1000));
+				EngineHost.RunFrame();
+			}
+			EngineHost.RunFrames(30);
+			Manager = (GameManager)typeof(Main).GetField("gameManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType<Main>());
+		}
+
+		public void Dispose() => Game.Dispose();
+	}
+
+	public class MatchPlayTests : IClassFixture<MatchInPlay> {
+		readonly MatchInPlay match;
+
+		public MatchPlayTests(MatchInPlay match) {
+			this.match = match;
+		}
+
+		internal AvatarController Local => match.Manager.AvatarManager.LocalAvatar;
+
+		static void RunUntil(Func<bool> done, int frames = 600) {
+			for (int i = 0; i < frames && !done(); i++)
+				EngineHost.RunFrame();
+			Assert.True(done());
+		}
+
+		// Drops from the plane (once) and runs until the avatar stands on the ground.
+		void Land() {
+			if (Local == null)
+				Boot.Program.Tap("LandingCanvas(Clone)/LandingScreen/DropButton/Button");
+			RunUntil(() => Local != null && Local.CurrentState == AvatarController.State.Foot);
+			EngineHost.RunFrames(60);
+		}
+
+		// Picks up the item dropped beside the avatar (using up others first while its three consumable slots are taken by loot), then taps its slot.
+		void PickUpAndUse(int item) {
+			while (!Local.GetCanPickUp(item))
+				Use(Local.Inventory.First(i => i.Value > 0 && Settings.Instance.itemSettings.GetItem(i.Key) is ConsumableItemData).Key);
+			match.Manager.RequestItemDrop(item, Local.character.transform.position + Vector3.right);
+			RunUntil(() => Local.HasItem(item));
+			Use(item);
+		}
+
+		// Taps the item's slot of the HUD's consumables (in inventory order).
+		void Use(int item) {
+			int slot = Local.Inventory.Where(i => i.Value > 0 && Settings.Instance.itemSettings.GetItem(i.Key) is ConsumableItemData).ToList().FindIndex(i => i.Key == item);
+			RunUntil(() => Local.CurrentState == AvatarController.State.Foot);
+			EngineHost.RunFrame();
+			Boot.Program.Tap("HUD(Clone)/Consumables/Slot" + slot);
+			Assert.Equal(AvatarController.State.UsingConsumable, Local.CurrentState);
+			RunUntil(() => Local.CurrentState == AvatarController.State.Foot);
+		}
+
+		[Fact]
+		public void TheDropFromThePlaneLandsOnTheGround() {
+			Land();
+			Assert.InRange(Local.character.transform.position.y, -0.1f, 0.3f);
+		}
+
+		[Fact]
+		public void TheChestBesideTheLandingOpensAndItsLootIsPickedUp() {
+			Land();
+			RunUntil(() => match.Manager.ChestManager.openChests.Count > 0);
+			Assert.Contains(70, RealTimeSession.Current.Received);
+			// What the avatar can take of the loot around it is taken (a third weapon stays).
+			RunUntil(() => match.Manager.LootManager.items.Values.All(i => (i.gameObject.transform.position - Local.character.transform.position).magnitude > 2.5f
+				|| !Local.GetCanPickUp(i.itemId) || i.itemData is WeaponItemData));
+			Assert.Contains(4, RealTimeSession.Current.Received);
+		}
+
+		[Fact]
+		public void TheAnomalyBesideTheLandingIsGathered() {
+			Land();
+			RunUntil(() => match.Manager.anomalyManager.anomalies.Count == 0);
+			Assert.Contains(72, RealTimeSession.Current.Received);
+			Assert.True(match.Manager.localResourceDrop.GatheredAnomaliesCount > 0);
+		}
+
+		[Fact]
+		public void AMedkitAndABoosterAreUsedFromTheHud() {
+			Land();
+			int medkits = RealTimeSession.Current.Received.Count(k => k == 40);
+			PickUpAndUse(match.Manager.ItemManager.MedkitItemId);
+			Assert.True(RealTimeSession.Current.Received.Count(k => k == 40) > medkits);
+			int buffs = RealTimeSession.Current.Received.Count(k => k == 45);
+			PickUpAndUse(match.Manager.ItemManager.consumableItemsMap["Booster"]);
+			Assert.True(RealTimeSession.Current.Received.Count(k => k == 45) > buffs);
+		}
+
+		[Fact]
+		public void AGrenadeIsThrownAndAMolotovLeavesAMine() {
+			Land();
+			PickUpAndUse(match.Manager.ItemManager.GrenadeItemId);
+			RunUntil(() => RealTimeSession.Current.Received.Contains(41));
+			PickUpAndUse(match.Manager.ItemManager.MolotovItemId);
+			RunUntil(() => RealTimeSession.Current.Received.Contains(43));
+			Assert.NotEmpty(match.Manager.mineManager.mines);
+		}
+
+		[Fact]
+		public void HoldingTheFireButtonShootsTheRifle() {
+			Land();
+			int rifle = match.Manager.ItemManager.assaultRifleItemId;
+			if (Local.Equipment.PeekItem(EquipmentSlotType.PrimaryWeapon) != rifle) {
+				match.Manager.RequestItemDrop(rifle, Local.character.transform.position + Vector3.right);
+				RunUntil(() => Local.Equipment.PeekItem(EquipmentSlotType.PrimaryWeapon) == rifle);
+			}
+			RunUntil(() => Local.CurWeaponState == AvatarController.WeaponState.Ready && Local.Clips.ContainsKey(rifle));
+			int clip = Local.Clips[rifle];
+			var fire = Object.FindObjectsOfType<ExtendedButton>().First(b => b.name == "FireButton");
+			fire.OnPointerDown(new PointerEventData(EventSystem.current));
+			RunUntil(() => Local.Clips[rifle] < clip);
+			Assert.Equal(Buttons.Fire, Local.Buttons);
+			fire.OnPointerUp(new PointerEventData(EventSystem.current));
+		}
+
+		[Fact]
+		public void TheAirdropLandsBesideTheAvatarAndItsCrateOpens() {
+			Land();
+			RunUntil(() => match.Manager.AirdropManager.Airdrops.Any(a => a.IsOpened), 3000);
+			RunUntil(() => RealTimeSession.Current.Received.Contains(65));
+		}
+
+		[Fact]
+		public void TheSafeZoneShowsAndTheChestOpensInTheMilitaryBase() {
+			Land();
+			Assert.NotEqual(ZoneState.WaitPlayers, match.Manager.ZoneInfoProcessor.GetZoneInfo(0f).state);
+			Assert.True(match.Manager.ZoneInfoProcessor.IsPointInGreenZone(Local.character.transform.position));
+			Assert.Equal(GameZoneType.MilitaryBase, match.Manager.gameZoneManager.GetZoneType(Local.character.transform.position));
+			RunUntil(() => match.Manager.gameEventManager.gameEventPool.ContainsKey(match.Manager.gameEventManager.gameEventIds["open_chest_in_militarybase"]));
+		}
+
+		[Fact]
+		public void TheMinimapOpensTheMapWithThePlayerAtItsPlaceOverTheWorld() {
+			Land();
+			Boot.Program.Tap("HUD(Clone)/Minimap");
+			EngineHost.RunFrame();
+			Assert.True(match.Manager.HUD.map.Enabled);
+			Vector3 p = Local.character.transform.position;
+			var marker = (RectTransform)GameObject.Find("HUD(Clone)/Map/Map/Marker").transform;
+			Assert.Equal(new Vector2(p.x / 200 * 400 - 200, p.z / 200 * 400 - 200), marker.anchoredPosition);
+			Boot.Program.Tap("HUD(Clone)/Map");
+			Assert.False(match.Manager.HUD.map.Enabled);
+		}
+
+		[Fact]
+		public void InTheBushTheAvatarHidesAndOnGravelItsShotsAreHeard() {
+			Land();
+			RunUntil(() => Local.InStealthMode);
+			Assert.Equal(AudibilityZone.Kind.Noisy, Local.AudibilityZone);
+			var fire = Object.FindObjectsOfType<ExtendedButton>().First(b => b.name == "FireButton");
+			fire.OnPointerDown(new PointerEventData(EventSystem.current));
+			RunUntil(() => Local.Audible);
+			fire.OnPointerUp(new PointerEventData(EventSystem.current));
+		}
+
+		[Fact]
+		public void TheAvatarWalksWhereTheStickPointsAndSwingsItsKnifeOnF() {
+			Land();
+			Vector3 start = Local.character.transform.position;
+			Walk(90);
+			Vector3 moved = Local.character.transform.position - start;
+			Assert.True(moved.magnitude > 1f);
+			Assert.True(Vector3.Angle(moved, Local.WishDirection) < 10f);
+			Walk(-90);
+			Input.SetKey(KeyCode.F, true);
+			RunUntil(() => Local.IsMeleeHit);
+			Assert.Equal(Buttons.Melee, Local.Buttons);
+			Input.SetKey(KeyCode.F, false);
+		}
+
+		// Holds the move stick pushed sideways (short of its rim, where it would stay pushed) for a second.
+		void Walk(int x) {
+			Boot.Program.Press("HUD(Clone)/Joysticks/MoveJoystick(Clone)/Area@" + x + ",0", true);
+			EngineHost.RunFrames(30);
+			Boot.Program.Press("HUD(Clone)/Joysticks/MoveJoystick(Clone)/Area", false);
+			EngineHost.RunFrames(5);
+		}
+
+		[Fact]
+		public void TheVehicleBesideTheLandingIsEnteredDrivenAndLeftWithEAndTheStick() {
+			Land();
+			Vehicle vehicle = match.Manager.VehicleManager.GetVehicle(1);
+			Vector3 start = vehicle.gameObject.transform.position;
+			PressE();
+			Assert.Equal(AvatarController.State.InVehicle, Local.CurrentState);
+			Assert.Equal(Local.id, vehicle.DriverId);
+			Drive(1f, 30);
+			Assert.True((vehicle.gameObject.transform.position - start).magnitude > 1f);
+			Drive(-1f, 60);
+			Drive(1f, 30);
+			PressE();
+			Assert.Equal(AvatarController.State.Foot, Local.CurrentState);
+			Assert.Equal(0, vehicle.DriverId);
+		}
+
+		static void PressE() {
+			Input.SetKey(KeyCode.E, true);
+			EngineHost.RunFrame();
+			Input.SetKey(KeyCode.E, false);
+			EngineHost.RunFrame();
+		}
+
+		// Holds the throttle (the vertical axis) for the frames given.
+		static void Drive(float throttle, int frames) {
+			Input.SetAxis("Vertical", throttle);
+			EngineHost.RunFrames(frames);
+			Input.SetAxis("Vertical", 0f);
+		}
+
+		[Fact]
+		public void ARifleDroppedBesideTheAvatarIsPickedUpAndEquipped() {
+			Land();
+			int rifle = match.Manager.ItemManager.assaultRifleItemId;
+			match.Manager.RequestItemDrop(rifle, Local.character.transform.position + Vector3.right);
+			RunUntil(() => Local.Equipment.PeekItem(EquipmentSlotType.PrimaryWeapon) == rifle);
+			Assert.True(Local.HasAmmo);
+		}
+	}
+}
