@@ -15,6 +15,7 @@ namespace Client.Tests.Jobs {
 		readonly JObject account = LobbyBackend.Account;
 
 		static void Open(ActivityWindow.TabType tab) {
+			Menu.HideAll();
 			Window.SetTab(tab);
 			Window.Show();
 		}
@@ -38,9 +39,9 @@ namespace Client.Tests.Jobs {
 		internal static MainMenuManager Menu =>
 			(MainMenuManager)typeof(Main).GetField("mainMenuManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType<Main>());
 
-		// The chest is then the next reward the window offers (ReceiveChestButton, as the quest tile's marker shows).
+		// The chest is then the next reward the window offers (ReceiveChestButton, as the quest tile's marker shows), and it opens to its reward.
 		[Fact]
-		public void AFinishedQuestIsClaimedAndItsPointsOpenTheDailyChest() {
+		public void AFinishedQuestIsClaimedAndItsPointsOpenTheDailyChestToItsReward() {
 			account["gameEvents"]["matchPlayed"]["count"] = 2;
 			Open(ActivityWindow.TabType.Quest);
 			RunUntil(() => Interactable("QuestTab/Quests/play_matches/ReceiveButton"));
@@ -53,6 +54,13 @@ namespace Client.Tests.Jobs {
 			Assert.Equal(10, Window.PlayerQuestData.weeklyActivityPoints);
 			Assert.True((bool)account["quests"]["runningQuests"]["play_matches"]["received"]);
 			Assert.False(Interactable("QuestTab/Quests/play_matches/ReceiveButton"));
+
+			// The chest drops and opens (its clip's events), then its reward shows.
+			int silver = (int)account["currencies"]["Silver"];
+			var rewardGroup = GameObject.Find("MainCanvas").transform.Find("RewardView").GetComponent<CanvasGroup>();
+			Boot.Program.Tap("MainCanvas/ActivityWindow/QuestTab/ReceiveChestButton");
+			RunUntil(() => rewardGroup.blocksRaycasts);
+			Assert.Equal(silver + 50, (int)account["currencies"]["Silver"]);
 		}
 
 		[Fact]

@@ -31,11 +31,11 @@ namespace Client.MainMenu.UI
         {
             var chestGo = GameObject.Find(name);
             
-            // The object found by name is deactivated here, but ShowReward and Hide toggle the
-            // controller's parent object instead.
-            chestGo.SetActive(false);
-            
+            // The controller is taken while the chest is active (GetComponentInChildren skips inactive
+            // objects); ShowReward and Hide toggle the controller's parent, the chest found by name.
             var animController = chestGo.GetComponentInChildren<QuestChestAnimController>();
+            
+            chestGo.SetActive(false);
             
             // Add throws on a duplicate name, so each name is registered only once.
             chests.Add(name, animController);

@@ -1,8 +1,9 @@
-// Stand-in for the Unity engine (UnityEngine.Animation): plays clips by name, keeping each one's AnimationState; moves nothing; not Unity's code.
+// Stand-in for the Unity engine (UnityEngine.Animation): plays clips by name, keeping each one's AnimationState, and sends their animation events
+// to the object's behaviours as Unity does; moves nothing. A MonoBehaviour here (a Behaviour in Unity), so that the frame loop runs it; not Unity's code.
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public class Animation : Behaviour {
+	public class Animation : MonoBehaviour {
 		[SerializeField]
 		AnimationClip m_Animation;
 
@@ -10,11 +11,30 @@ namespace UnityEngine {
 		[SerializeField]
 		AnimationClip[] m_Animations;
 
+		// Whether the default clip plays when the component is enabled (a scene's or prefab's JSON sets it: the blank's default clip is none of the game's).
+		[SerializeField]
+		bool m_PlayAutomatically;
+
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
 		public Animation() {
 			if (PlaceholderBlanks.On(this))
 				m_Animation = PlaceholderBlanks.Blank(new AnimationClip(), gameObject.name);
+		}
+
+		void OnEnable() {
+			if (m_PlayAutomatically)
+				Play();
+		}
+
+		// Each event a playing clip passed this frame calls the function of that name on the object's behaviours.
+		void Update() {
+			foreach (AnimationState state in AllStates()) {
+				foreach (AnimationEvent e in state.PassedEvents()) {
+					foreach (MonoBehaviour b in GetComponents<MonoBehaviour>())
+						Engine.Call(b, MessageTable.Find(b.GetType(), e.functionName));
+				}
+			}
 		}
 
 		public AnimationClip clip {
