@@ -3,6 +3,7 @@
 // printing each state Main passes through. What the player and the phone do follows the frame count, each at a frame "F:..."
 // or over a span of frames "F1-F2:...":
 //   F:path                  taps the active button at that hierarchy path (e.g. 60:MainCanvas/ButtonsGroup/Buttons/WorldMap), if a raycast reaches it;
+//                           Name[n] in a path is the n-th (from 0) of the siblings named Name;
 //   F1-F2:key=K             holds key K (a KeyCode name, e.g. Space, B, Mouse0) from F1 to F2; at one frame, presses it once;
 //   F1-F2:axis=NAME,V       sets input axis NAME (Horizontal, Vertical) to V;
 //   F1-F2:press=path@X,Y    holds the control at path with the pointer at screen position X,Y (e.g. the move joystick's area);
@@ -162,7 +163,7 @@ namespace Boot {
 
 		static T Find<T>(string path) where T : Component {
 			foreach (T control in Object.FindObjectsOfType<T>()) {
-				if (PathOf(control.transform) == path && TakesRaycasts(control.transform)) return control;
+				if (PathOf(control.transform) == path.Replace("[0]", "") && TakesRaycasts(control.transform)) return control;
 			}
 			Console.WriteLine(path + ": no active " + typeof(T).Name + " there");
 			return null;
@@ -179,6 +180,13 @@ namespace Boot {
 			return true;
 		}
 
-		static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+		static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name + Nth(t);
+
+		// Among siblings of the same name, the n-th (from 0) is written Name[n] in a path; the first is also plain Name.
+		static string Nth(Transform t) {
+			int n = 0;
+			for (int i = 0; i < t.GetSiblingIndex(); i++) if (t.parent.GetChild(i).name == t.name) n++;
+			return n == 0 ? "" : "[" + n + "]";
+		}
 	}
 }

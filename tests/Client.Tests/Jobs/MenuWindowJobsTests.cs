@@ -111,6 +111,15 @@ namespace Client.Tests.Jobs {
 		}
 
 		[Fact]
+		public void TheQuestCampaignOpensOnItsChapterInProgressWithTheQuest() {
+			// What a tap on the quest's preview card calls once the quest can be finished.
+			menu.ShowQuestCampaignWindow("campaign_1");
+			EngineHost.RunFrame();
+			Assert.Equal("Chapter 1: The landing", Text("QuestCampaignWindow(Clone)/chapterView/chapterNameLabelObj"));
+			Assert.Equal("First match", Text("QuestCampaignWindow(Clone)/chapterView/activeQuestsView/questCardPrefab(Clone)/nameLabelObj"));
+		}
+
+		[Fact]
 		public void TheMusicSwitchMutesTheMixerAndIsKept() {
 			Tap("Head/Content/IconSettings");
 			Tap("Settings/Window/MusicButton");

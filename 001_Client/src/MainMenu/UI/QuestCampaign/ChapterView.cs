@@ -184,12 +184,11 @@ namespace Client.MainMenu.UI.QuestCampaign
                 return;
             }
 
-            // Defaults to the first chapter; if every chapter is started or finished, the first is
-            // still shown.
+            // Defaults to the first chapter; if every chapter is finished, the first is still shown.
             var chapterIndex = 0;
             var chapters = campaignConfig.ChildEntities;
 
-            // Picks the first chapter with no condition or a NotStarted one.
+            // Picks the first chapter not finished: in progress, NotStarted or with no condition.
             for (int i = 0; i < chapters.Length; i++)
             {
                 var id = ConditionEntity.CreateId(EntityType.Chapter, chapters[i],
@@ -197,7 +196,7 @@ namespace Client.MainMenu.UI.QuestCampaign
                 
                 var condition = conditions.GetEntity(id);
 
-                if(condition == null || condition.Status == EntityStatus.NotStarted)
+                if(condition == null || condition.Status == EntityStatus.NotStarted || condition.Status == EntityStatus.InProgress)
                 {
                     chapterIndex = i;
                     
