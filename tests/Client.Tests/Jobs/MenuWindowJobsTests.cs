@@ -44,7 +44,7 @@ namespace Client.Tests.Jobs {
 		}
 
 		[Fact]
-		public void TheCharactersButtonShowsTheCharacterStatsAndItsEquippedKnife() {
+		public void TheCharactersButtonShowsTheCharacterStatsItsEquippedKnifeAndUpgradesItsSpecialization() {
 			Tap("ButtonsGroup/Buttons/Characters");
 			Assert.True(menu.customizationWindow.IsVisible);
 			Assert.Equal("Health", Text("CustomizationWindow(Clone)/stats/stats0/statNameLabelObj"));
@@ -56,7 +56,13 @@ namespace Client.Tests.Jobs {
 
 			Tap("CustomizationWindow(Clone)/levelObj/trainButton");
 			Assert.True(menu.charactersUpgradeScreen.IsVisible);
-			Assert.Contains(menu.charactersUpgradeScreen.contentRoot.GetComponentsInChildren<Client.MainMenu.UI.CharacterCustomization.CharacterUpgrade.UpgradeScreenUnit>(), unit => unit.name == "Tank1");
+			Assert.Contains(menu.charactersUpgradeScreen.contentRoot.GetComponentsInChildren<Client.MainMenu.UI.CharacterCustomization.CharacterUpgrade.UpgradeScreenUnit>(), unit => unit.name == "SpecTank1");
+
+			// The next unit the character's cards cover: its popup, then the upgrade.
+			Tap("CharacterUpgradeTree(Clone)/contentRoot/SpecTank2/Button");
+			Assert.Equal("Tank", Text("CharacterUpgradeTree(Clone)/contentRoot/UpgradePopup(Clone)/Name"));
+			Tap("CharacterUpgradeTree(Clone)/contentRoot/UpgradePopup(Clone)/Button");
+			RunUntil(() => game.Lobby.LocalProfile.CharactersUpgradeData.GetCharacterData(Client.Game.CharacterType.BigGuy).unlockedItems.Contains("SpecTank2"));
 		}
 
 		[Fact]
