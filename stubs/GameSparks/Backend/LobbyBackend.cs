@@ -154,6 +154,7 @@ namespace GameSparks.Backend {
 			}
 			sessionDevice = device;
 			if ((long)account["playerCreationTime"] == 0) account["playerCreationTime"] = Now();
+			foreach (var character in account["charactersData"].Children<JObject>().Where(c => (long)c["lastEnergyRefreshTime"] == 0)) character["lastEnergyRefreshTime"] = Now();
 			sessionToken = Guid.NewGuid().ToString("N");
 			account["sessionNum"] = (int)account["sessionNum"] + 1;
 			account["matchCountInSession"] = 0;
