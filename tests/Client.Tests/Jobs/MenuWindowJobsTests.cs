@@ -66,7 +66,7 @@ namespace Client.Tests.Jobs {
 		}
 
 		[Fact]
-		public void TheChestSlotsOpenTheReadyChestFreeAndSpeedTheOtherUpForGold() {
+		public void TheChestSlotsOpenTheReadyChestFreeSpeedTheNextUpForGoldAndSendTooLittleGoldToTheShop() {
 			var lobby = game.Lobby;
 			uint silver = lobby.LocalProfile.silver, gold = lobby.LocalProfile.gold;
 			Assert.Equal("Ready", Text("ChestSlots/Slots/Slot0/TimerText"));
@@ -82,6 +82,11 @@ namespace Client.Tests.Jobs {
 			ContinueFromTheReward();
 			Assert.True(lobby.LocalProfile.gold < gold);
 			Assert.Equal(silver + 300, lobby.LocalProfile.silver);
+
+			// The gold chest's speed-up costs more than the gold left: the Shop opens instead.
+			Tap("ChestSlots/Slots/Slot3");
+			Tap("ChestView/Group/ButtonOpenGold");
+			Assert.True(menu.shop.IsVisible);
 		}
 
 		[Fact]
