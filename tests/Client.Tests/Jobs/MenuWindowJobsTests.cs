@@ -44,7 +44,7 @@ namespace Client.Tests.Jobs {
 		}
 
 		[Fact]
-		public void TheCharactersButtonShowsTheCharacterStatsAndItsEquippedKnife() {
+		public void TheCharactersButtonShowsTheCharacterStatsItsEquippedKnifeAndUpgradesItsSpecialization() {
 			Tap("ButtonsGroup/Buttons/Characters");
 			Assert.True(menu.customizationWindow.IsVisible);
 			Assert.Equal("Health", Text("CustomizationWindow(Clone)/stats/stats0/statNameLabelObj"));
@@ -56,11 +56,17 @@ namespace Client.Tests.Jobs {
 
 			Tap("CustomizationWindow(Clone)/levelObj/trainButton");
 			Assert.True(menu.charactersUpgradeScreen.IsVisible);
-			Assert.Contains(menu.charactersUpgradeScreen.contentRoot.GetComponentsInChildren<Client.MainMenu.UI.CharacterCustomization.CharacterUpgrade.UpgradeScreenUnit>(), unit => unit.name == "Tank1");
+			Assert.Contains(menu.charactersUpgradeScreen.contentRoot.GetComponentsInChildren<Client.MainMenu.UI.CharacterCustomization.CharacterUpgrade.UpgradeScreenUnit>(), unit => unit.name == "SpecTank1");
+
+			// The next unit the character's cards cover: its popup, then the upgrade.
+			Tap("CharacterUpgradeTree(Clone)/contentRoot/SpecTank2/Button");
+			Assert.Equal("Tank", Text("CharacterUpgradeTree(Clone)/contentRoot/UpgradePopup(Clone)/Name"));
+			Tap("CharacterUpgradeTree(Clone)/contentRoot/UpgradePopup(Clone)/Button");
+			RunUntil(() => game.Lobby.LocalProfile.CharactersUpgradeData.GetCharacterData(Client.Game.CharacterType.BigGuy).unlockedItems.Contains("SpecTank2"));
 		}
 
 		[Fact]
-		public void TheChestSlotsOpenTheReadyChestFreeAndSpeedTheOtherUpForGold() {
+		public void TheChestSlotsOpenTheReadyChestFreeSpeedTheNextUpForGoldAndSendTooLittleGoldToTheShop() {
 			var lobby = game.Lobby;
 			uint silver = lobby.LocalProfile.silver, gold = lobby.LocalProfile.gold;
 			Assert.Equal("Ready", Text("ChestSlots/Slots/Slot0/TimerText"));
@@ -76,6 +82,11 @@ namespace Client.Tests.Jobs {
 			ContinueFromTheReward();
 			Assert.True(lobby.LocalProfile.gold < gold);
 			Assert.Equal(silver + 300, lobby.LocalProfile.silver);
+
+			// The gold chest's speed-up costs more than the gold left: the Shop opens instead.
+			Tap("ChestSlots/Slots/Slot3");
+			Tap("ChestView/Group/ButtonOpenGold");
+			Assert.True(menu.shop.IsVisible);
 		}
 
 		[Fact]
@@ -108,6 +119,15 @@ namespace Client.Tests.Jobs {
 			EngineHost.RunFrames(31);
 			Assert.True(At("LandingPlacePopup(Clone)/characterSelect/buttons0/selectedObj").gameObject.activeSelf);
 			Assert.True(At("LandingPlacePopup(Clone)/readyButton").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void TheQuestCampaignOpensOnItsChapterInProgressWithTheQuest() {
+			// What a tap on the quest's preview card calls once the quest can be finished.
+			menu.ShowQuestCampaignWindow("campaign_1");
+			EngineHost.RunFrame();
+			Assert.Equal("Chapter 1: The landing", Text("QuestCampaignWindow(Clone)/chapterView/chapterNameLabelObj"));
+			Assert.Equal("First match", Text("QuestCampaignWindow(Clone)/chapterView/activeQuestsView/questCardPrefab(Clone)/nameLabelObj"));
 		}
 
 		[Fact]
