@@ -260,9 +260,9 @@ namespace Client.MainMenu.UI.WorldMap
                     }
                 }
 
-                // Waits for the show animation to finish, and for no search of the player's own to be
-                // running, before starting the automatic early-game match (location 1, mode 0).
-                if (!this.anim.isPlaying && this.startMatchMaking && this.mainMenuManager.matchMaking.MatchMakingAllowed)
+                // Waits for the show animation to finish before starting the automatic early-game
+                // match, which goes to location 1 and mode 0.
+                if (!this.anim.isPlaying && this.startMatchMaking)
                 {
                     ProcessBattleMove(1);
                     this.mainMenuManager.matchMaking.location = 1;
