@@ -1017,6 +1017,7 @@ namespace Client.Game
 				{
 					victimName = BotManager.GetBotName(victimPeerId);
 					BotManager.BotDeath(killerPeerId, victimPeerId, true, 20);
+					BotManager.RemoveBot(victimPeerId);
 				}
 
 				if (localPlayerDeath && victimPeerId != LocalClientId)

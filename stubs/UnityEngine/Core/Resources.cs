@@ -5,6 +5,7 @@
 // unless the object says "m_NoOtherChildren": true (its list is complete, as where the code walks children until one is missing).
 // An object may list its components too, "m_Components": [{"m_Script": "WorldMapTextureRenderer", fields...}], each added blank, then filled from its fields;
 // so may the prefab's root, for components other than the one asked for (e.g. the engine's own, whose fields the root's JSON does not fill).
+// The prefab's root may name its layer, "m_Layer": "Player".
 // A scene has no JSON of its own in Unity; here <resources root>/Scenes/<scene name>.json, when it exists, lists the objects the loaded scene holds
 // ({"m_Children": [root objects]}), for scene objects that nothing looks up by name but whose behaviours the game relies on.
 // A reference to an object of the prefab (a field, an engine property such as a ScrollRect's scrollbar) may be written by its path from the object being filled: {"m_Path": "Scrollbar"}.
@@ -89,6 +90,7 @@ namespace UnityEngine {
 			if (!(JToken.Parse(File.ReadAllText(file)) is JObject json)) return;
 			if (json["m_Children"] is JArray children) AddChildren(prefab.transform, children);
 			if (json["m_Components"] is JArray components) AddComponents(prefab.transform, components);
+			if (json["m_Layer"] != null) prefab.layer = LayerMask.NameToLayer((string)json["m_Layer"]);
 		}
 
 		// The objects a loaded scene holds, from <resources root>/Scenes/<scene name>.json: its "m_Children" are the scene's root objects.
