@@ -344,13 +344,14 @@ namespace GameSparks.Backend {
 			return UpgradeAnswer();
 		}
 
-		// Raising a skill from level n costs skillUpgradeInfo[n - 1]: Silver from the currencies, anything else from the goods.
+		// Raising a skill from level n costs skillUpgradeInfo[n], the entry the client reads for level n + 1: Silver from the
+		// currencies, anything else from the goods.
 		static GSData UpgradeSkill(GSData request) {
 			var data = UpgradeData(request);
 			string name = request.GetString("name") ?? "";
 			var levels = (JObject)data["skillLevels"];
 			int level = (int?)levels[name] ?? 1;
-			var cost = (JObject)Config["skillUpgradeInfo"].ElementAtOrDefault(level - 1);
+			var cost = (JObject)Config["skillUpgradeInfo"].ElementAtOrDefault(level);
 			if (cost == null) return LobbyBackend.Error("name", "MAX_LEVEL");
 			bool Has(JProperty p) => p.Name == "Silver" || p.Name == "Gold" ? LobbyBackend.Currency(p.Name) >= (int)p.Value : LobbyBackend.Good(p.Name) >= (int)p.Value;
 			if (!cost.Properties().All(Has)) return LobbyBackend.Error("error", "INSUFFICIENT_RESOURCES");

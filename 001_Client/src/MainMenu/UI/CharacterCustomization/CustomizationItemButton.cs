@@ -23,7 +23,7 @@ namespace Client.MainMenu.UI.CharacterCustomization
         private GameObject lockedObj;
 
         private bool isSelected;
-        private bool isUnlocked = true;
+        private bool isUnlocked;
         private Action onClick;
 
         /// <summary>
