@@ -1752,6 +1752,8 @@ namespace Client.Game
 				animator.PlayShot();
 				savedMeleeHitColliders.Clear();
 				SaveMeleeTargets();
+				// Nothing else lands the swing: its hit comes with it.
+				ProcessMeleeHit();
 				// Fire rate is in shots per minute. For example, 120 gives a 0.5 s gap.
 				nextShotTime = Time.time + 60f / attributes.GetCalculatedValue(AttributeType.WeaponFireRate);
 			}

@@ -70,6 +70,8 @@ namespace Client.Game
 					{
 						avatar.WishDirection = move.normalized;
 					}
+					// The local avatar aims where it is turned, as the others' shots go along their wish direction.
+					avatar.ShotDirection = avatar.WishDirection;
 					if (Input.GetKeyDown(KeyCode.R) && avatar.CanReload)
 					{
 						avatar.ReloadWeapon();

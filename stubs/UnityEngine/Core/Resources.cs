@@ -5,7 +5,7 @@
 // unless the object says "m_NoOtherChildren": true (its list is complete, as where the code walks children until one is missing).
 // An object may list its components too, "m_Components": [{"m_Script": "WorldMapTextureRenderer", fields...}], each added blank, then filled from its fields;
 // so may the prefab's root, for components other than the one asked for (e.g. the engine's own, whose fields the root's JSON does not fill).
-// The prefab's root may name its layer, "m_Layer": "Player".
+// An object, the prefab's root too, may name its layer, "m_Layer": "Player".
 // A scene has no JSON of its own in Unity; here <resources root>/Scenes/<scene name>.json, when it exists, lists the objects the loaded scene holds
 // ({"m_Children": [root objects]}), for scene objects that nothing looks up by name but whose behaviours the game relies on.
 // A reference to an object of the prefab (a field, an engine property such as a ScrollRect's scrollbar) may be written by its path from the object being filled: {"m_Path": "Scrollbar"}.
@@ -120,6 +120,8 @@ namespace UnityEngine {
 			if (spec["m_Children"] is JArray children) AddChildren(t, children);
 			if (spec["m_Components"] is JArray components) AddComponents(t, components);
 			if ((bool?)spec["m_NoOtherChildren"] == true) t.owner.childrenComplete = true;
+			if (spec["m_Layer"] != null) t.owner.layer = LayerMask.NameToLayer((string)spec["m_Layer"]);
+			spec.Remove("m_Layer");
 			spec.Remove("m_Name");
 			spec.Remove("m_Children");
 			spec.Remove("m_Components");
