@@ -90,12 +90,13 @@ namespace Client.Game
 		}
 
 		/// <summary>
-		/// Drops the noises whose markers have faded out.
+		/// Drops the noises whose markers have faded out, and all of them once there is no local
+		/// avatar to mark them around.
 		/// </summary>
 		internal void Update()
 		{
 			float hideTime = Settings.Instance.audibilitySettings.noiseMarkerHideTime;
-			noises.RemoveAll(noise => Time.time > noise.endTime + hideTime);
+			noises.RemoveAll(noise => Time.time > noise.endTime + hideTime || avatarManager.LocalAvatar == null);
 		}
 
 		private static float GetHearingDistance(NoiseType type, Settings.AudibilitySettings settings)

@@ -82,6 +82,11 @@ namespace Client.Game
 				avatar.IsEnabledLocalTransformSimulation = true;
 				LocalAvatarId = avatar.id;
 			}
+			else
+			{
+				// The noise markers stand around the local avatar: with it gone, none are shown.
+				gameManager.AudibilityManager.noises.Clear();
+			}
 		}
 
 		internal void Update()
