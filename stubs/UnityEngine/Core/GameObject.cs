@@ -92,8 +92,8 @@ namespace UnityEngine {
 					if (c is T t) return t;
 				}
 			}
-			// Asked of a placeholder, the component is added blank on the object itself, as GetComponent does; not while it is inactive in the scene, where Unity finds none.
-			if (isPlaceholder && (includeInactive || activeInHierarchy || transform.root.gameObject.isAsset)) return (T)(object)Placeholders.AddBlankComponent(this, typeof(T));
+			// Asked of a placeholder, the component is added blank on the object itself, as GetComponent does, once: an inactive one gives the one added before.
+			if (isPlaceholder) return GetComponentPlain(typeof(T)) is T added ? added : (T)(object)Placeholders.AddBlankComponent(this, typeof(T));
 			return default(T);
 		}
 
