@@ -29,6 +29,8 @@ namespace Client.Tests.Game {
 			}
 			EngineHost.RunFrames(30);
 			Manager = (GameManager)typeof(Main).GetField("gameManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType<Main>());
+			// The player's own jobs follow one another in this one match: no bot comes to fight it meanwhile.
+			typeof(BotManager).GetField("botSpawnedCount", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Manager.BotManager, int.MaxValue);
 		}
 
 		public void Dispose() => Game.Dispose();
