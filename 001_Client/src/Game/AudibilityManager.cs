@@ -90,13 +90,12 @@ namespace Client.Game
 		}
 
 		/// <summary>
-		/// Drops the noises whose markers have faded out, and all of them once there is no local
-		/// avatar to mark them around.
+		/// Drops the noises whose markers have faded out.
 		/// </summary>
 		internal void Update()
 		{
 			float hideTime = Settings.Instance.audibilitySettings.noiseMarkerHideTime;
-			noises.RemoveAll(noise => Time.time > noise.endTime + hideTime || avatarManager.LocalAvatar == null);
+			noises.RemoveAll(noise => Time.time > noise.endTime + hideTime);
 		}
 
 		private static float GetHearingDistance(NoiseType type, Settings.AudibilitySettings settings)
