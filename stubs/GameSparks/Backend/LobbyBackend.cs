@@ -530,8 +530,9 @@ namespace GameSparks.Backend {
 			GSInstance.Current.Post(() => MatchFoundMessage.Raise(new MatchFoundMessage(data)));
 		}
 
-		// The place and kills the real-time session recorded (first place and no kill when it recorded none) count as game events
-		// and in the weekly tournament, by its weights for kills and wins; the match's silver waits for ReceiveCharacterCurrencyResources.
+		// The place and kills the real-time session recorded (first place and no kill when it recorded none) count as game events,
+		// with the client's game events it recorded, and in the weekly tournament, by its weights for kills and wins; the match's
+		// silver waits for ReceiveCharacterCurrencyResources.
 		static GSData MatchResult(JObject match, float lifeTime) {
 			int place = (int?)match["place"] ?? 1, kills = (int?)match["kills"] ?? 0, wins = place == 1 ? 1 : 0;
 			var reward = (JObject)config["matchResult"];
@@ -540,7 +541,9 @@ namespace GameSparks.Backend {
 			account["rating"]["score"] = (int)account["rating"]["score"] + rating;
 			account["pendingMatchSilver"] = silver;
 			var events = (JObject)account["gameEvents"];
-			foreach (var gameEvent in new Dictionary<string, int> { ["matchPlayed"] = 1, ["win"] = wins, ["kill"] = kills }) {
+			var counts = new Dictionary<string, int> { ["matchPlayed"] = 1, ["win"] = wins, ["kill"] = kills };
+			foreach (var recorded in (JObject)match["gameEvents"] ?? new JObject()) counts[recorded.Key] = (int)recorded.Value;
+			foreach (var gameEvent in counts) {
 				if (events[gameEvent.Key] == null) events[gameEvent.Key] = new JObject { ["count"] = 0 };
 				events[gameEvent.Key]["count"] = (long)events[gameEvent.Key]["count"] + gameEvent.Value;
 			}
@@ -562,7 +565,7 @@ namespace GameSparks.Backend {
 				["experienceRewardJSON"] = new JObject {
 					["rewards"] = new JArray(new JObject { ["expCount"] = experience, ["reason"] = "place" })
 				}.ToString(Newtonsoft.Json.Formatting.None),
-				["killedCharacterTypes"] = new JArray(Enumerable.Repeat(0, characterTypes)),
+				["killedCharacterTypes"] = new JArray(Enumerable.Range(0, characterTypes).Select(i => (int?)match["killedCharacterTypes"]?[i.ToString()] ?? 0)),
 				["characterCards"] = new JArray(Enumerable.Range(0, characterTypes).Select(i => Good("Character" + i))),
 				["place"] = place,
 				["killsCount"] = kills,

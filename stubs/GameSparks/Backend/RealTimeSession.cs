@@ -1,8 +1,9 @@
 // Stand-in for the game's real-time match server: the session of the match the lobby backend found, in-process. The local
 // player plays alone against the bots its client runs. The session answers what the client waits for (Init, Sync), and at
 // its tick sends the player's state (ClientState) computed from what the client reported: hits, medkits, armor, kills, the
-// bots' deaths, mines, the zone; it knocks the player down, tells the deaths (DeathLog) and the kills' game events, and ends the
-// match when the player dies, is the last alive or leaves; not the game's server code.
+// bots' deaths, mines, the zone; it knocks the player down, tells the deaths (DeathLog) and the kills' game events, counts the
+// client's game events and the kinds of the player's kills for the lobby, and ends the match when the player dies, is the last
+// alive or leaves; not the game's server code.
 using System.Collections.Generic;
 using System.Linq;
 using GameSparks.RT;
@@ -15,15 +16,13 @@ namespace GameSparks.Backend {
 		internal const int PlayerPeerId = 1;
 		const int ServerPeerId = 0;
 		const int InitKind = 1, ClientStateKind = 3, AvatarStateKind = 5, AvatarHitKind = 6, DeathLogKind = 7, GiveArmorKind = 8,
-			MedkitKind = 40, MineKind = 43, ApplyBuffKind = 45, TurretHitKind = 46, BotHitKind = 61, BotDeathLogKind = 64,
-			FinishingHitKind = 66, GameEventKind = 88, SyncKind = 99;
-		// Players and bots a match holds (the client's Settings.totalPlayerCount, the count a match is filled to).
-		const int MatchSize = 50;
+			ResourcePickUpKind = 31, MedkitKind = 40, MineKind = 43, ApplyBuffKind = 45, TurretHitKind = 46, BotHitKind = 61,
+			BotDeathLogKind = 64, FinishingHitKind = 66, GameEventKind = 88, SyncKind = 99;
 		const float TickSeconds = 0.1f;
 		// The game's BuffType.KneeStateRegen and DamageSource.Zone.
 		const int KneeStateRegen = 13, ZoneDamageSource = -1;
-		// A knocked-down player has this much health left, and stands up with KneeStandHealth unless finished first.
-		const int KneeHealth = 50, KneeStandHealth = 20;
+		// A knocked-down player (with the knock-down's health of the game's Settings, MatchRules) stands up after this long
+		// unless finished first.
 		const float KneeSeconds = 15f;
 
 		static RealTimeSession current;
@@ -37,6 +36,7 @@ namespace GameSparks.Backend {
 		// The mines the client placed, by id, with their health (a mine's starts at 1, as the client's does).
 		readonly Dictionary<int, int> mines = new Dictionary<int, int>();
 		readonly ZoneRules zoneRules = Resources.Load<ZoneRules>("Settings");
+		readonly MatchRules rules = Resources.Load<MatchRules>("Settings");
 		bool passivesReceived;
 		bool over;
 		int packetCount;
@@ -65,7 +65,7 @@ namespace GameSparks.Backend {
 
 		internal int LocalPeerId => PlayerPeerId;
 
-		int BotCount => MatchSize - 1;
+		int BotCount => rules.totalPlayerCount - 1;
 
 		int BotsAlive => BotCount - botsDead;
 
@@ -95,9 +95,6 @@ namespace GameSparks.Backend {
 			switch (kind) {
 				case InitKind:
 					SendInit();
-					break;
-				case ResourcePickUpKind:
-					RecordResourcePickUp(ClientPacketReader.ReadBody(buffer, length));
 					break;
 				case SyncKind:
 					SendSync(body.TryGetValue(1, out object t) && t is float f ? f : 0f);
@@ -131,6 +128,17 @@ namespace GameSparks.Backend {
 				case ApplyBuffKind:
 					serials.Add(Int(1));
 					break;
+				case ResourcePickUpKind:
+					if (serials.Add(Int(2))) RecordResourcePickUp(Int(1));
+					break;
+				case GameEventKind:
+					// The client's match events so far (their count, then each one's id and count), by the lobby's names of those it counts.
+					var events = (JObject)(match["gameEvents"] ?? (match["gameEvents"] = new JObject()));
+					for (uint field = 2; field < 2 + 2 * Int(1); field += 2) {
+						string name = (string)LobbyBackend.Config["gameEventNames"][Int(field).ToString()];
+						if (name != null) events[name] = Int(field + 1);
+					}
+					break;
 				case MineKind:
 					if (serials.Add(Int(4))) mines[Int(1)] = 1;
 					break;
@@ -145,7 +153,7 @@ namespace GameSparks.Backend {
 					int id = Int(1), first = id - (body.Count - 1) / 4;
 					for (int i = botDeathLogAck; i < id; i++) {
 						uint field = (uint)(2 + (i - first) * 4);
-						BotDied(Int(field), Int(field + 1));
+						BotDied(Int(field), Int(field + 1), Int(field + 2));
 					}
 					botDeathLogAck = Mathf.Max(botDeathLogAck, id);
 					break;
@@ -169,7 +177,7 @@ namespace GameSparks.Backend {
 				Die(killer);
 				return;
 			}
-			health = KneeHealth;
+			health = Mathf.Abs(rules.kneeStateSettings.deathHealth);
 			kneeEnd = Time.unscaledTime + KneeSeconds;
 		}
 
@@ -180,10 +188,12 @@ namespace GameSparks.Backend {
 			End(BotsAlive + 1);
 		}
 
-		void BotDied(int killer, int victim) {
+		void BotDied(int killer, int victim, int characterType) {
 			botsDead++;
 			if (killer == PlayerPeerId) {
 				kills++;
+				var killed = (JObject)(match["killedCharacterTypes"] ?? (match["killedCharacterTypes"] = new JObject()));
+				killed[characterType.ToString()] = ((int?)killed[characterType.ToString()] ?? 0) + 1;
 				// The lobby's game event of a kill, which its quests count.
 				SendGameEvent("kill", 1);
 			}
@@ -222,7 +232,7 @@ namespace GameSparks.Backend {
 			}
 			if (!over && Knocked && now >= kneeEnd) {
 				kneeEnd = 0;
-				health = KneeStandHealth;
+				health = rules.kneeStateSettings.kneeStateMaxHealth;
 			}
 			SendClientState();
 		}
@@ -289,14 +299,10 @@ namespace GameSparks.Backend {
 
 		// ResourcePickUp (amount << 16 | item id, then the packet's serial, repeated): each serial counted once into the match's
 		// "resources" by item id, which the lobby gives the character at the match's end.
-		const int ResourcePickUpKind = 31;
-		readonly HashSet<long> pickUpSerials = new HashSet<long>();
-
-		void RecordResourcePickUp(Dictionary<uint, object> body) {
-			if (body == null || !body.TryGetValue(1, out object value) || !body.TryGetValue(2, out object serial) || !pickUpSerials.Add((long)serial)) return;
+		void RecordResourcePickUp(int value) {
 			var resources = (JObject)(match["resources"] ?? (match["resources"] = new JObject()));
-			string item = ((long)value & 0xFFFF).ToString();
-			resources[item] = ((int?)resources[item] ?? 0) + (int)((long)value >> 16);
+			string item = (value & 0xFFFF).ToString();
+			resources[item] = ((int?)resources[item] ?? 0) + (value >> 16);
 		}
 	}
 }
