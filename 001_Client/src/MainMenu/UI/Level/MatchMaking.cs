@@ -18,6 +18,7 @@ namespace Client.MainMenu.UI.Level
         }
 
         private const string matchShortCodePrefix = "Match";
+        private const string tutorialShortCodePrefix = "Tutorial";
 
         private readonly MainMenuManager mainMenuManager;
 
@@ -33,15 +34,17 @@ namespace Client.MainMenu.UI.Level
         }
 
         /// <summary>
-        /// The short code ends with the zero-based map index. One search at a time: while one runs
-        /// or its match loads, Play does nothing, as the play button is then not interactable.
+        /// The short code ends with the zero-based map index; a player's first three matches are
+        /// tutorial ones. One search at a time: while one runs or its match loads, Play does
+        /// nothing, as the play button is then not interactable.
         /// </summary>
         internal void Play(int mapIndex)
         {
             if (!MatchMakingAllowed)
                 return;
             allowLoadGame = false;
-            mainMenuManager.lobbyNetwork.StartMatchMaking(matchShortCodePrefix + mapIndex, location);
+            string prefix = mainMenuManager.lobbyNetwork.PlayedMatchCount < 3 ? tutorialShortCodePrefix : matchShortCodePrefix;
+            mainMenuManager.lobbyNetwork.StartMatchMaking(prefix + mapIndex, location);
             State = FakeState.Search;
         }
 
