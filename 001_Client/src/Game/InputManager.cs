@@ -72,7 +72,7 @@ namespace Client.Game
 					}
 					// The local avatar aims where it is turned, as the others' shots go along their wish direction.
 					avatar.ShotDirection = avatar.WishDirection;
-					if (Input.GetKeyDown(KeyCode.R) && avatar.CanReload)
+					if (Input.GetKeyDown(KeyCode.R) && avatar.Equipment.PeekItem(EquipmentSlotType.PrimaryWeapon) >= 0)
 					{
 						avatar.ReloadWeapon();
 					}
