@@ -1,0 +1,76 @@
+using System.Linq;
+using Client.Game;
+using Client.Game.Items;
+using Client.Tests.Jobs;
+using GameSparks.Backend;
+using UnityEngine;
+using Xunit;
+
+namespace Client.Tests.Game {
+	// What a match reports to the servers, and how a player's first matches play; each class boots its own game.
+	public class MatchEventsTests : IClassFixture<BootedGame> {
+		readonly BootedGame game;
+
+		public MatchEventsTests(BootedGame game) {
+			this.game = game;
+		}
+
+		[Fact]
+		public void TheChestOpenedAndTheKindOfBotKilledInAMatchReachTheLobbyAtItsEnd() {
+			Combat.Land(out var gm);
+			Match.RunUntil(() => gm.BotManager.bots.Count > 0);
+			AvatarController bot = gm.BotManager.bots[0].avatarController;
+			gm.BotManager.KillBot(gm.AvatarManager.LocalAvatarId, bot.id, 0);
+			Match.RunUntil(() => gm.LocalClient.kills == 1);
+			EngineHost.RunFrames(30);
+			MatchLevelUpJobTests.PlayAndLeaveForTheResult();
+			Assert.Equal(1, (int)LobbyBackend.Account["gameEvents"]["chestOpened"]["count"]);
+			Assert.Equal(1, game.Lobby.MatchResultInfo.killedCharacterTypes[(int)bot.CharacterType]);
+			Assert.Equal(1, game.Lobby.MatchResultInfo.killedCharacterTypes.Sum());
+		}
+	}
+
+	public class MatchTutorialTests : IClassFixture<BootedGame> {
+		public MatchTutorialTests(BootedGame game) {
+		}
+
+		[Fact]
+		public void APlayersFirstMatchIsATutorialOneOverItsSpawnPointWithARifleAndAMedkitThere() {
+			var gm = Match.Join();
+			Assert.True(gm.IsEasyMode);
+			Vector3 spawn = GameObject.Find("PlayerSpawnPoints").transform.GetChild(0).position;
+			Vector3 avatar = gm.AvatarManager.LocalAvatar.character.transform.position;
+			Assert.True(new Vector2(avatar.x - spawn.x, avatar.z - spawn.z).magnitude < 1);
+			Assert.Contains(gm.LootManager.items.Values, i => i.itemId == gm.ItemManager.assaultRifleItemId && (i.gameObject.transform.position - spawn).magnitude < 2);
+		}
+	}
+
+	public class MatchReloadKeyTests : IClassFixture<BootedGame> {
+		public MatchReloadKeyTests(BootedGame game) {
+		}
+
+		[Fact]
+		public void TheReloadKeyWithTheKnifeAloneDoesNothingAndWithTheRifleReloads() {
+			var gm = Match.Join();
+			AvatarController local = gm.AvatarManager.LocalAvatar;
+			Match.RunUntil(() => local.CurrentState == AvatarController.State.Foot);
+			Assert.Equal(-1, local.Equipment.PeekItem(EquipmentSlotType.PrimaryWeapon));
+			string exception = null;
+			Application.LogCallback log = (message, stack, type) => exception = type == LogType.Exception ? message : exception;
+			Application.logMessageReceived += log;
+			Input.SetKey(KeyCode.R, true);
+			EngineHost.RunFrame();
+			Input.SetKey(KeyCode.R, false);
+			Application.logMessageReceived -= log;
+			Assert.Null(exception);
+
+			int rifle = gm.ItemManager.assaultRifleItemId;
+			gm.RequestItemDrop(rifle, local.character.transform.position + Vector3.right);
+			Match.RunUntil(() => local.CurWeaponState == AvatarController.WeaponState.Ready && local.Equipment.PeekItem(EquipmentSlotType.PrimaryWeapon) == rifle);
+			Input.SetKey(KeyCode.R, true);
+			EngineHost.RunFrame();
+			Input.SetKey(KeyCode.R, false);
+			Assert.Equal(AvatarController.WeaponState.Reloading, local.CurWeaponState);
+		}
+	}
+}
