@@ -553,6 +553,9 @@ namespace GameSparks.Backend {
 				tournament["score"] = (int)tournament["score"] + kills * (int)weights[0] + wins * (int)weights[1];
 			}
 			TripHome(match);
+			// A character's cards count the kills of its kind (the result's kills card shows them less this match's).
+			var killed = (JObject)match["killedCharacterTypes"] ?? new JObject();
+			foreach (var kind in killed) AddGood("Character" + kind.Key, (int)kind.Value);
 			int characterTypes = ((JArray)config["characterLevelMap"]).Count;
 			var data = new JObject {
 				["matchId"] = match["matchId"],
@@ -565,7 +568,7 @@ namespace GameSparks.Backend {
 				["experienceRewardJSON"] = new JObject {
 					["rewards"] = new JArray(new JObject { ["expCount"] = experience, ["reason"] = "place" })
 				}.ToString(Newtonsoft.Json.Formatting.None),
-				["killedCharacterTypes"] = new JArray(Enumerable.Range(0, characterTypes).Select(i => (int?)match["killedCharacterTypes"]?[i.ToString()] ?? 0)),
+				["killedCharacterTypes"] = new JArray(Enumerable.Range(0, characterTypes).Select(i => (int?)killed[i.ToString()] ?? 0)),
 				["characterCards"] = new JArray(Enumerable.Range(0, characterTypes).Select(i => Good("Character" + i))),
 				["place"] = place,
 				["killsCount"] = kills,

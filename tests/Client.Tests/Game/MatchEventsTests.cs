@@ -2,6 +2,7 @@ using System.Linq;
 using Client.Game;
 using Client.Game.Items;
 using Client.Tests.Jobs;
+using Client.UI;
 using GameSparks.Backend;
 using UnityEngine;
 using Xunit;
@@ -9,24 +10,20 @@ using Xunit;
 namespace Client.Tests.Game {
 	// What a match reports to the servers, and how a player's first matches play; each class boots its own game.
 	public class MatchEventsTests : IClassFixture<BootedGame> {
-		readonly BootedGame game;
-
 		public MatchEventsTests(BootedGame game) {
-			this.game = game;
 		}
 
 		[Fact]
-		public void TheChestOpenedAndTheKindOfBotKilledInAMatchReachTheLobbyAtItsEnd() {
+		public void TheChestOpenedAndTheKindOfBotKilledInAMatchReachTheLobbyAtItsEndAndTheResultsKillsCard() {
 			Combat.Land(out var gm);
 			Match.RunUntil(() => gm.BotManager.bots.Count > 0);
 			AvatarController bot = gm.BotManager.bots[0].avatarController;
 			gm.BotManager.KillBot(gm.AvatarManager.LocalAvatarId, bot.id, 0);
 			Match.RunUntil(() => gm.LocalClient.kills == 1);
-			EngineHost.RunFrames(30);
 			MatchLevelUpJobTests.PlayAndLeaveForTheResult();
 			Assert.Equal(1, (int)LobbyBackend.Account["gameEvents"]["chestOpened"]["count"]);
-			Assert.Equal(1, game.Lobby.MatchResultInfo.killedCharacterTypes[(int)bot.CharacterType]);
-			Assert.Equal(1, game.Lobby.MatchResultInfo.killedCharacterTypes.Sum());
+			// The result's kills card shows the kind killed.
+			Match.RunUntil(() => MenuSkillJobsTests.At("MatchResultView/WindowBg/KillsCard/characterKillView" + (int)bot.CharacterType + "/killCountObj")?.GetComponent<ITextMeshProUGUIAdapter>()?.Text == "+1");
 		}
 	}
 
