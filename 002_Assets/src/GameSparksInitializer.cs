@@ -111,7 +111,7 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
                 var info = virtualGoodsInfo.GetVirtualGoodInfo(passive.Code);
 
                 passive.SetOwnerProfileId(localProfile.id);
-                passive.cost = info.hardCurrencyCost;
+                passive.cost = info.softCurrencyCost;
                 passive.count = info.possessionAmount;
                 passive.SavePossessionInfo(passive.count, false);
 
