@@ -76,7 +76,7 @@ namespace Client.MainMenu.UI.EnergyDrinks
 			quantityLabel.Text = vGood.possessionAmount.ToString();
 			energyAmountLabel.Text = LocalizationManager.GetLocalizedValue(vGood.name + "Amount");
 
-			costLabel.Text = vGood.softCurrencyCost.ToString();
+			costLabel.Text = vGood.hardCurrencyCost.ToString();
 			icon.DownloadIcon(iconsPath + vGood.name);
 
 			UpdateTimer();
