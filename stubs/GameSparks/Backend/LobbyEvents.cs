@@ -476,18 +476,19 @@ namespace GameSparks.Backend {
 			if (resources.Any(r => LobbyBackend.Good(r.Name) < (int)r.Value)) return Result(false);
 			foreach (var r in resources) LobbyBackend.AddGood(r.Name, -(int)r.Value);
 			craft["result"] = name;
-			craft["finishTimestamp"] = LobbyBackend.Now() + (long)recipe["duration"];
+			// A second past the duration, as the client counts the finish it shows (GameSparksInitializer.StartCraft).
+			craft["finishTimestamp"] = LobbyBackend.Now() + (long)recipe["duration"] + 1000;
 			return Result(true);
 		}
 
-		// A craft not yet finished can be finished at once for gold: speedUpCost a started minute left.
+		// A craft not yet finished can be finished at once for gold: speedUpCost a minute left, rounded up, as the client's label counts it.
 		static GSData ReceiveCraftingResult(GSData request) {
 			var craft = Account["craft"];
 			if (craft["result"].Type == JTokenType.Null) return Result(false);
 			long left = (long)craft["finishTimestamp"] - LobbyBackend.Now();
 			if (left > 0) {
 				if (request.GetInt("speedUp") != 1) return Result(false);
-				int gold = (int)Math.Ceiling(left / 60000.0) * (int)Config["craft"]["speedUpCost"];
+				int gold = (int)Math.Ceiling((int)Config["craft"]["speedUpCost"] * left / 60000.0);
 				if (LobbyBackend.Currency("Gold") < gold) return Result(false);
 				LobbyBackend.AddCurrency("Gold", -gold);
 			}
