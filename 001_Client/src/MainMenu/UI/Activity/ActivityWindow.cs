@@ -12,8 +12,8 @@ namespace Client.MainMenu.UI.Activity
     /// <summary>
     /// Window of daily quests and the season (battle pass). It keeps the player's quest and
     /// season data for the small tiles of the main screen too, lists the running quests with
-    /// their progress, and claims finished quests, the quest chests and season rewards that are
-    /// reached; the battle pass is bought through the store.
+    /// their progress, shows the season's tier and tokens, and claims finished quests, the quest
+    /// chests and season rewards that are reached; the battle pass is bought through the store.
     /// </summary>
     internal sealed class ActivityWindow : MenuView
     {
@@ -39,6 +39,8 @@ namespace Client.MainMenu.UI.Activity
         private readonly List<Transform> questItems = new List<Transform>();
         private readonly ITextMeshProUGUIAdapter dailyActivityPointsText;
         private readonly ITextMeshProUGUIAdapter weeklyActivityPointsText;
+        private readonly ITextMeshProUGUIAdapter tierText;
+        private readonly ITextMeshProUGUIAdapter battleTokensText;
 
         private TabType tab = TabType.Quest;
         private bool questDataRequested;
@@ -92,6 +94,8 @@ namespace Client.MainMenu.UI.Activity
             questTemplate.gameObject.SetActive(false);
             dailyActivityPointsText = questTab.transform.Find<ITextMeshProUGUIAdapter>("DailyActivityPoints");
             weeklyActivityPointsText = questTab.transform.Find<ITextMeshProUGUIAdapter>("WeeklyActivityPoints");
+            tierText = seasonTab.transform.Find<ITextMeshProUGUIAdapter>("Tier");
+            battleTokensText = seasonTab.transform.Find<ITextMeshProUGUIAdapter>("BattleTokens");
             SetTab(tab);
         }
 
@@ -306,6 +310,8 @@ namespace Client.MainMenu.UI.Activity
                 receivedBasicPassRewardTierCount = response.receivedBasicPassRewardTierCount;
                 receivedBattlePassRewardTierCount = response.receivedBattlePassRewardTierCount;
                 isBattlePassReceived = response.isBattlePassReceived;
+                tierText.Text = (CurrentTier + 1).ToString();
+                battleTokensText.Text = BattleTokens + "/" + tokensPerTier;
             });
         }
 
