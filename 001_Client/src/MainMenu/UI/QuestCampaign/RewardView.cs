@@ -137,6 +137,10 @@ namespace Client.MainMenu.UI.QuestCampaign
                 obj.gameObject.SetActive(false);
                 obj.transform.SetParent(transform, false);
             };
+
+            // A view copied from a card that showed a reward holds that reward's items: they are pooled for reuse.
+            foreach (var item in layout.GetComponentsInChildren<RewardItemView>())
+                storage.AddObjToPool(item);
         }
     }
 }
