@@ -319,12 +319,17 @@ namespace GameSparks.Backend {
 			return UpgradeAnswer();
 		}
 
-		// Unlocking "<specialization><n>" opens that specialization for the character.
+		// An unlock costs the character's cards the client shows for its next level (characterLevelMap's cardsToUnlock at the
+		// count unlocked so far), refused when short. Unlocking "<specialization><n>" opens that specialization for the character.
 		static GSData UnlockUpgradeItem(GSData request) {
 			var data = UpgradeData(request);
 			string name = request.GetString("name") ?? "";
+			int character = request.GetInt("characterType") ?? 0;
 			var unlocked = (JArray)data["unlockedItems"];
 			if (unlocked.Any(i => (string)i == name)) return LobbyBackend.Error("name", "ALREADY_UNLOCKED");
+			int? cost = (int?)Config["characterLevelMap"][character]["cardsToUnlock"].ElementAtOrDefault(unlocked.Count);
+			if (cost == null || LobbyBackend.Good("Character" + character) < cost) return LobbyBackend.Error("error", "INSUFFICIENT_CARDS");
+			LobbyBackend.AddGood("Character" + character, -cost.Value);
 			unlocked.Add(name);
 			string specialization = name.TrimEnd("0123456789".ToCharArray());
 			bool isSpecialization = Config["customizationList"].Any(c => (string)c["name"] == specialization && c["props"]["characterType"] != null);

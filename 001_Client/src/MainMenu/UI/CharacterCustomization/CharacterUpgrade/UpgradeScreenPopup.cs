@@ -108,7 +108,7 @@ namespace Client.MainMenu.UI.CharacterCustomization.CharacterUpgrade
                 {
                     if (unit.GetIsUnlocked() == false)
                     {
-                        equipButton.GetComponentInChildren<Client.UI.ITextMeshProUGUIAdapter>().Text = LocalizationManager.GetLocalizedValue("UpgradeTreeUnavailable");
+                        equipButton.GetComponentInChildren<Client.UI.ITextMeshProUGUIAdapter>(true).Text = LocalizationManager.GetLocalizedValue("UpgradeTreeUnavailable");
                     }
                     else
                     {
