@@ -180,7 +180,7 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
     }
 
     /// <summary>
-    /// Equips the item at once; the server's customization replaces it when it answers.
+    /// Equips the item at once; the server's customization (and, for a skin, its specialization's) replaces it when it answers.
     /// </summary>
     public void SetCharCustomizationItem(CharacterType characterType, CustomizationItemData item, Action<SetCharCustomizationItemResponse> callback)
     {
@@ -206,6 +206,7 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
                 else
                 {
                     SetCharCustomizationInfo(resp.ScriptData);
+                    SetCharacterUpgradeData(resp.ScriptData);
                 }
                 callback?.Invoke(response);
             });

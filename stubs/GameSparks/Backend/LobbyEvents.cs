@@ -551,7 +551,8 @@ namespace GameSparks.Backend {
 			return LobbyBackend.Script(sd);
 		}
 
-		// Items are listed per character in ItemType order; only an item the account holds can be put on.
+		// Items are listed per character in ItemType order; only an item the account holds can be put on. A skin (ItemType 3)
+		// is also the skin of the character's specialization, where the client reads it.
 		static GSData SetCharCustomizationItem(GSData request) {
 			var characters = (JArray)Account["charactersCustomization"]["data"]["characters"];
 			int character = request.GetInt("characterType") ?? -1, itemType = request.GetInt("itemType") ?? -1;
@@ -561,7 +562,9 @@ namespace GameSparks.Backend {
 			if (itemType < 0 || itemType >= items.Count) return LobbyBackend.Error("itemType", "INVALID");
 			if (LobbyBackend.Good(name) < 1) return LobbyBackend.Error("name", "NOT_OWNED");
 			items[itemType] = name;
-			return LobbyBackend.Script(new JObject { ["charactersCustomization"] = Account["charactersCustomization"].ToString(Newtonsoft.Json.Formatting.None) });
+			var data = UpgradeData(request);
+			if (itemType == 3) data["specializations"][(string)data["specialization"]]["skin"] = name;
+			return UpgradeAnswer(sd => sd["charactersCustomization"] = Account["charactersCustomization"].ToString(Newtonsoft.Json.Formatting.None));
 		}
 
 		// A VIP item used up adds its minutes to the VIP status, from its end or, when it has run out, from now.
