@@ -319,12 +319,17 @@ namespace GameSparks.Backend {
 			return UpgradeAnswer();
 		}
 
-		// Unlocking "<specialization><n>" opens that specialization for the character.
+		// An unlock costs the character's cards the client shows for its next level (characterLevelMap's cardsToUnlock at the
+		// count unlocked so far), refused when short. Unlocking "<specialization><n>" opens that specialization for the character.
 		static GSData UnlockUpgradeItem(GSData request) {
 			var data = UpgradeData(request);
 			string name = request.GetString("name") ?? "";
+			int character = request.GetInt("characterType") ?? 0;
 			var unlocked = (JArray)data["unlockedItems"];
 			if (unlocked.Any(i => (string)i == name)) return LobbyBackend.Error("name", "ALREADY_UNLOCKED");
+			int? cost = (int?)Config["characterLevelMap"][character]["cardsToUnlock"].ElementAtOrDefault(unlocked.Count);
+			if (cost == null || LobbyBackend.Good("Character" + character) < cost) return LobbyBackend.Error("error", "INSUFFICIENT_CARDS");
+			LobbyBackend.AddGood("Character" + character, -cost.Value);
 			unlocked.Add(name);
 			string specialization = name.TrimEnd("0123456789".ToCharArray());
 			bool isSpecialization = Config["customizationList"].Any(c => (string)c["name"] == specialization && c["props"]["characterType"] != null);
@@ -547,7 +552,8 @@ namespace GameSparks.Backend {
 			return LobbyBackend.Script(sd);
 		}
 
-		// Items are listed per character in ItemType order; only an item the account holds can be put on.
+		// Items are listed per character in ItemType order; only an item the account holds can be put on. A skin (ItemType 3)
+		// is also the skin of the character's specialization, where the client reads it.
 		static GSData SetCharCustomizationItem(GSData request) {
 			var characters = (JArray)Account["charactersCustomization"]["data"]["characters"];
 			int character = request.GetInt("characterType") ?? -1, itemType = request.GetInt("itemType") ?? -1;
@@ -557,7 +563,9 @@ namespace GameSparks.Backend {
 			if (itemType < 0 || itemType >= items.Count) return LobbyBackend.Error("itemType", "INVALID");
 			if (LobbyBackend.Good(name) < 1) return LobbyBackend.Error("name", "NOT_OWNED");
 			items[itemType] = name;
-			return LobbyBackend.Script(new JObject { ["charactersCustomization"] = Account["charactersCustomization"].ToString(Newtonsoft.Json.Formatting.None) });
+			var data = UpgradeData(request);
+			if (itemType == 3) data["specializations"][(string)data["specialization"]]["skin"] = name;
+			return UpgradeAnswer(sd => sd["charactersCustomization"] = Account["charactersCustomization"].ToString(Newtonsoft.Json.Formatting.None));
 		}
 
 		// A VIP item used up adds its minutes to the VIP status, from its end or, when it has run out, from now.
