@@ -44,8 +44,14 @@ namespace Client.Game
 			foreach (KeyValuePair<int, NetworkData> data in networkData)
 			{
 				Vehicle.Vehicle vehicle = gameManager.VehicleManager.GetVehicle(data.Key);
-				if (vehicle == null || vehicle.Destroyed || (localAvatar != null && vehicle.DriverId == localAvatar.id))
+				if (vehicle == null || vehicle.Destroyed)
 				{
+					continue;
+				}
+				// Where the local driver takes it is its place, where it stays once left.
+				if (localAvatar != null && vehicle.DriverId == localAvatar.id)
+				{
+					UpdateNotControlledVehicleNetworkData(data.Key, vehicle.gameObject.transform.position, vehicle.gameObject.transform.rotation, Vector3.zero);
 					continue;
 				}
 				// The reported place moves on with the reported speed until the next report.
