@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using System.Linq;
+using Client.Game;
+using Client.Game.Trajectories;
+using Client.Game.Zone;
+using Client.Tests.Jobs;
+using UnityEngine;
+using Xunit;
+
+namespace Client.Tests.Game {
+	// The match's world around the player: the zone, a bot's roll, a vehicle left, a dead avatar's chest.
+	public class MatchZoneTests : IClassFixture<MatchInPlay> {
+		public MatchZoneTests(MatchInPlay match) {
+		}
+
+		[Fact]
+		public void TheZoneClosesWithinTheMapAndAPlayerLeftOutsideItLosesHealth() {
+			var gm = Match.Current;
+			Boot.Program.Tap("LandingCanvas(Clone)/LandingScreen/DropButton/Button");
+			Match.RunUntil(() => gm.AvatarManager.LocalAvatar?.CurrentState == AvatarController.State.Foot);
+			AvatarController local = gm.AvatarManager.LocalAvatar;
+			local.character.transform.position = new Vector3(190f, 0f, 190f);
+			EngineHost.RunFrames(2700);
+			Match.RunUntil(() => gm.ZoneInfoProcessor.GetZoneInfo(0f).curZone.radius < 141f);
+			Match.RunUntil(() => local.Health < local.MaxHealth);
+		}
+	}
+
+	public class MatchWorldTests : IClassFixture<MatchInPlay> {
+		readonly MultiplayerGameManager gm;
+
+		// Each job starts with the player on the ground beside the landing's vehicle (dropped from the plane at once, the first time).
+		public MatchWorldTests(MatchInPlay match) {
+			gm = (MultiplayerGameManager)match.Manager;
+			Boot.Program.Tap("LandingCanvas(Clone)/LandingScreen/DropButton/Button");
+			Match.RunUntil(() => gm.AvatarManager.LocalAvatar?.CurrentState == AvatarController.State.Foot);
+			EngineHost.RunFrames(60);
+		}
+
+		[Fact]
+		public void ABotsRollCarriesItAndLeavesItAlive() {
+			AvatarController bot = Combat.Bot(gm, 3f, -1);
+			var roll = new BulletTrajectory { startPosition = bot.character.transform.position, direction = -gm.CameraController.DirectionHorizontal, distance = 4f };
+			gm.grenadeManager.Launch(roll, gm.ItemManager.RollItemId, bot.id);
+			Match.RunUntil(() => bot.CurrentState == AvatarController.State.Roll);
+			Match.RunUntil(() => bot.CurrentState != AvatarController.State.Roll);
+			EngineHost.RunFrame();
+			Assert.Equal(AvatarController.State.Foot, bot.CurrentState);
+		}
+
+		[Fact]
+		public void AVehicleLeftByThePlayerStaysWhereItWasDriven() {
+			AvatarController local = gm.AvatarManager.LocalAvatar;
+			Client.Game.Vehicle.Vehicle vehicle = gm.VehicleManager.GetVehicle(1);
+			Vector3 spawn = vehicle.gameObject.transform.position;
+			local.TryEnterInNearestVehicle();
+			Assert.Equal(AvatarController.State.InVehicle, local.CurrentState);
+			Input.SetAxis("Vertical", 1f);
+			EngineHost.RunFrames(30);
+			Input.SetAxis("Vertical", 0f);
+			local.LeaveFromVehicle();
+			EngineHost.RunFrame();
+			Vector3 left = vehicle.gameObject.transform.position;
+			EngineHost.RunFrames(30);
+			Assert.True((left - spawn).magnitude > 1f);
+			Assert.True((vehicle.gameObject.transform.position - left).magnitude < 0.5f);
+		}
+
+		[Fact]
+		public void ADeadAvatarsChestHasItsLoot() {
+			AvatarController local = gm.AvatarManager.LocalAvatar;
+			var errors = new List<string>();
+			Application.LogCallback log = (message, stackTrace, type) => errors.Add(message);
+			Application.logMessageReceived += log;
+			int chest = gm.RequestChestDrop(0, local.character.transform.position + local.character.transform.forward, -1, -1);
+			Match.RunUntil(() => gm.ChestManager.openChests.Any(c => c.Id == chest));
+			Application.logMessageReceived -= log;
+			Assert.DoesNotContain(errors, message => message.StartsWith("No items can drop"));
+		}
+	}
+}
