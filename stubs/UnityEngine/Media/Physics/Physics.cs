@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Physics): rays, lines, swept spheres and overlaps tested against the enabled colliders on active objects, by layer mask; simulates nothing; not Unity's code.
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine {
 	public static class Physics {
@@ -87,14 +86,8 @@ namespace UnityEngine {
 		}
 
 		static void SendTrigger(GameObject target, Collider other, string message) {
-			foreach (MonoBehaviour b in target.GetComponents<MonoBehaviour>()) {
-				MethodInfo m = b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(Collider) }, null);
-				try {
-					m?.Invoke(b, new object[] { other });
-				} catch (TargetInvocationException e) {
-					Debug.LogException(e.InnerException ?? e, b);
-				}
-			}
+			foreach (MonoBehaviour b in target.GetComponents<MonoBehaviour>())
+				Engine.Call(b, MessageTable.Find(b.GetType(), message, typeof(Collider)), other);
 		}
 
 		// The nearest collider that a sphere of `radius` (0 for a ray) meets moving from origin along direction within maxDistance.
