@@ -1651,8 +1651,7 @@ namespace Client.Game
 			cameraDirection.Normalize();
 			for (int i = 0; i < amountTargets; ++i) {
 				Collider connected = PhysicsUtility.castColliderBuffer[i];
-				// Targets collected at swing start are kept. A collider is added only once, so it
-				// takes at most one hit per swing.
+				// A collider is added only once, so it takes at most one hit per swing.
 				if (savedMeleeHitColliders.Contains(connected)) {
 					continue;
 				}
@@ -1691,8 +1690,6 @@ namespace Client.Game
 				damage *= attributes.GetCalculatedValue(AttributeType.CriticalDamageModifier) * 0.01f;
 			}
 
-			// Targets are checked again on impact, so one that moved out of range or out of the
-			// cone since the swing started is spared.
 			foreach (var connected in savedMeleeHitColliders) {
 				if (connected == null) continue;
 
@@ -1751,8 +1748,7 @@ namespace Client.Game
 				primaryWeapon.PlayShot();
 				animator.PlayShot();
 				savedMeleeHitColliders.Clear();
-				SaveMeleeTargets();
-				// Nothing else lands the swing: its hit comes with it.
+				// Nothing else lands the swing: its hit comes with it, and collects its targets.
 				ProcessMeleeHit();
 				// Fire rate is in shots per minute. For example, 120 gives a 0.5 s gap.
 				nextShotTime = Time.time + 60f / attributes.GetCalculatedValue(AttributeType.WeaponFireRate);
