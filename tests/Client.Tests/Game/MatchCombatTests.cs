@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Threading;
 using Client.Game;
 using Client.Game.Items;
 using Client.MonoBehaviours;
@@ -7,24 +6,18 @@ using Client.Tests.Jobs;
 using Client.UI;
 using UnityEngine;
 using Xunit;
+using static Client.Tests.TestGame;
 
 namespace Client.Tests.Game {
 	// Fights on the ground: shots and knives strike the avatars' hit colliders, and the real-time stand-in counts what they report.
 	static class Combat {
 		// Joins a match from the world map, drops from the plane at once (over the landing) and waits until the player stands on the ground.
 		internal static AvatarController Land(out MultiplayerGameManager gm) {
-			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
-			for (int i = 0; i < 450 && Main.CurrentState != Main.State.Game; i++) {
-				Thread.Sleep((int)(EngineHost.FrameStep * 1000));
-				EngineHost.RunFrame();
-			}
-			EngineHost.RunFrames(30);
+			var match = gm = JoinFromWorldMap();
 			Boot.Program.Tap("LandingCanvas(Clone)/LandingScreen/DropButton/Button");
-			gm = (MultiplayerGameManager)Match.Current;
-			var match = gm;
-			Match.RunUntil(() => match.AvatarManager.LocalAvatar?.CurrentState == AvatarController.State.Foot);
+			RunUntil(() => match.AvatarManager.LocalAvatar?.CurrentState == AvatarController.State.Foot);
 			// The chest beside the landing, between the player and the camera's direction, opens (5 s standing still).
-			Match.RunUntil(() => match.ChestManager.openChests.Count > 0);
+			RunUntil(() => match.ChestManager.openChests.Count > 0);
 			return gm.AvatarManager.LocalAvatar;
 		}
 
@@ -63,14 +56,14 @@ namespace Client.Tests.Game {
 			gm.BotManager.bots.Add(new BotManager.BotController { avatarController = bot, deathProcessed = true });
 			bot.Buttons = Buttons.Fire;
 
-			Match.RunUntil(() => local.Health < local.MaxHealth);
-			Match.RunUntil(() => local.CurrentState == AvatarController.State.Knee);
-			Match.RunUntil(() => game.Lobby.MatchResultInfo != null);
+			RunUntil(() => local.Health < local.MaxHealth);
+			RunUntil(() => local.CurrentState == AvatarController.State.Knee);
+			RunUntil(() => game.Lobby.MatchResultInfo != null);
 			Assert.Equal(50, game.Lobby.MatchResultInfo.place);
 
 			Boot.Program.Tap("HUD(Clone)/MatchFinished(Clone)/ContinueButton");
-			Match.RunUntil(() => Main.CurrentState == Main.State.MainMenu);
-			Match.RunUntil(() => Score("PlaceCard") == "50" && Score("KillsCard") == "0");
+			RunUntil(() => Main.CurrentState == Main.State.MainMenu);
+			RunUntil(() => Score("PlaceCard") == "50" && Score("KillsCard") == "0");
 		}
 
 		// The score a card of the menu's match result shows.
@@ -89,18 +82,19 @@ namespace Client.Tests.Game {
 			int health = bot.Health;
 
 			Input.SetKey(KeyCode.F, true);
-			Match.RunUntil(() => bot.Health < health);
+			RunUntil(() => bot.Health < health);
 			Input.SetKey(KeyCode.F, false);
 
+			// The rifle as a pick-up gives it (MatchPlayTests shoots one picked up).
 			int rifle = gm.ItemManager.assaultRifleItemId;
-			gm.RequestItemDrop(rifle, local.character.transform.position - gm.CameraController.DirectionHorizontal);
-			Match.RunUntil(() => local.Equipment.PeekItem(EquipmentSlotType.PrimaryWeapon) == rifle);
+			local.Inventory[Settings.Instance.itemSettings.Items[rifle].baseItem] = 90;
+			gm.RequestLocalPlayerEquip(rifle);
 			// The stick, pushed up for a frame, turns the player toward the camera's direction, where the bot stands.
 			Boot.Program.Press("HUD(Clone)/Joysticks/MoveJoystick(Clone)/Area@0,50", true);
 			EngineHost.RunFrame();
 			Boot.Program.Press("HUD(Clone)/Joysticks/MoveJoystick(Clone)/Area", false);
 			Input.SetKey(KeyCode.Space, true);
-			Match.RunUntil(() => gm.LocalClient.kills == 1);
+			RunUntil(() => gm.LocalClient.kills == 1);
 			Input.SetKey(KeyCode.Space, false);
 			Assert.Equal(AvatarController.State.Dead, bot.CurrentState);
 		}

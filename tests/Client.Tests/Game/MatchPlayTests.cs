@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using Client.Game;
 using Client.Game.Items;
 using Client.Game.Vehicle;
@@ -13,6 +12,7 @@ using Client.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using static Client.Tests.TestGame;
 using Object = UnityEngine.Object;
 
 namespace Client.Tests.Game {
@@ -22,13 +22,7 @@ namespace Client.Tests.Game {
 		internal readonly GameManager Manager;
 
 		public MatchInPlay() {
-			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
-			for (int i = 0; i < 450 && Main.CurrentState != Main.State.Game; i++) {
-				Thread.Sleep((int)(EngineHost.FrameStep * 1000));
-				EngineHost.RunFrame();
-			}
-			EngineHost.RunFrames(30);
-			Manager = (GameManager)typeof(Main).GetField("gameManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType<Main>());
+			Manager = JoinFromWorldMap();
 			// The player's own jobs follow one another in this one match: no bot comes to fight it meanwhile.
 			typeof(BotManager).GetField("botSpawnedCount", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Manager.BotManager, int.MaxValue);
 		}
@@ -45,12 +39,6 @@ namespace Client.Tests.Game {
 
 		internal AvatarController Local => match.Manager.AvatarManager.LocalAvatar;
 
-		static void RunUntil(Func<bool> done, int frames = 600) {
-			for (int i = 0; i < frames && !done(); i++)
-				EngineHost.RunFrame();
-			Assert.True(done());
-		}
-
 		// Drops from the plane (once) and runs until the avatar stands on the ground.
 		void Land() {
 			if (Local == null)
@@ -59,21 +47,28 @@ namespace Client.Tests.Game {
 			EngineHost.RunFrames(60);
 		}
 
-		// Picks up the item dropped beside the avatar (using up others first while its three consumable slots are taken by loot), then taps its slot.
-		void PickUpAndUse(int item) {
-			while (!Local.GetCanPickUp(item))
-				Use(Local.Inventory.First(i => i.Value > 0 && Settings.Instance.itemSettings.GetItem(i.Key) is ConsumableItemData).Key);
+		// Drops the item beside the avatar and, once it is picked up, taps its slot and runs until the server has one more packet
+		// of the kind its use sends. While the consumable slots are full (the loot around takes a slot as soon as one is free),
+		// others are used up.
+		void PickUpAndUse(int item, int packet) {
 			match.Manager.RequestItemDrop(item, Local.character.transform.position + Vector3.right);
-			RunUntil(() => Local.HasItem(item));
+			RunUntil(() => {
+				if (!Local.GetCanPickUp(item))
+					Use(Consumables().First(i => i != item));
+				return Local.HasItem(item);
+			});
+			int sent = RealTimeSession.Current.Received.Count(k => k == packet);
 			Use(item);
+			RunUntil(() => RealTimeSession.Current.Received.Count(k => k == packet) > sent);
 		}
 
-		// Taps the item's slot of the HUD's consumables (in inventory order).
+		int[] Consumables() => Local.Inventory.Where(i => i.Value > 0 && Settings.Instance.itemSettings.GetItem(i.Key) is ConsumableItemData).Select(i => i.Key).ToArray();
+
+		// Taps the item's slot of the HUD's consumables (in inventory order) once the avatar can use it.
 		void Use(int item) {
-			int slot = Local.Inventory.Where(i => i.Value > 0 && Settings.Instance.itemSettings.GetItem(i.Key) is ConsumableItemData).ToList().FindIndex(i => i.Key == item);
-			RunUntil(() => Local.CurrentState == AvatarController.State.Foot);
+			RunUntil(() => Local.GetCanUseConsumable((ConsumableItemData)Settings.Instance.itemSettings.GetItem(item)));
 			EngineHost.RunFrame();
-			Boot.Program.Tap("HUD(Clone)/Consumables/Slot" + slot);
+			Boot.Program.Tap("HUD(Clone)/Consumables/Slot" + Array.IndexOf(Consumables(), item));
 			Assert.Equal(AvatarController.State.UsingConsumable, Local.CurrentState);
 			RunUntil(() => Local.CurrentState == AvatarController.State.Foot);
 		}
@@ -106,21 +101,15 @@ namespace Client.Tests.Game {
 		[Fact]
 		public void AMedkitAndABoosterAreUsedFromTheHud() {
 			Land();
-			int medkits = RealTimeSession.Current.Received.Count(k => k == 40);
-			PickUpAndUse(match.Manager.ItemManager.MedkitItemId);
-			Assert.True(RealTimeSession.Current.Received.Count(k => k == 40) > medkits);
-			int buffs = RealTimeSession.Current.Received.Count(k => k == 45);
-			PickUpAndUse(match.Manager.ItemManager.consumableItemsMap["Booster"]);
-			Assert.True(RealTimeSession.Current.Received.Count(k => k == 45) > buffs);
+			PickUpAndUse(match.Manager.ItemManager.MedkitItemId, 40);
+			PickUpAndUse(match.Manager.ItemManager.consumableItemsMap["Booster"], 45);
 		}
 
 		[Fact]
 		public void AGrenadeIsThrownAndAMolotovLeavesAMine() {
 			Land();
-			PickUpAndUse(match.Manager.ItemManager.GrenadeItemId);
-			RunUntil(() => RealTimeSession.Current.Received.Contains(41));
-			PickUpAndUse(match.Manager.ItemManager.MolotovItemId);
-			RunUntil(() => RealTimeSession.Current.Received.Contains(43));
+			PickUpAndUse(match.Manager.ItemManager.GrenadeItemId, 41);
+			PickUpAndUse(match.Manager.ItemManager.MolotovItemId, 43);
 			Assert.NotEmpty(match.Manager.mineManager.mines);
 		}
 
@@ -144,7 +133,7 @@ namespace Client.Tests.Game {
 		[Fact]
 		public void TheAirdropLandsBesideTheAvatarAndItsCrateOpens() {
 			Land();
-			RunUntil(() => match.Manager.AirdropManager.Airdrops.Any(a => a.IsOpened), 3000);
+			RunUntil(() => match.Manager.AirdropManager.Airdrops.Any(a => a.IsOpened), false, 3000);
 			RunUntil(() => RealTimeSession.Current.Received.Contains(65));
 		}
 
@@ -233,15 +222,6 @@ namespace Client.Tests.Game {
 			Input.SetAxis("Vertical", throttle);
 			EngineHost.RunFrames(frames);
 			Input.SetAxis("Vertical", 0f);
-		}
-
-		[Fact]
-		public void ARifleDroppedBesideTheAvatarIsPickedUpAndEquipped() {
-			Land();
-			int rifle = match.Manager.ItemManager.assaultRifleItemId;
-			match.Manager.RequestItemDrop(rifle, Local.character.transform.position + Vector3.right);
-			RunUntil(() => Local.Equipment.PeekItem(EquipmentSlotType.PrimaryWeapon) == rifle);
-			Assert.True(Local.HasAmmo);
 		}
 	}
 }

@@ -1,12 +1,11 @@
 using System;
-using System.Reflection;
-using System.Threading;
 using Client.MainMenu;
 using Client.MainMenu.UI.Activity;
 using GameSparks.Backend;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static Client.Tests.TestGame;
 using Object = UnityEngine.Object;
 
 namespace Client.Tests.Jobs {
@@ -20,24 +19,12 @@ namespace Client.Tests.Jobs {
 			Window.Show();
 		}
 
-		// Frames at the player's pace where the game times by the clock too (the world map's trips).
-		internal static void RunUntil(Func<bool> done, bool atPace = false) {
-			for (int i = 0; i < 450 && !done(); i++) {
-				if (atPace) Thread.Sleep((int)(EngineHost.FrameStep * 1000));
-				EngineHost.RunFrame();
-			}
-			Assert.True(done());
-		}
-
 		static ActivityWindow Window => Menu.activityWindow;
 
 		static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
 		static bool Interactable(string path) =>
 			Array.Exists(Object.FindObjectsOfType<UnityEngine.UI.Button>(), b => b.interactable && PathOf(b.transform) == "MainCanvas/ActivityWindow/" + path);
-
-		internal static MainMenuManager Menu =>
-			(MainMenuManager)typeof(Main).GetField("mainMenuManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType<Main>());
 
 		// The chest is then the next reward the window offers (ReceiveChestButton, as the quest tile's marker shows), and it opens to its reward.
 		[Fact]
@@ -57,7 +44,7 @@ namespace Client.Tests.Jobs {
 
 			// The chest drops and opens (its clip's events), then its reward shows.
 			int silver = (int)account["currencies"]["Silver"];
-			var rewardGroup = GameObject.Find("MainCanvas").transform.Find("RewardView").GetComponent<CanvasGroup>();
+			var rewardGroup = At("RewardView").GetComponent<CanvasGroup>();
 			Boot.Program.Tap("MainCanvas/ActivityWindow/QuestTab/ReceiveChestButton");
 			RunUntil(() => rewardGroup.blocksRaycasts);
 			Assert.Equal(silver + 50, (int)account["currencies"]["Silver"]);
@@ -107,16 +94,15 @@ namespace Client.Tests.Jobs {
 	public class SearchJobsTests : IClassFixture<BootedGame> {
 		[Fact]
 		public void ACancelledSearchFollowedByReadyFindsAndLoadsAMatch() {
-			var menu = ActivityJobsTests.Menu;
 			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
-			ActivityJobsTests.RunUntil(() => menu.matchMaking.State == Client.MainMenu.UI.Level.MatchMaking.FakeState.Search, true);
+			RunUntil(() => Menu.matchMaking.State == Client.MainMenu.UI.Level.MatchMaking.FakeState.Search, true);
 			Boot.Program.Tap("MainCanvas/WorldMapWindow/Matchmaking/CancelButton");
-			ActivityJobsTests.RunUntil(() => menu.matchMaking.MatchMakingAllowed, true);
+			RunUntil(() => Menu.matchMaking.MatchMakingAllowed, true);
 
 			// What the landing place's button on the map opens.
-			menu.ShowLandingPlacePopup(1);
+			Menu.ShowLandingPlacePopup(1);
 			Boot.Program.Tap("MainCanvas/LandingPlacePopup(Clone)/readyButton");
-			ActivityJobsTests.RunUntil(() => Main.CurrentState == Main.State.Game, true);
+			RunUntil(() => Main.CurrentState == Main.State.Game, true);
 		}
 	}
 }

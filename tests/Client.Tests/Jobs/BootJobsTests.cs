@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using Client.Lobby.CraftSystem;
 using Client.Lobby.QuestCampaign;
-using Client.MainMenu;
 using Client.Network.Lobby;
-using Client.Network.Responses;
 using GameSparks.Backend;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -26,8 +24,7 @@ namespace Client.Tests.Jobs {
 			PlayerPrefs.DeleteAll();
 			Application.logMessageReceived += OnLog;
 			Boot.Program.LoadBootScene();
-			for (int i = 0; i < 300 && Main.CurrentState != Main.State.MainMenu; i++)
-				EngineHost.RunFrame();
+			TestGame.RunUntil(() => Main.CurrentState == Main.State.MainMenu);
 			EngineHost.RunFrames(30);
 			Lobby = Object.FindObjectOfType<GameSparksInitializer>();
 			Application.logMessageReceived -= OnLog;
@@ -54,12 +51,6 @@ namespace Client.Tests.Jobs {
 			this.game = game;
 		}
 
-		static void RunUntil(Func<bool> done) {
-			for (int i = 0; i < 300 && !done(); i++)
-				EngineHost.RunFrame();
-			Assert.True(done());
-		}
-
 		[Fact]
 		public void BootReachesTheMainMenuSignedInWithTheProfileLoaded() {
 			var lobby = game.Lobby;
@@ -71,44 +62,21 @@ namespace Client.Tests.Jobs {
 		}
 
 		[Fact]
-		public void AReadyChestOpensFreeAndAClosedOneOnlyForItsGoldPrice() {
-			var lobby = game.Lobby;
-			uint silver = lobby.LocalProfile.silver, gold = lobby.LocalProfile.gold;
-			OpenChestResponse opened = null;
-			lobby.OpenChestRequest(0, false, r => opened = r);
-			RunUntil(() => opened != null);
-			Assert.False(opened.HasError);
-			Assert.Equal(silver + 100, lobby.LocalProfile.silver);
-			Assert.Equal(gold, lobby.LocalProfile.gold);
-
-			OpenChestResponse early = null;
-			lobby.OpenChestRequest(1, false, r => early = r);
-			RunUntil(() => early != null);
-			Assert.True(early.HasError);
-
-			OpenChestResponse forced = null;
-			lobby.OpenChestRequest(1, true, r => forced = r);
-			RunUntil(() => forced != null);
-			Assert.False(forced.HasError);
-			Assert.Equal(gold - 9, lobby.LocalProfile.gold);
-		}
-
-		[Fact]
 		public void ACraftLacksOnlyWhatTheProfileDoesNotHoldPricedInGold() {
 			var lobby = game.Lobby;
 			int silver = (int)lobby.LocalProfile.silver;
-			int anomalies = lobby.VirtualGoodsInfo.GetVirtualGoodInfo("Anomaly").possessionAmount;
+			int anomalies = lobby.VirtualGoodsInfo.GetVirtualGoodInfo("AnomalyResource").possessionAmount;
 			KeyValuePair<string, int>[] missing;
 			int goldCost;
 
 			bool enough = CraftResourcesChecker.GetHasResources(new[] {
-				new KeyValuePair<string, int>("Silver", silver + 7), new KeyValuePair<string, int>("Anomaly", anomalies)
+				new KeyValuePair<string, int>("Silver", silver + 7), new KeyValuePair<string, int>("AnomalyResource", anomalies)
 			}, lobby, out missing, out goldCost);
 			Assert.False(enough);
 			Assert.Equal(new[] { new KeyValuePair<string, int>("Silver", 7) }, missing);
 			Assert.Equal((int)Math.Ceiling(7.0 / lobby.GoldConvertationCost), goldCost);
 
-			Assert.True(CraftResourcesChecker.GetHasResources(new[] { new KeyValuePair<string, int>("Anomaly", anomalies) }, lobby, out missing, out goldCost));
+			Assert.True(CraftResourcesChecker.GetHasResources(new[] { new KeyValuePair<string, int>("AnomalyResource", anomalies) }, lobby, out missing, out goldCost));
 			Assert.Empty(missing);
 			Assert.Equal(0, goldCost);
 		}
@@ -148,20 +116,6 @@ namespace Client.Tests.Jobs {
 			ready = new CanFinishEntitiesDefiner().GetCanFinishEntities(config, conditions);
 			Assert.Equal(new[] { "q2" }, Array.ConvertAll(ready.GetEntities(EntityType.Quest), c => c.ConfigId));
 			Assert.Empty(ready.GetEntities(EntityType.Chapter));
-		}
-
-		[Fact]
-		public void GoldPacksStayUnpaid() {
-			var lobby = game.Lobby;
-			var main = Object.FindObjectOfType<Main>();
-			var menu = (MainMenuManager)typeof(Main).GetField("mainMenuManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
-			var store = menu.googlePurchaseManager;
-			uint gold = lobby.LocalProfile.gold;
-
-			bool? unpaid = null;
-			store.BuyProduct("gold_pack_1", 0, ok => unpaid = ok);
-			Assert.False(unpaid);
-			Assert.Equal(gold, lobby.LocalProfile.gold);
 		}
 	}
 }

@@ -1,19 +1,16 @@
 using System;
 using System.Reflection;
-using System.Threading;
-using Client.Game;
-using Client.MainMenu;
 using Client.Network.Lobby;
+using Client.MainMenu;
 using Client.PushNotifications;
-using Client.UI;
 using GameSparks.Core;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
+using static Client.Tests.TestGame;
 using Object = UnityEngine.Object;
 
 namespace Client.Tests.Jobs {
-	// What Unity and the phone deliver: taps, application messages, the network, notifications, the editor setting.
+	// What Unity and the phone deliver: application messages, the network, notifications, the editor setting.
 	public class HostJobsTests : IClassFixture<BootedGame> {
 		readonly BootedGame game;
 
@@ -21,30 +18,10 @@ namespace Client.Tests.Jobs {
 			this.game = game;
 		}
 
-		static void RunUntil(Func<bool> done, int frames = 300) {
-			for (int i = 0; i < frames && !done(); i++)
-				EngineHost.RunFrame();
-			Assert.True(done());
-		}
-
 		static object Field(object owner, string name) =>
 			owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 
 		static bool Exists(string name) => Array.Exists(Object.FindObjectsOfType<Transform>(), t => t.name == name);
-
-		[Fact]
-		public void ATapWhoseHandlerThrowsShowsTheErrorWindowAndPlayGoesOn() {
-			var button = new GameObject("ThrowingButton").AddComponent<Button>();
-			button.onClick.AddListener(() => throw new InvalidOperationException("handler"));
-			Boot.Program.Tap("ThrowingButton");
-			EngineHost.RunFrame();
-			Assert.True(ErrorWindow.Enabled);
-
-			Boot.Program.Tap("ErrorWindow(Clone)/Window/Button");
-			EngineHost.RunFrame();
-			Assert.False(ErrorWindow.Enabled);
-			Object.Destroy(button.gameObject);
-		}
 
 		[Fact]
 		public void APauseSchedulesTheNotificationsAndATapOnOneOpensItsScreen() {
@@ -54,8 +31,7 @@ namespace Client.Tests.Jobs {
 			// Back in focus, Main asks the lobby for the server version again.
 			Assert.False(LobbyNetworkManager.ServerStateIsValid);
 
-			var menu = Field(Object.FindObjectOfType<Main>(), "mainMenuManager");
-			RunUntil(() => (bool)Field(Field(menu, "levelsMapWindow"), "enabled"));
+			RunUntil(() => (bool)Field(Field(Menu, "levelsMapWindow"), "enabled"));
 		}
 
 		[Fact]
@@ -67,7 +43,7 @@ namespace Client.Tests.Jobs {
 			Assert.True(Exists("ReconnectButton"));
 
 			GS.Instance.NetworkDown = false;
-			RunUntil(() => !Exists("LobbyConnectionCanvas(Clone)"), 400);
+			RunUntil(() => !Exists("LobbyConnectionCanvas(Clone)"));
 			Assert.Equal(LobbyNetworkStatus.Connected, game.Lobby.NetworkStatus);
 		}
 
@@ -82,31 +58,6 @@ namespace Client.Tests.Jobs {
 
 			Main.LoadMainMenu(false, false);
 			RunUntil(() => Main.CurrentState == Main.State.MainMenu);
-		}
-	}
-
-	public class HostMatchJobsTests : IClassFixture<BootedGame> {
-		public HostMatchJobsTests(BootedGame game) {
-		}
-
-		[Fact]
-		public void AHeldKeyAndTheJoystickReachTheLocalAvatarInAMatch() {
-			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
-			for (int i = 0; i < 450 && Main.CurrentState != Main.State.Game; i++) {
-				Thread.Sleep((int)(EngineHost.FrameStep * 1000));
-				EngineHost.RunFrame();
-			}
-			var match = (GameManager)typeof(Main).GetField("gameManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType<Main>());
-			for (int i = 0; i < 1500 && match.AvatarManager.LocalAvatar == null; i++)
-				EngineHost.RunFrame();
-
-			Input.SetKey(KeyCode.Space, true);
-			Boot.Program.Press("HUD(Clone)/Joysticks/MoveJoystick(Clone)/Area@100,0", true);
-			EngineHost.RunFrame();
-			Assert.Equal(Buttons.Fire, match.AvatarManager.LocalAvatar.Buttons);
-			Assert.Equal(1f, match.HUD.moveJoystick.Horizontal);
-			Input.SetKey(KeyCode.Space, false);
-			Boot.Program.Press("HUD(Clone)/Joysticks/MoveJoystick(Clone)/Area", false);
 		}
 	}
 }

@@ -1,8 +1,7 @@
-using System;
-using System.Threading;
 using GameSparks.Backend;
 using UnityEngine;
 using Xunit;
+using static Client.Tests.TestGame;
 
 namespace Client.Tests.Jobs {
 	public class MatchJobsTests : IClassFixture<BootedGame> {
@@ -12,28 +11,17 @@ namespace Client.Tests.Jobs {
 			this.game = game;
 		}
 
-		// The world map's trip runs on the clock as well as on frames: frames come at their real pace.
-		static void RunAtPaceUntil(Func<bool> done) {
-			for (int i = 0; i < 450 && !done(); i++) {
-				Thread.Sleep((int)(EngineHost.FrameStep * 1000));
-				EngineHost.RunFrame();
-			}
-			Assert.True(done());
-		}
-
 		[Fact]
 		public void AMatchFromTheWorldMapIsJoinedAndLeftForTheMenuWithItsResult() {
-			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
-			RunAtPaceUntil(() => Main.CurrentState == Main.State.Game);
+			JoinFromWorldMap();
 			Assert.Equal(game.Lobby.MatchInfo.matchId, (string)LobbyBackend.CurrentMatch["matchId"]);
-			EngineHost.RunFrames(30);
 			Assert.Contains(1, RealTimeSession.Current.Received);
 
 			bool resultReceived = false;
 			game.Lobby.OnMatchResultReceived += () => resultReceived = true;
 			Boot.Program.Tap("HUD(Clone)/SettingsButton(Clone)");
 			Boot.Program.Tap("HUD(Clone)/Settings(Clone)/Window/MainMenuButton");
-			RunAtPaceUntil(() => Main.CurrentState == Main.State.MainMenu && resultReceived);
+			RunUntil(() => Main.CurrentState == Main.State.MainMenu && resultReceived, true);
 			Assert.NotNull(game.Lobby.MatchResultInfo);
 		}
 	}

@@ -1,11 +1,10 @@
 using System.Reflection;
 using Client.MainMenu;
-using Client.UI;
 using GameSparks.Backend;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
+using static Client.Tests.TestGame;
 
 namespace Client.Tests.Jobs {
 	// The boosters and skills jobs as a player taps through them, on the main menu the boot scene builds.
@@ -17,23 +16,6 @@ namespace Client.Tests.Jobs {
 			this.game = game;
 		}
 
-		static MainMenuManager Menu => ActivityJobsTests.Menu;
-
-		internal static Transform At(string path) => GameObject.Find("MainCanvas").transform.Find(path);
-
-		static string Text(string path) => At(path).GetComponent<ITextMeshProUGUIAdapter>().Text;
-
-		// A tap on the menu's control at path, or a press and release for a PointerDownButton (it acts on the press); then a frame.
-		static void Tap(string path, bool press = false) {
-			if (press) {
-				Boot.Program.Press("MainCanvas/" + path, true);
-				Boot.Program.Press("MainCanvas/" + path, false);
-			} else {
-				Boot.Program.Tap("MainCanvas/" + path);
-			}
-			EngineHost.RunFrame();
-		}
-
 		// The Characters window's open passive slot takes the skill the character holds; its info upgrades it with the silver
 		// and parts the account holds, and the next level, which costs more than that, opens the purchase of what is missing.
 		[Fact]
@@ -42,14 +24,14 @@ namespace Client.Tests.Jobs {
 			Tap("ButtonsGroup/Buttons/Characters");
 			Tap("CustomizationWindow(Clone)/passiveSkills/layout/slotsPrefab(Clone)/button");
 			Tap("CustomizationWindow(Clone)/skillsInventory/layout/itemPrefab(Clone)/equipButton");
-			ActivityJobsTests.RunUntil(() => (string)tank["specializations"]["SpecTank"]["skills"][0] == "skill_ExtraHealth");
+			RunUntil(() => (string)tank["specializations"]["SpecTank"]["skills"][0] == "skill_ExtraHealth");
 			EngineHost.RunFrame();
 			Assert.True(At("CustomizationWindow(Clone)/passiveSkills/layout/slotsPrefab(Clone)/skillIcon").gameObject.activeSelf);
 
 			Tap("CustomizationWindow(Clone)/skillsInventory/layout/itemPrefab(Clone)/infoButton");
 			Assert.Equal("Extra health", Text("SkillUpgradeWindow(Clone)/skillName"));
 			Tap("SkillUpgradeWindow(Clone)/button", true);
-			ActivityJobsTests.RunUntil(() => (int?)tank["skillLevels"]["skill_ExtraHealth"] == 2);
+			RunUntil(() => (int?)tank["skillLevels"]["skill_ExtraHealth"] == 2);
 			EngineHost.RunFrames(60);
 			Assert.Equal("Lvl 2", Text("SkillUpgradeWindow(Clone)/left"));
 
@@ -64,16 +46,16 @@ namespace Client.Tests.Jobs {
 		public void ABoosterSlotBuysTheBoosterIntoItself() {
 			account["level"]["level"] = 2;
 			game.Lobby.UpdateProfile();
-			ActivityJobsTests.RunUntil(() => game.Lobby.LocalProfile.LevelInfo.level == 2);
+			RunUntil(() => game.Lobby.LocalProfile.LevelInfo.level == 2);
 			Main.LoadMainMenu(false, false);
-			ActivityJobsTests.RunUntil(() => Main.CurrentState != Main.State.MainMenu);
-			ActivityJobsTests.RunUntil(() => Main.CurrentState == Main.State.MainMenu);
+			RunUntil(() => Main.CurrentState != Main.State.MainMenu);
+			RunUntil(() => Main.CurrentState == Main.State.MainMenu);
 			Menu.ShowLandingPlacePopup(1);
 			EngineHost.RunFrame();
 			Tap("LandingPlacePopup(Clone)/passiveSkillSet/Slot1/button");
 			Assert.Equal("Adrenaline", Text("LandingPlacePopup(Clone)/purchaseBoosterPopup/nameLabelObj"));
 			Tap("LandingPlacePopup(Clone)/purchaseBoosterPopup/buyButton");
-			ActivityJobsTests.RunUntil(() => (string)account["skillSet"][0] == "skill_Adrenaline");
+			RunUntil(() => (string)account["skillSet"][0] == "skill_Adrenaline");
 			EngineHost.RunFrames(2);
 			Assert.Equal("1", Text("LandingPlacePopup(Clone)/passiveSkillSet/Slot1/countLabelObj"));
 			Assert.Equal("Unequip", Text("LandingPlacePopup(Clone)/purchaseBoosterPopup/equipLabelObj"));
@@ -92,28 +74,26 @@ namespace Client.Tests.Jobs {
 		public void TheAnomalyACharacterGatheredIsTakenHomeAndFromItsStatusCard() {
 			var goods = LobbyBackend.Account["virtualGoods"];
 			int anomalies = (int)goods["AnomalyResource"];
-			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
-			MatchLevelUpJobTests.RunAtPaceUntil(() => Main.CurrentState == Main.State.Game);
-			EngineHost.RunFrames(30);
+			JoinFromWorldMap();
 			// Dropped at once, the player lands beside the anomaly and gathers it standing there.
 			Boot.Program.Tap("LandingCanvas(Clone)/LandingScreen/DropButton/Button");
-			MatchLevelUpJobTests.RunAtPaceUntil(() => LobbyBackend.CurrentMatch["resources"] != null);
+			RunUntil(() => LobbyBackend.CurrentMatch["resources"] != null, true);
 			Boot.Program.Tap("HUD(Clone)/SettingsButton(Clone)");
 			Boot.Program.Tap("HUD(Clone)/Settings(Clone)/Window/MainMenuButton");
-			MatchLevelUpJobTests.RunAtPaceUntil(() => Main.CurrentState == Main.State.MainMenu && game.Lobby.MatchResultInfo != null);
+			RunUntil(() => Main.CurrentState == Main.State.MainMenu && game.Lobby.MatchResultInfo != null, true);
 
 			// The result, the trip home fast-travelled, the world map's next search cancelled, and back to the main screen.
-			var takeReward = MenuSkillJobsTests.At("CharStatuses(Clone)/statusObjects0/takeRewardButton").gameObject;
-			MatchLevelUpJobTests.RunAtPaceUntil(() => {
+			var takeReward = At("CharStatuses(Clone)/statusObjects0/takeRewardButton").gameObject;
+			RunUntil(() => {
 				EngineHost.RunFrames(15);
 				foreach (string path in new[] { "MatchResultView/LevelUpWindow/Window/OkButton", "MatchResultView/WindowBg/DefaultRewardButton",
 					"MatchResourcesResultPopup(Clone)/fastTravelButton", "WorldMapWindow/Matchmaking/CancelButton", "Head/Content/IconReturn" })
 					Boot.Program.Tap("MainCanvas/" + path);
-				return takeReward.activeInHierarchy && ActivityJobsTests.Menu.characterStatusesView.IsVisible;
-			});
-			var rewardGroup = MenuSkillJobsTests.At("RewardView").GetComponent<CanvasGroup>();
+				return takeReward.activeInHierarchy && Menu.characterStatusesView.IsVisible;
+			}, true);
+			var rewardGroup = At("RewardView").GetComponent<CanvasGroup>();
 			Boot.Program.Tap("MainCanvas/CharStatuses(Clone)/statusObjects0/takeRewardButton");
-			ActivityJobsTests.RunUntil(() => rewardGroup.blocksRaycasts);
+			RunUntil(() => rewardGroup.blocksRaycasts);
 			Assert.True((int)goods["AnomalyResource"] > anomalies);
 		}
 	}

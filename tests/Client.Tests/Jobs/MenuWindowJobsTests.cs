@@ -1,36 +1,14 @@
-using System;
-using System.Reflection;
-using System.Threading;
-using Client.MainMenu;
-using Client.UI;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
+using static Client.Tests.TestGame;
 
 namespace Client.Tests.Jobs {
 	// The menu windows' jobs as a player taps through them, on the main menu the boot scene builds.
 	public class MenuWindowJobsTests : IClassFixture<BootedGame> {
 		readonly BootedGame game;
-		readonly MainMenuManager menu;
 
 		public MenuWindowJobsTests(BootedGame game) {
 			this.game = game;
-			menu = (MainMenuManager)typeof(Main).GetField("mainMenuManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType<Main>());
-		}
-
-		static Transform At(string path) => GameObject.Find("MainCanvas").transform.Find(path);
-
-		static string Text(string path) => At(path).GetComponent<ITextMeshProUGUIAdapter>().Text;
-
-		static void Tap(string path) {
-			Boot.Program.Tap("MainCanvas/" + path);
-			EngineHost.RunFrame();
-		}
-
-		static void RunUntil(Func<bool> done) {
-			for (int i = 0; i < 900 && !done(); i++)
-				EngineHost.RunFrame();
-			Assert.True(done());
 		}
 
 		// The reward shows its slots one by one; Continue closes it once they are all out.
@@ -46,7 +24,7 @@ namespace Client.Tests.Jobs {
 		[Fact]
 		public void TheCharactersButtonShowsTheCharacterStatsItsEquippedKnifeAndUpgradesItsSpecialization() {
 			Tap("ButtonsGroup/Buttons/Characters");
-			Assert.True(menu.customizationWindow.IsVisible);
+			Assert.True(Menu.customizationWindow.IsVisible);
 			Assert.Equal("Health", Text("CustomizationWindow(Clone)/stats/stats0/statNameLabelObj"));
 			Assert.Equal("100", Text("CustomizationWindow(Clone)/stats/stats0/statValLabelObj"));
 
@@ -55,8 +33,8 @@ namespace Client.Tests.Jobs {
 			Assert.Equal("Knife equipped", Text("CustomizationWindow(Clone)/equipObj/Button/Text"));
 
 			Tap("CustomizationWindow(Clone)/levelObj/trainButton");
-			Assert.True(menu.charactersUpgradeScreen.IsVisible);
-			Assert.Contains(menu.charactersUpgradeScreen.contentRoot.GetComponentsInChildren<Client.MainMenu.UI.CharacterCustomization.CharacterUpgrade.UpgradeScreenUnit>(), unit => unit.name == "SpecTank1");
+			Assert.True(Menu.charactersUpgradeScreen.IsVisible);
+			Assert.Contains(Menu.charactersUpgradeScreen.contentRoot.GetComponentsInChildren<Client.MainMenu.UI.CharacterCustomization.CharacterUpgrade.UpgradeScreenUnit>(), unit => unit.name == "SpecTank1");
 
 			// The next unit the character's cards cover: its popup, then the upgrade.
 			Tap("CharacterUpgradeTree(Clone)/contentRoot/SpecTank2/Button");
@@ -86,7 +64,7 @@ namespace Client.Tests.Jobs {
 			// The gold chest's speed-up costs more than the gold left: the Shop opens instead.
 			Tap("ChestSlots/Slots/Slot3");
 			Tap("ChestView/Group/ButtonOpenGold");
-			Assert.True(menu.shop.IsVisible);
+			Assert.True(Menu.shop.IsVisible);
 		}
 
 		[Fact]
@@ -111,7 +89,7 @@ namespace Client.Tests.Jobs {
 
 		[Fact]
 		public void TheLandingPopupSelectsOnlyAnOwnedCharacter() {
-			menu.ShowLandingPlacePopup(1);
+			Menu.ShowLandingPlacePopup(1);
 			EngineHost.RunFrame();
 			Tap("LandingPlacePopup(Clone)/characterSelect/buttons1/button");
 			Assert.False(At("LandingPlacePopup(Clone)/readyButton").gameObject.activeSelf);
@@ -124,7 +102,7 @@ namespace Client.Tests.Jobs {
 		[Fact]
 		public void TheQuestCampaignOpensOnItsChapterInProgressWithTheQuest() {
 			// What a tap on the quest's preview card calls once the quest can be finished.
-			menu.ShowQuestCampaignWindow("campaign_1");
+			Menu.ShowQuestCampaignWindow("campaign_1");
 			EngineHost.RunFrame();
 			Assert.Equal("Chapter 1: The landing", Text("QuestCampaignWindow(Clone)/chapterView/chapterNameLabelObj"));
 			Assert.Equal("First match", Text("QuestCampaignWindow(Clone)/chapterView/activeQuestsView/questCardPrefab(Clone)/nameLabelObj"));
@@ -153,7 +131,7 @@ namespace Client.Tests.Jobs {
 			Assert.True(At("Newsfeed/welcome").gameObject.activeSelf);
 			Tap("Newsfeed/welcome");
 			Assert.True(At("NewsWindow/Screens/News").gameObject.activeSelf);
-			Assert.True(menu.GetNewsScreenSeen(Client.MainMenu.UI.NewsWindow.NewsScreenTheme.News));
+			Assert.True(Menu.GetNewsScreenSeen(Client.MainMenu.UI.NewsWindow.NewsScreenTheme.News));
 		}
 	}
 
@@ -162,21 +140,12 @@ namespace Client.Tests.Jobs {
 		public MatchLevelUpJobTests(BootedGame game) {
 		}
 
-		// The world map's trip runs on the clock as well as on frames: frames come at their real pace.
-		internal static void RunAtPaceUntil(Func<bool> done) {
-			for (int i = 0; i < 900 && !done(); i++) {
-				Thread.Sleep((int)(EngineHost.FrameStep * 1000));
-				EngineHost.RunFrame();
-			}
-			Assert.True(done());
-		}
-
 		internal static void PlayAndLeaveForTheResult() {
-			RunAtPaceUntil(() => Main.CurrentState == Main.State.Game);
+			RunUntil(() => Main.CurrentState == Main.State.Game, true);
 			EngineHost.RunFrames(30);
 			Boot.Program.Tap("HUD(Clone)/SettingsButton(Clone)");
 			Boot.Program.Tap("HUD(Clone)/Settings(Clone)/Window/MainMenuButton");
-			RunAtPaceUntil(() => Main.CurrentState == Main.State.MainMenu);
+			RunUntil(() => Main.CurrentState == Main.State.MainMenu, true);
 		}
 
 		[Fact]
@@ -184,16 +153,15 @@ namespace Client.Tests.Jobs {
 			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
 			PlayAndLeaveForTheResult();
 			// Continue: a player with fewer than three matches goes on into the next search.
-			RunAtPaceUntil(() => {
+			RunUntil(() => {
 				EngineHost.RunFrames(30);
 				Boot.Program.Tap("MainCanvas/MatchResultView/WindowBg/DefaultRewardButton");
 				return Main.CurrentState != Main.State.MainMenu;
-			});
+			}, true);
 			PlayAndLeaveForTheResult();
 
-			var levelText = GameObject.Find("MainCanvas").transform.Find("MatchResultView/LevelUpWindow/Window/LevelText").GetComponent<ITextMeshProUGUIAdapter>();
-			RunAtPaceUntil(() => levelText.Text == "2");
-			var result = GameObject.Find("MainCanvas").transform.Find("MatchResultView").GetComponent<CanvasGroup>();
+			RunUntil(() => Text("MatchResultView/LevelUpWindow/Window/LevelText") == "2", true);
+			var result = At("MatchResultView").GetComponent<CanvasGroup>();
 			Assert.False(result.blocksRaycasts);
 			Boot.Program.Tap("MainCanvas/MatchResultView/LevelUpWindow/Window/OkButton");
 			EngineHost.RunFrame();
@@ -213,22 +181,21 @@ namespace Client.Tests.Jobs {
 		public void AMatchsAchievementPaysItsRewardAndContinueReturnsToTheAchievements() {
 			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
 			MatchLevelUpJobTests.PlayAndLeaveForTheResult();
-			MatchLevelUpJobTests.RunAtPaceUntil(() => game.Lobby.MatchResultInfo != null);
+			RunUntil(() => game.Lobby.MatchResultInfo != null, true);
 			EngineHost.RunFrames(60);
-			var menu = (MainMenuManager)typeof(Main).GetField("mainMenuManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType<Main>());
 			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/Achievements");
-			Assert.True(menu.achievementsWindow.IsVisible);
+			Assert.True(Menu.achievementsWindow.IsVisible);
 			EngineHost.RunFrames(20);
-			var rewardGroup = GameObject.Find("MainCanvas").transform.Find("RewardView").GetComponent<CanvasGroup>();
+			var rewardGroup = At("RewardView").GetComponent<CanvasGroup>();
 			Boot.Program.Tap("MainCanvas/AchievementsWindow/Body/AchievementScrollView/Viewport/Content/Achievement(Clone)/ReceiveRewardButton");
-			MatchLevelUpJobTests.RunAtPaceUntil(() => rewardGroup.blocksRaycasts);
-			Assert.False(menu.achievementsWindow.IsVisible);
-			MatchLevelUpJobTests.RunAtPaceUntil(() => {
+			RunUntil(() => rewardGroup.blocksRaycasts, true);
+			Assert.False(Menu.achievementsWindow.IsVisible);
+			RunUntil(() => {
 				EngineHost.RunFrames(30);
 				Boot.Program.Tap("MainCanvas/RewardView/ContinueButton");
 				return !rewardGroup.blocksRaycasts;
-			});
-			Assert.True(menu.achievementsWindow.IsVisible);
+			}, true);
+			Assert.True(Menu.achievementsWindow.IsVisible);
 		}
 	}
 }
