@@ -1,3 +1,4 @@
+using GameSparks.Backend;
 using UnityEngine;
 using Xunit;
 using static Client.Tests.TestGame;
@@ -79,12 +80,50 @@ namespace Client.Tests.Jobs {
 		}
 
 		[Fact]
-		public void AStatusCardShowsItsCharacterAndItsEnergyOpensTheEnergyDrinks() {
+		public void AStatusCardShowsItsCharacterAndItsEnergyOpensTheEnergyDrinksOneGivenForAnAd() {
 			Assert.Equal("Big Guy", Text("CharStatuses(Clone)/statusObjects0/nameLabelObj"));
 			Assert.Equal("100/100", Text("CharStatuses(Clone)/statusObjects0/energySlider/energyLabelObj"));
 			Tap("CharStatuses(Clone)/statusObjects0/energySliderButton");
 			Assert.Equal("Big Guy", Text("EnergyDrinkPopup(Clone)/nameLabelObj"));
 			Assert.True(At("EnergyDrinkPopup(Clone)/itemsFiller/layout/objPrefab(Clone)/useButton").gameObject.activeSelf);
+
+			// The ad's drink: the ad shows and the lobby gives the drink.
+			var goods = LobbyBackend.Account["virtualGoods"];
+			int drinks = (int?)goods["EnergyDrinkAds"] ?? 0;
+			Tap("EnergyDrinkPopup(Clone)/itemsFiller/layout/objPrefab(Clone)[1]/adsButton");
+			RunUntil(() => (int?)goods["EnergyDrinkAds"] == drinks + 1);
+		}
+
+		// What the main screen's special offer button opens: the offers with their contents.
+		[Fact]
+		public void TheSpecialOfferWindowShowsTheOffersContents() {
+			Menu.ShowSpecialOfferWindow();
+			RunUntil(() => Text("SpecialOfferWindow/Offers/Offer1/ContentText") == "Energy drink x3\nAdrenaline x1");
+		}
+
+		[Fact]
+		public void ASilverPackIsBoughtInTheShopForItsGold() {
+			uint gold = game.Lobby.LocalProfile.gold, silver = game.Lobby.LocalProfile.silver;
+			Tap("ButtonsGroup/Buttons/Shop");
+			Tap("Shop/FrameHead/SilverButton");
+			Tap("Shop/FrameBody/Scroll View/Viewport/Content/silver_pack_1/BuyBtnObj");
+			RunUntil(() => game.Lobby.LocalProfile.silver == silver + 1000);
+			Assert.Equal(gold - 250, game.Lobby.LocalProfile.gold);
+		}
+
+		// The tournament's info signs the player up; once the tournament has ended (its timer asks the lobby), its window pays the reward.
+		[Fact]
+		public void TheWeeklyTournamentsWindowPaysItsRewardOnceItHasEnded() {
+			var weekly = LobbyBackend.Account["weekly"];
+			Tap("WeeklyEventInfo/InfoButton");
+			RunUntil(() => weekly["current"].HasValues);
+			weekly["current"]["endTime"] = 0;
+			game.Lobby.UpdateWeeklyEventInfo();
+			uint gold = game.Lobby.LocalProfile.gold;
+			Tap("Head/Content/IconReturn");
+			RunUntil(() => At("WeeklyEventInfo/GetRewardButton").gameObject.activeInHierarchy);
+			Tap("WeeklyEventInfo/GetRewardButton");
+			RunUntil(() => game.Lobby.LocalProfile.gold == gold + 10);
 		}
 
 		[Fact]
