@@ -319,12 +319,17 @@ namespace GameSparks.Backend {
 			return UpgradeAnswer();
 		}
 
-		// Unlocking "<specialization><n>" opens that specialization for the character.
+		// An unlock costs the character's cards the client shows for its next level (characterLevelMap's cardsToUnlock at the
+		// count unlocked so far), refused when short. Unlocking "<specialization><n>" opens that specialization for the character.
 		static GSData UnlockUpgradeItem(GSData request) {
 			var data = UpgradeData(request);
 			string name = request.GetString("name") ?? "";
+			int character = request.GetInt("characterType") ?? 0;
 			var unlocked = (JArray)data["unlockedItems"];
 			if (unlocked.Any(i => (string)i == name)) return LobbyBackend.Error("name", "ALREADY_UNLOCKED");
+			int? cost = (int?)Config["characterLevelMap"][character]["cardsToUnlock"].ElementAtOrDefault(unlocked.Count);
+			if (cost == null || LobbyBackend.Good("Character" + character) < cost) return LobbyBackend.Error("error", "INSUFFICIENT_CARDS");
+			LobbyBackend.AddGood("Character" + character, -cost.Value);
 			unlocked.Add(name);
 			string specialization = name.TrimEnd("0123456789".ToCharArray());
 			bool isSpecialization = Config["customizationList"].Any(c => (string)c["name"] == specialization && c["props"]["characterType"] != null);
@@ -476,18 +481,19 @@ namespace GameSparks.Backend {
 			if (resources.Any(r => LobbyBackend.Good(r.Name) < (int)r.Value)) return Result(false);
 			foreach (var r in resources) LobbyBackend.AddGood(r.Name, -(int)r.Value);
 			craft["result"] = name;
-			craft["finishTimestamp"] = LobbyBackend.Now() + (long)recipe["duration"];
+			// A second past the duration, as the client counts the finish it shows (GameSparksInitializer.StartCraft).
+			craft["finishTimestamp"] = LobbyBackend.Now() + (long)recipe["duration"] + 1000;
 			return Result(true);
 		}
 
-		// A craft not yet finished can be finished at once for gold: speedUpCost a started minute left.
+		// A craft not yet finished can be finished at once for gold: speedUpCost a minute left, rounded up, as the client's label counts it.
 		static GSData ReceiveCraftingResult(GSData request) {
 			var craft = Account["craft"];
 			if (craft["result"].Type == JTokenType.Null) return Result(false);
 			long left = (long)craft["finishTimestamp"] - LobbyBackend.Now();
 			if (left > 0) {
 				if (request.GetInt("speedUp") != 1) return Result(false);
-				int gold = (int)Math.Ceiling(left / 60000.0) * (int)Config["craft"]["speedUpCost"];
+				int gold = (int)Math.Ceiling((int)Config["craft"]["speedUpCost"] * left / 60000.0);
 				if (LobbyBackend.Currency("Gold") < gold) return Result(false);
 				LobbyBackend.AddCurrency("Gold", -gold);
 			}
@@ -546,7 +552,8 @@ namespace GameSparks.Backend {
 			return LobbyBackend.Script(sd);
 		}
 
-		// Items are listed per character in ItemType order; only an item the account holds can be put on.
+		// Items are listed per character in ItemType order; only an item the account holds can be put on. A skin (ItemType 3)
+		// is also the skin of the character's specialization, where the client reads it.
 		static GSData SetCharCustomizationItem(GSData request) {
 			var characters = (JArray)Account["charactersCustomization"]["data"]["characters"];
 			int character = request.GetInt("characterType") ?? -1, itemType = request.GetInt("itemType") ?? -1;
@@ -556,7 +563,9 @@ namespace GameSparks.Backend {
 			if (itemType < 0 || itemType >= items.Count) return LobbyBackend.Error("itemType", "INVALID");
 			if (LobbyBackend.Good(name) < 1) return LobbyBackend.Error("name", "NOT_OWNED");
 			items[itemType] = name;
-			return LobbyBackend.Script(new JObject { ["charactersCustomization"] = Account["charactersCustomization"].ToString(Newtonsoft.Json.Formatting.None) });
+			var data = UpgradeData(request);
+			if (itemType == 3) data["specializations"][(string)data["specialization"]]["skin"] = name;
+			return UpgradeAnswer(sd => sd["charactersCustomization"] = Account["charactersCustomization"].ToString(Newtonsoft.Json.Formatting.None));
 		}
 
 		// A VIP item used up adds its minutes to the VIP status, from its end or, when it has run out, from now.

@@ -6,6 +6,7 @@ using Client.UI;
 using GameSparks.Backend;
 using UnityEngine;
 using Xunit;
+using static Client.Tests.TestGame;
 
 namespace Client.Tests.Game {
 	// What a match reports to the servers, and how a player's first matches play; each class boots its own game.
@@ -16,14 +17,14 @@ namespace Client.Tests.Game {
 		[Fact]
 		public void TheChestOpenedAndTheKindOfBotKilledInAMatchReachTheLobbyAtItsEndAndTheResultsKillsCard() {
 			Combat.Land(out var gm);
-			Match.RunUntil(() => gm.BotManager.bots.Count > 0);
+			RunUntil(() => gm.BotManager.bots.Count > 0);
 			AvatarController bot = gm.BotManager.bots[0].avatarController;
 			gm.BotManager.KillBot(gm.AvatarManager.LocalAvatarId, bot.id, 0);
-			Match.RunUntil(() => gm.LocalClient.kills == 1);
+			RunUntil(() => gm.LocalClient.kills == 1);
 			MatchLevelUpJobTests.PlayAndLeaveForTheResult();
 			Assert.Equal(1, (int)LobbyBackend.Account["gameEvents"]["chestOpened"]["count"]);
 			// The result's kills card shows the kind killed.
-			Match.RunUntil(() => MenuSkillJobsTests.At("MatchResultView/WindowBg/KillsCard/characterKillView" + (int)bot.CharacterType + "/killCountObj")?.GetComponent<ITextMeshProUGUIAdapter>()?.Text == "+1");
+			RunUntil(() => At("MatchResultView/WindowBg/KillsCard/characterKillView" + (int)bot.CharacterType + "/killCountObj")?.GetComponent<ITextMeshProUGUIAdapter>()?.Text == "+1");
 		}
 	}
 
@@ -33,7 +34,7 @@ namespace Client.Tests.Game {
 
 		[Fact]
 		public void APlayersFirstMatchIsATutorialOneOverItsSpawnPointWithARifleAndAMedkitThere() {
-			var gm = Match.Join();
+			var gm = JoinFromWorldMap(true);
 			Assert.True(gm.IsEasyMode);
 			Vector3 spawn = GameObject.Find("PlayerSpawnPoints").transform.GetChild(0).position;
 			Vector3 avatar = gm.AvatarManager.LocalAvatar.character.transform.position;
@@ -48,9 +49,9 @@ namespace Client.Tests.Game {
 
 		[Fact]
 		public void TheReloadKeyWithTheKnifeAloneDoesNothingAndWithTheRifleReloads() {
-			var gm = Match.Join();
+			var gm = JoinFromWorldMap(true);
 			AvatarController local = gm.AvatarManager.LocalAvatar;
-			Match.RunUntil(() => local.CurrentState == AvatarController.State.Foot);
+			RunUntil(() => local.CurrentState == AvatarController.State.Foot);
 			Assert.Equal(-1, local.Equipment.PeekItem(EquipmentSlotType.PrimaryWeapon));
 			string exception = null;
 			Application.LogCallback log = (message, stack, type) => exception = type == LogType.Exception ? message : exception;
@@ -63,7 +64,7 @@ namespace Client.Tests.Game {
 
 			int rifle = gm.ItemManager.assaultRifleItemId;
 			gm.RequestItemDrop(rifle, local.character.transform.position + Vector3.right);
-			Match.RunUntil(() => local.CurWeaponState == AvatarController.WeaponState.Ready && local.Equipment.PeekItem(EquipmentSlotType.PrimaryWeapon) == rifle);
+			RunUntil(() => local.CurWeaponState == AvatarController.WeaponState.Ready && local.Equipment.PeekItem(EquipmentSlotType.PrimaryWeapon) == rifle);
 			Input.SetKey(KeyCode.R, true);
 			EngineHost.RunFrame();
 			Input.SetKey(KeyCode.R, false);
