@@ -1,4 +1,3 @@
-using System.Linq;
 using Client.Game;
 using Client.Game.Items;
 using Client.Tests.Jobs;
