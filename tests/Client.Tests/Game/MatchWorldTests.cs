@@ -6,6 +6,7 @@ using Client.Game.Zone;
 using Client.Tests.Jobs;
 using UnityEngine;
 using Xunit;
+using static Client.Tests.TestGame;
 
 namespace Client.Tests.Game {
 	// The match's world around the player: the zone, a bot's roll, a vehicle left, a dead avatar's chest.
@@ -15,14 +16,14 @@ namespace Client.Tests.Game {
 
 		[Fact]
 		public void TheZoneClosesWithinTheMapAndAPlayerLeftOutsideItLosesHealth() {
-			var gm = Match.Current;
+			var gm = Match;
 			Boot.Program.Tap("LandingCanvas(Clone)/LandingScreen/DropButton/Button");
-			Match.RunUntil(() => gm.AvatarManager.LocalAvatar?.CurrentState == AvatarController.State.Foot);
+			RunUntil(() => gm.AvatarManager.LocalAvatar?.CurrentState == AvatarController.State.Foot);
 			AvatarController local = gm.AvatarManager.LocalAvatar;
 			local.character.transform.position = new Vector3(190f, 0f, 190f);
 			EngineHost.RunFrames(2700);
-			Match.RunUntil(() => gm.ZoneInfoProcessor.GetZoneInfo(0f).curZone.radius < 141f);
-			Match.RunUntil(() => local.Health < local.MaxHealth);
+			RunUntil(() => gm.ZoneInfoProcessor.GetZoneInfo(0f).curZone.radius < 141f);
+			RunUntil(() => local.Health < local.MaxHealth);
 		}
 	}
 
@@ -33,7 +34,7 @@ namespace Client.Tests.Game {
 		public MatchWorldTests(MatchInPlay match) {
 			gm = (MultiplayerGameManager)match.Manager;
 			Boot.Program.Tap("LandingCanvas(Clone)/LandingScreen/DropButton/Button");
-			Match.RunUntil(() => gm.AvatarManager.LocalAvatar?.CurrentState == AvatarController.State.Foot);
+			RunUntil(() => gm.AvatarManager.LocalAvatar?.CurrentState == AvatarController.State.Foot);
 			EngineHost.RunFrames(60);
 		}
 
@@ -42,8 +43,8 @@ namespace Client.Tests.Game {
 			AvatarController bot = Combat.Bot(gm, 3f, -1);
 			var roll = new BulletTrajectory { startPosition = bot.character.transform.position, direction = -gm.CameraController.DirectionHorizontal, distance = 4f };
 			gm.grenadeManager.Launch(roll, gm.ItemManager.RollItemId, bot.id);
-			Match.RunUntil(() => bot.CurrentState == AvatarController.State.Roll);
-			Match.RunUntil(() => bot.CurrentState != AvatarController.State.Roll);
+			RunUntil(() => bot.CurrentState == AvatarController.State.Roll);
+			RunUntil(() => bot.CurrentState != AvatarController.State.Roll);
 			EngineHost.RunFrame();
 			Assert.Equal(AvatarController.State.Foot, bot.CurrentState);
 		}
@@ -73,7 +74,7 @@ namespace Client.Tests.Game {
 			Application.LogCallback log = (message, stackTrace, type) => errors.Add(message);
 			Application.logMessageReceived += log;
 			int chest = gm.RequestChestDrop(0, local.character.transform.position + local.character.transform.forward, -1, -1);
-			Match.RunUntil(() => gm.ChestManager.openChests.Any(c => c.Id == chest));
+			RunUntil(() => gm.ChestManager.openChests.Any(c => c.Id == chest));
 			Application.logMessageReceived -= log;
 			Assert.DoesNotContain(errors, message => message.StartsWith("No items can drop"));
 		}

@@ -2,6 +2,7 @@ using Client.UI;
 using GameSparks.Backend;
 using UnityEngine;
 using Xunit;
+using static Client.Tests.TestGame;
 
 namespace Client.Tests.Jobs {
 	// The menu's goods and upgrades as a player taps through them, on the main menu the boot scene builds: the price shown
@@ -13,42 +14,37 @@ namespace Client.Tests.Jobs {
 			this.game = game;
 		}
 
-		static string Text(string path) => MenuSkillJobsTests.At(path).GetComponent<ITextMeshProUGUIAdapter>().Text;
-
-		internal static void TapAll(params string[] paths) {
-			foreach (string path in paths) {
-				Boot.Program.Tap("MainCanvas/" + path);
-				EngineHost.RunFrame();
-			}
-		}
-
 		// The Characters window's second skin is a lobby good at the silver price shown: bought and equipped. The parachute
 		// then costs more than the silver left, and the Shop opens.
 		[Fact]
 		public void ASkinIsBoughtForSilverAndEquippedAndTooLittleSilverOpensTheShop() {
-			TapAll("ButtonsGroup/Buttons/Characters");
-			ActivityJobsTests.Menu.customizationWindow.SetCharacter(Client.Game.CharacterType.BigGuy);
-			TapAll("CustomizationWindow(Clone)/skinsButton", "CustomizationWindow(Clone)/customizationInventory/secondColLayout/itemPrefab(Clone)/button");
+			Tap("ButtonsGroup/Buttons/Characters");
+			Menu.customizationWindow.SetCharacter(Client.Game.CharacterType.BigGuy);
+			Tap("CustomizationWindow(Clone)/skinsButton");
+			Tap("CustomizationWindow(Clone)/customizationInventory/secondColLayout/itemPrefab(Clone)/button");
 			Assert.Equal("600", Text("CustomizationWindow(Clone)/equipObj/Button/CostObject/Text"));
-			TapAll("CustomizationWindow(Clone)/equipObj/Button");
-			ActivityJobsTests.RunUntil(() => game.Lobby.LocalProfile.CharactersUpgradeData.GetCharacterData(Client.Game.CharacterType.BigGuy).specializationDict["SpecTank"].skin == "BigGuySkin");
+			Tap("CustomizationWindow(Clone)/equipObj/Button");
+			RunUntil(() => game.Lobby.LocalProfile.CharactersUpgradeData.GetCharacterData(Client.Game.CharacterType.BigGuy).specializationDict["SpecTank"].skin == "BigGuySkin");
 			EngineHost.RunFrame();
 			Assert.Equal(400u, game.Lobby.LocalProfile.silver);
 			Assert.Equal("Equipped", Text("CustomizationWindow(Clone)/equipObj/Button/Text"));
 
-			TapAll("CustomizationWindow(Clone)/categories/grid/Parachute/button", "CustomizationWindow(Clone)/customizationInventory/secondColLayout/itemPrefab(Clone)/button",
-				"CustomizationWindow(Clone)/equipObj/Button");
-			Assert.True(ActivityJobsTests.Menu.shop.IsVisible);
+			Tap("CustomizationWindow(Clone)/categories/grid/Parachute/button");
+			Tap("CustomizationWindow(Clone)/customizationInventory/secondColLayout/itemPrefab(Clone)/button");
+			Tap("CustomizationWindow(Clone)/equipObj/Button");
+			Assert.True(Menu.shop.IsVisible);
 		}
 
 		// The second character's upgrade tree: its skill unit, locked, opens its popup with the skill's name, its button
 		// unavailable.
 		[Fact]
 		public void ALockedSkillUnitOfTheUpgradeTreeShowsItsPopup() {
-			TapAll("ButtonsGroup/Buttons/Characters", "CustomizationWindow(Clone)/characterSwitch/btnRight/button", "CustomizationWindow(Clone)/levelObj/trainButton",
-				"CharacterUpgradeTree(Clone)/contentRoot/skill_ExtraHealth/Button");
+			Tap("ButtonsGroup/Buttons/Characters");
+			Tap("CustomizationWindow(Clone)/characterSwitch/btnRight/button");
+			Tap("CustomizationWindow(Clone)/levelObj/trainButton");
+			Tap("CharacterUpgradeTree(Clone)/contentRoot/skill_ExtraHealth/Button");
 			Assert.Equal("Extra health", Text("CharacterUpgradeTree(Clone)/contentRoot/UpgradePopup(Clone)/Name"));
-			Assert.Equal("Unavailable", MenuSkillJobsTests.At("CharacterUpgradeTree(Clone)/contentRoot/UpgradePopup(Clone)/Button").GetComponentInChildren<ITextMeshProUGUIAdapter>(true).Text);
+			Assert.Equal("Unavailable", At("CharacterUpgradeTree(Clone)/contentRoot/UpgradePopup(Clone)/Button").GetComponentInChildren<ITextMeshProUGUIAdapter>(true).Text);
 		}
 	}
 
@@ -65,10 +61,10 @@ namespace Client.Tests.Jobs {
 		public void ACharacterTakenFromItsStatusCardSpendsItsCards() {
 			LobbyBackend.Account["virtualGoods"]["Character1"] = 10;
 			game.Lobby.UpdateProfile();
-			ActivityJobsTests.RunUntil(() => game.Lobby.VirtualGoodsInfo.GetVirtualGoodInfo("Character1").possessionAmount == 10);
+			RunUntil(() => game.Lobby.VirtualGoodsInfo.GetVirtualGoodInfo("Character1").possessionAmount == 10);
 			EngineHost.RunFrames(2);
-			MenuGoodsJobsTests.TapAll("CharStatuses(Clone)/statusObjects1/takeCharacterButton");
-			ActivityJobsTests.RunUntil(() => game.Lobby.LocalProfile.CharactersUpgradeData.GetCharacterData(Client.Game.CharacterType.SpecialForce).unlockedItems.Count == 1);
+			Tap("CharStatuses(Clone)/statusObjects1/takeCharacterButton");
+			RunUntil(() => game.Lobby.LocalProfile.CharactersUpgradeData.GetCharacterData(Client.Game.CharacterType.SpecialForce).unlockedItems.Count == 1);
 			Assert.Equal(5, game.Lobby.VirtualGoodsInfo.GetVirtualGoodInfo("Character1").possessionAmount);
 		}
 	}

@@ -6,6 +6,7 @@ using GameSparks.Backend;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static Client.Tests.TestGame;
 
 namespace Client.Tests.Jobs {
 	// The menu's goods as a player taps through them, on the main menu the boot scene builds: the price a window shows is the price charged.
@@ -17,27 +18,18 @@ namespace Client.Tests.Jobs {
 			this.game = game;
 		}
 
-		static Transform At(string path) => MenuSkillJobsTests.At(path);
-
-		static string Text(string path) => At(path).GetComponent<ITextMeshProUGUIAdapter>().Text;
-
-		static void Tap(string path) {
-			Boot.Program.Tap("MainCanvas/" + path);
-			EngineHost.RunFrame();
-		}
-
 		int Currency(string name) => (int)account["currencies"][name];
 
-		static void BackToTheMainScreen() => ActivityJobsTests.RunUntil(() => {
+		static void BackToTheMainScreen() => RunUntil(() => {
 			Tap("Head/Content/IconReturn");
-			return ActivityJobsTests.Menu.characterStatusesView.IsVisible;
+			return Menu.characterStatusesView.IsVisible;
 		});
 
 		// The reward shows, then Continue closes it once its slots are all out.
 		static void ContinueFromTheReward() {
 			var reward = At("RewardView").GetComponent<CanvasGroup>();
-			ActivityJobsTests.RunUntil(() => reward.blocksRaycasts);
-			ActivityJobsTests.RunUntil(() => {
+			RunUntil(() => reward.blocksRaycasts);
+			RunUntil(() => {
 				Tap("RewardView/ContinueButton");
 				return !reward.blocksRaycasts;
 			});
@@ -48,17 +40,17 @@ namespace Client.Tests.Jobs {
 			// The slots show from level 2, on the menu built for the level the lobby tells.
 			account["level"]["level"] = 2;
 			game.Lobby.UpdateProfile();
-			ActivityJobsTests.RunUntil(() => game.Lobby.LocalProfile.LevelInfo.level == 2);
-			var menu = ActivityJobsTests.Menu;
+			RunUntil(() => game.Lobby.LocalProfile.LevelInfo.level == 2);
+			var menu = Menu;
 			Main.LoadMainMenu(false, false);
-			ActivityJobsTests.RunUntil(() => ActivityJobsTests.Menu != menu && Main.CurrentState == Main.State.MainMenu);
-			ActivityJobsTests.Menu.ShowLandingPlacePopup(1);
+			RunUntil(() => Menu != menu && Main.CurrentState == Main.State.MainMenu);
+			Menu.ShowLandingPlacePopup(1);
 			EngineHost.RunFrame();
 			Tap("LandingPlacePopup(Clone)/passiveSkillSet/Slot1/button");
 			Assert.Equal("300", Text("LandingPlacePopup(Clone)/purchaseBoosterPopup/costLabelObj"));
 			int silver = Currency("Silver");
 			Tap("LandingPlacePopup(Clone)/purchaseBoosterPopup/buyButton");
-			ActivityJobsTests.RunUntil(() => Currency("Silver") != silver);
+			RunUntil(() => Currency("Silver") != silver);
 			Assert.Equal(silver - 300, Currency("Silver"));
 		}
 
@@ -69,13 +61,13 @@ namespace Client.Tests.Jobs {
 			BackToTheMainScreen();
 			Tap("CharStatuses(Clone)/statusObjects0/energySliderButton");
 			Assert.Equal("5", Text(card + "costLabelObj"));
-			ActivityJobsTests.RunUntil(() => {
+			RunUntil(() => {
 				Tap(card + "useButton");
 				return At(card + "buyButton").gameObject.activeSelf;
 			});
 			int gold = Currency("Gold");
 			Tap(card + "buyButton");
-			ActivityJobsTests.RunUntil(() => Currency("Gold") != gold);
+			RunUntil(() => Currency("Gold") != gold);
 			Assert.Equal(gold - 5, Currency("Gold"));
 		}
 
@@ -86,10 +78,10 @@ namespace Client.Tests.Jobs {
 			Tap("ButtonsGroup/Buttons/Craft");
 			Assert.False(At(label).gameObject.activeInHierarchy);
 			Tap("CraftWindow(Clone)/descrBlock/startCraftButton");
-			ActivityJobsTests.RunUntil(() => At(label).gameObject.activeInHierarchy);
+			RunUntil(() => At(label).gameObject.activeInHierarchy);
 			int gold = Currency("Gold"), shown = int.Parse(Text(label));
 			Tap("CraftWindow(Clone)/descrBlock/speedUpButton");
-			ActivityJobsTests.RunUntil(() => account["craft"]["result"].Type == JTokenType.Null);
+			RunUntil(() => account["craft"]["result"].Type == JTokenType.Null);
 			Assert.Equal(gold - shown, Currency("Gold"));
 		}
 
@@ -103,12 +95,12 @@ namespace Client.Tests.Jobs {
 			Assert.Equal("40", pack.Find("BuyBtnObj/CostText").GetComponent<ITextMeshProUGUIAdapter>().Text);
 			int gold = Currency("Gold");
 			Tap("Shop/FrameBody/Scroll View/Viewport/Content/Season tier item[1]/BuyBtnObj");
-			ActivityJobsTests.RunUntil(() => Currency("Gold") != gold);
+			RunUntil(() => Currency("Gold") != gold);
 			Assert.Equal(gold - 40, Currency("Gold"));
 
-			ActivityJobsTests.Menu.activityWindow.SetTab(ActivityWindow.TabType.Season);
-			ActivityJobsTests.Menu.ShowActivityWindow();
-			ActivityJobsTests.RunUntil(() => Text("ActivityWindow/SeasonTab/Tier") == "5");
+			Menu.activityWindow.SetTab(ActivityWindow.TabType.Season);
+			Menu.ShowActivityWindow();
+			RunUntil(() => Text("ActivityWindow/SeasonTab/Tier") == "5");
 			Assert.Equal("100/100", Text("ActivityWindow/SeasonTab/BattleTokens"));
 		}
 
@@ -119,15 +111,15 @@ namespace Client.Tests.Jobs {
 			const string quest = "QuestCampaignWindow(Clone)/chapterView/activeQuestsView/questCardPrefab(Clone)/button";
 			account["gameEvents"]["matchPlayed"]["count"] = 1;
 			game.Lobby.UpdateProfile();
-			ActivityJobsTests.Menu.ShowQuestCampaignWindow("campaign_1");
-			ActivityJobsTests.RunUntil(() => At(quest).gameObject.activeInHierarchy);
+			Menu.ShowQuestCampaignWindow("campaign_1");
+			RunUntil(() => At(quest).gameObject.activeInHierarchy);
 			Tap(quest);
 			ContinueFromTheReward();
 			Tap("QuestCampaignWindow(Clone)/chapterView/finishChapterScreen/finishButton");
 			ContinueFromTheReward();
 			Tap("QuestCampaignWindow(Clone)/chapterView/startChapterScreen/startButton");
 			var cards = At("QuestCampaignWindow(Clone)/chapterView/activeQuestsView");
-			ActivityJobsTests.RunUntil(() => cards.GetComponentsInChildren<QuestCard>().Count(card => card.Entity != null) == 2);
+			RunUntil(() => cards.GetComponentsInChildren<QuestCard>().Count(card => card.Entity != null) == 2);
 
 			BackToTheMainScreen();
 			var rewards = At("QuestsPreviewView/ScrollView/Layout/quest_wins").GetComponentsInChildren<RewardItemView>().Where(item => item.transform.parent.name == "layout");
