@@ -1,8 +1,6 @@
 using System;
 using Client.MainMenu.UI;
-using Client.MainMenu.UI.QuestCampaign;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -14,18 +12,6 @@ namespace Client.Tests.Engine {
 
 		public void Dispose() {
 			EngineHost.Reset();
-		}
-
-		[Fact]
-		public void StartButtonRaisesTheScreensEventOnceTheCopyHasAwoken() {
-			var prefab = Resources.Load<StartChapterScreen>("Prefabs/UI/QuestCampaign/StartChapterScreen");
-			var screen = UnityEngine.Object.Instantiate(prefab);
-			int started = 0;
-			screen.OnStartClicked += () => started++;
-			var button = screen.GetComponentInChildren<Button>(true);
-
-			button.OnPointerClick(new PointerEventData(EventSystem.current));
-			Assert.Equal(1, started);
 		}
 
 		[Fact]

@@ -72,9 +72,6 @@ namespace Client.Tests.Game {
 	}
 
 	public class MatchPlayerFightTests : IClassFixture<BootedGame> {
-		public MatchPlayerFightTests(BootedGame game) {
-		}
-
 		[Fact]
 		public void ThePlayersKnifeOnFAndRifleOnSpaceKillABotInFront() {
 			AvatarController local = Combat.Land(out var gm);

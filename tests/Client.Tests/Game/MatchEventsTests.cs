@@ -8,11 +8,8 @@ using Xunit;
 using static Client.Tests.TestGame;
 
 namespace Client.Tests.Game {
-	// What a match reports to the servers, and how a player's first matches play; each class boots its own game.
+	// What a match reports to the servers; a player's first match; the reload key.
 	public class MatchEventsTests : IClassFixture<BootedGame> {
-		public MatchEventsTests(BootedGame game) {
-		}
-
 		[Fact]
 		public void TheChestOpenedAndTheKindOfBotKilledInAMatchReachTheLobbyAtItsEndAndTheResultsKillsCard() {
 			Combat.Land(out var gm);
@@ -28,9 +25,6 @@ namespace Client.Tests.Game {
 	}
 
 	public class MatchTutorialTests : IClassFixture<BootedGame> {
-		public MatchTutorialTests(BootedGame game) {
-		}
-
 		[Fact]
 		public void APlayersFirstMatchIsATutorialOneOverItsSpawnPointWithARifleAndAMedkitThere() {
 			var gm = JoinFromWorldMap(true);
@@ -39,13 +33,11 @@ namespace Client.Tests.Game {
 			Vector3 avatar = gm.AvatarManager.LocalAvatar.character.transform.position;
 			Assert.True(new Vector2(avatar.x - spawn.x, avatar.z - spawn.z).magnitude < 1);
 			Assert.Contains(gm.LootManager.items.Values, i => i.itemId == gm.ItemManager.assaultRifleItemId && (i.gameObject.transform.position - spawn).magnitude < 2);
+			RunUntil(() => System.Array.IndexOf(Shown("NotificationMessenger"), LocalizationManager.GetLocalizedValue("notificationZoneDetected")) >= 0, frames: 4000);
 		}
 	}
 
 	public class MatchReloadKeyTests : IClassFixture<BootedGame> {
-		public MatchReloadKeyTests(BootedGame game) {
-		}
-
 		[Fact]
 		public void TheReloadKeyWithTheKnifeAloneDoesNothingAndWithTheRifleReloads() {
 			var gm = JoinFromWorldMap(true);

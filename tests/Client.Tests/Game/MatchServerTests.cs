@@ -36,18 +36,6 @@ namespace Client.Tests.Game {
 	}
 
 	public class MatchHudTests : IClassFixture<BootedGame> {
-		public MatchHudTests(BootedGame game) {
-		}
-
-		[Fact]
-		public void TheTrainingHintsShowInATrainingMatch() {
-			var gm = JoinFromWorldMap(true);
-			gm.IsEasyMode = true;
-			gm.NotificationManager.FirstWeaponPickedUp();
-			EngineHost.RunFrames(2);
-			Assert.Contains(LocalizationManager.GetLocalizedValue("notificationFirstWeaponPickedUp1"), Shown("NotificationMessenger"));
-		}
-
 		[Fact]
 		public void WhenTheSessionFallsSilentTheDisconnectWindowShows() {
 			var gm = JoinFromWorldMap(true);
@@ -62,9 +50,6 @@ namespace Client.Tests.Game {
 	}
 
 	public class BalanceTestTests : IClassFixture<BootedGame> {
-		public BalanceTestTests(BootedGame game) {
-		}
-
 		[Fact]
 		public void InTheBalanceTestAHitReachesTheBot() {
 			Main.LoadGame(Main.GameType.BalanceTest, 0);

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Client.Game;
 using Client.Game.Trajectories;
-using Client.Game.Zone;
 using Client.Tests.Jobs;
 using UnityEngine;
 using Xunit;
@@ -11,9 +10,6 @@ using static Client.Tests.TestGame;
 namespace Client.Tests.Game {
 	// The match's world around the player: the zone, a bot's roll, a vehicle left, a dead avatar's chest.
 	public class MatchZoneTests : IClassFixture<MatchInPlay> {
-		public MatchZoneTests(MatchInPlay match) {
-		}
-
 		[Fact]
 		public void TheZoneClosesWithinTheMapAndAPlayerLeftOutsideItLosesHealth() {
 			var gm = Match;

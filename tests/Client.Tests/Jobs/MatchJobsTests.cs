@@ -1,5 +1,4 @@
 using GameSparks.Backend;
-using UnityEngine;
 using Xunit;
 using static Client.Tests.TestGame;
 

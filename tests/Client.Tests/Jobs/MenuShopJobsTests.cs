@@ -35,6 +35,7 @@ namespace Client.Tests.Jobs {
 			});
 		}
 
+		// None are owned: Buy, and the booster bought goes into the slot it was chosen in.
 		[Fact]
 		public void ABoosterSlotShowsTheSilverItsPurchaseCharges() {
 			// The slots show from level 2, on the menu built for the level the lobby tells.
@@ -52,6 +53,8 @@ namespace Client.Tests.Jobs {
 			Tap("LandingPlacePopup(Clone)/purchaseBoosterPopup/buyButton");
 			RunUntil(() => Currency("Silver") != silver);
 			Assert.Equal(silver - 300, Currency("Silver"));
+			EngineHost.RunFrames(2);
+			Assert.Equal("1", Text("LandingPlacePopup(Clone)/passiveSkillSet/Slot1/countLabelObj"));
 		}
 
 		// The drinks held are used first: the card offers to buy only what is not held.

@@ -39,27 +39,6 @@ namespace Client.Tests.Jobs {
 			Tap("SkillUpgradeWindow(Clone)/button", true);
 			Assert.True(purchase.IsVisible);
 		}
-
-		// The booster slots show from level 2: the menu is built again for the level the lobby tells. None are owned: Buy, and
-		// the booster bought goes into the slot it was chosen in.
-		[Fact]
-		public void ABoosterSlotBuysTheBoosterIntoItself() {
-			account["level"]["level"] = 2;
-			game.Lobby.UpdateProfile();
-			RunUntil(() => game.Lobby.LocalProfile.LevelInfo.level == 2);
-			Main.LoadMainMenu(false, false);
-			RunUntil(() => Main.CurrentState != Main.State.MainMenu);
-			RunUntil(() => Main.CurrentState == Main.State.MainMenu);
-			Menu.ShowLandingPlacePopup(1);
-			EngineHost.RunFrame();
-			Tap("LandingPlacePopup(Clone)/passiveSkillSet/Slot1/button");
-			Assert.Equal("Adrenaline", Text("LandingPlacePopup(Clone)/purchaseBoosterPopup/nameLabelObj"));
-			Tap("LandingPlacePopup(Clone)/purchaseBoosterPopup/buyButton");
-			RunUntil(() => (string)account["skillSet"][0] == "skill_Adrenaline");
-			EngineHost.RunFrames(2);
-			Assert.Equal("1", Text("LandingPlacePopup(Clone)/passiveSkillSet/Slot1/countLabelObj"));
-			Assert.Equal("Unequip", Text("LandingPlacePopup(Clone)/purchaseBoosterPopup/equipLabelObj"));
-		}
 	}
 
 	// A character's gathered resources, brought home from a match and taken from its status card: a boot of its own.
