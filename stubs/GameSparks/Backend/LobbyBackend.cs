@@ -71,6 +71,14 @@ namespace GameSparks.Backend {
 			GSInstance.Current.Post(() => ScriptMessage.Raise(new ScriptMessage(data)));
 		}
 
+		// The currencies the server pushes as the currenciesInfo ScriptMessage.
+		internal static void CurrenciesInfo() {
+			var data = new JObject();
+			Currencies(data);
+			var message = (GSData)GSData.FromJToken(new JObject { ["@class"] = ".ScriptMessage", ["extCode"] = "currenciesInfo", ["data"] = data });
+			GSInstance.Current.Post(() => ScriptMessage.Raise(new ScriptMessage(message)));
+		}
+
 		static void EnsureLoaded() {
 			if (account != null) return;
 			account = Load("account.json");

@@ -52,9 +52,13 @@ namespace GameSparks.Backend {
 			{ "activate_vip_item", ActivateVIPItem }
 		};
 
+		// A request that changed the currencies and answers without them is followed by the currenciesInfo message.
 		internal static GSData Handle(GSData request) {
 			string key = request.GetString("eventKey") ?? "";
-			return handlers.TryGetValue(key, out var handler) ? handler(request) : LobbyBackend.Error("eventKey", "UNRECOGNISED");
+			var currencies = Account["currencies"].DeepClone();
+			var answer = handlers.TryGetValue(key, out var handler) ? handler(request) : LobbyBackend.Error("eventKey", "UNRECOGNISED");
+			if (!JToken.DeepEquals(currencies, Account["currencies"]) && answer.GetGSData("scriptData")?.GetInt("goldCurrencyAmount") == null) LobbyBackend.CurrenciesInfo();
+			return answer;
 		}
 
 		static GSData Result(bool result) => LobbyBackend.Script(new JObject { ["result"] = result });

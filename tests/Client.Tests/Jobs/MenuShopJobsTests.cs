@@ -88,7 +88,8 @@ namespace Client.Tests.Jobs {
 			Assert.Equal(gold - shown, Currency("Gold"));
 		}
 
-		// The Shop's pack of five tiers is sold at the season's first tier; the season tab then shows the last tier full.
+		// The Shop's pack of five tiers is sold at the season's first tier; the head then shows the gold left (the lobby's
+		// currenciesInfo), and the season tab the last tier full.
 		[Fact]
 		public void TheFiveTierPackIsBoughtAndTheSeasonTabShowsTheTierReached() {
 			Tap("ButtonsGroup/Buttons/Shop");
@@ -100,6 +101,7 @@ namespace Client.Tests.Jobs {
 			Tap("Shop/FrameBody/Scroll View/Viewport/Content/Season tier item[1]/BuyBtnObj");
 			RunUntil(() => Currency("Gold") != gold);
 			Assert.Equal(gold - 40, Currency("Gold"));
+			RunUntil(() => Text("Head/Content/GoldText") == (gold - 40).ToString());
 
 			Menu.activityWindow.SetTab(ActivityWindow.TabType.Season);
 			Menu.ShowActivityWindow();
