@@ -1,5 +1,6 @@
 using System.Linq;
 using Client.MainMenu.UI.Activity;
+using Client.MainMenu.UI.PassiveSkills;
 using Client.MainMenu.UI.QuestCampaign;
 using Client.UI;
 using GameSparks.Backend;
@@ -47,6 +48,8 @@ namespace Client.Tests.Jobs {
 			RunUntil(() => Menu != menu && Main.CurrentState == Main.State.MainMenu);
 			Menu.ShowLandingPlacePopup(1);
 			EngineHost.RunFrame();
+			// Each slot shown holds one of the game's boosters: a tap on it opens that booster's purchase.
+			Assert.All(At("LandingPlacePopup(Clone)/passiveSkillSet").GetComponentsInChildren<SkillSlot>(), slot => Assert.NotNull(slot.CurrentSkill));
 			Tap("LandingPlacePopup(Clone)/passiveSkillSet/Slot1/button");
 			Assert.Equal("300", Text("LandingPlacePopup(Clone)/purchaseBoosterPopup/costLabelObj"));
 			int silver = Currency("Silver");

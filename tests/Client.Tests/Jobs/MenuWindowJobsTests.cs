@@ -33,15 +33,23 @@ namespace Client.Tests.Jobs {
 			Tap("CustomizationWindow(Clone)/customizationInventory/firstColLayout/itemPrefab(Clone)/button");
 			Assert.Equal("Knife equipped", Text("CustomizationWindow(Clone)/equipObj/Button/Text"));
 
+			// Cards for the tree's last two units: SpecTank2 (30), then SpecTank3 (50).
+			LobbyBackend.Account["virtualGoods"]["Character0"] = 80;
+			game.Lobby.UpdateProfile();
+			RunUntil(() => game.Lobby.VirtualGoodsInfo.GetVirtualGoodInfo("Character0").possessionAmount == 80);
 			Tap("CustomizationWindow(Clone)/levelObj/trainButton");
 			Assert.True(Menu.charactersUpgradeScreen.IsVisible);
 			Assert.Contains(Menu.charactersUpgradeScreen.contentRoot.GetComponentsInChildren<Client.MainMenu.UI.CharacterCustomization.CharacterUpgrade.UpgradeScreenUnit>(), unit => unit.name == "SpecTank1");
 
-			// The next unit the character's cards cover: its popup, then the upgrade.
+			// The next unit the character's cards cover: its popup, then the upgrade; then the last unit.
 			Tap("CharacterUpgradeTree(Clone)/contentRoot/SpecTank2/Button");
 			Assert.Equal("Tank", Text("CharacterUpgradeTree(Clone)/contentRoot/UpgradePopup(Clone)/Name"));
 			Tap("CharacterUpgradeTree(Clone)/contentRoot/UpgradePopup(Clone)/Button");
 			RunUntil(() => game.Lobby.LocalProfile.CharactersUpgradeData.GetCharacterData(Client.Game.CharacterType.BigGuy).unlockedItems.Contains("SpecTank2"));
+			RunUntil(() => Text("CharacterUpgradeTree(Clone)/levelObj/cardsLabelObj") == "50/50");
+			Tap("CharacterUpgradeTree(Clone)/contentRoot/SpecTank3/Button");
+			Tap("CharacterUpgradeTree(Clone)/contentRoot/UpgradePopup(Clone)/Button");
+			RunUntil(() => game.Lobby.LocalProfile.CharactersUpgradeData.GetCharacterData(Client.Game.CharacterType.BigGuy).unlockedItems.Contains("SpecTank3"));
 		}
 
 		[Fact]
