@@ -51,7 +51,10 @@ namespace Client.Game
 				// Where the local driver takes it is its place, where it stays once left.
 				if (localAvatar != null && vehicle.DriverId == localAvatar.id)
 				{
-					UpdateNotControlledVehicleNetworkData(data.Key, vehicle.gameObject.transform.position, vehicle.gameObject.transform.rotation, Vector3.zero);
+					data.Value.position = vehicle.gameObject.transform.position;
+					data.Value.rotation = vehicle.gameObject.transform.rotation;
+					data.Value.velocity = Vector3.zero;
+					data.Value.controls = 0;
 					continue;
 				}
 				// The reported place moves on with the reported speed until the next report.

@@ -30,6 +30,33 @@ namespace Client.Tests.Game {
 		public void Dispose() => Game.Dispose();
 	}
 
+	// A player's fourth match, the first normal one (three played, as the lobby's account says).
+	public class FourthMatch : BootedGame {
+		public FourthMatch() : base(3) {
+		}
+	}
+
+	public class NormalMatchTests : IClassFixture<FourthMatch> {
+		// A location's Ready, and no Drop: the plane drops the player at its path's end, and it lands on the ground inside the map.
+		[Fact]
+		public void APlayerWhoNeverTapsDropIsDroppedOnTheGroundInsideTheMap() {
+			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
+			EngineHost.RunFrames(30);
+			Boot.Program.Tap("MainCanvas/WorldMapWindow/LocationInteractiveButton(Clone)[1]");
+			EngineHost.RunFrames(30);
+			Boot.Program.Tap("MainCanvas/LandingPlacePopup(Clone)/readyButton");
+			RunUntil(() => Main.CurrentState == Main.State.Game, true);
+			var gm = (MultiplayerGameManager)Match;
+			RunUntil(() => gm.AvatarManager.LocalAvatar?.CurrentState == AvatarController.State.Foot, frames: 1500);
+			EngineHost.RunFrames(30);
+			Vector3 landed = gm.AvatarManager.LocalAvatar.character.transform.position;
+			Assert.False(gm.IsEasyMode);
+			Assert.InRange(landed.x, 0f, 200f);
+			Assert.InRange(landed.z, 0f, 200f);
+			Assert.InRange(landed.y, -0.1f, 0.3f);
+		}
+	}
+
 	public class MatchPlayTests : IClassFixture<MatchInPlay> {
 		readonly MatchInPlay match;
 
@@ -208,6 +235,10 @@ namespace Client.Tests.Game {
 			PressE();
 			Assert.Equal(AvatarController.State.Foot, Local.CurrentState);
 			Assert.Equal(0, vehicle.DriverId);
+			// Left, it stays where it was driven.
+			Vector3 left = vehicle.gameObject.transform.position;
+			EngineHost.RunFrames(30);
+			Assert.True((vehicle.gameObject.transform.position - left).magnitude < 0.5f);
 		}
 
 		static void PressE() {

@@ -8,7 +8,7 @@ using Xunit;
 using static Client.Tests.TestGame;
 
 namespace Client.Tests.Game {
-	// The match's world around the player: the zone, a bot's roll, a vehicle left, a dead avatar's chest.
+	// The match's world around the player: the zone, a bot's roll, a dead avatar's chest.
 	public class MatchZoneTests : IClassFixture<MatchInPlay> {
 		[Fact]
 		public void TheZoneClosesWithinTheMapAndAPlayerLeftOutsideItLosesHealth() {
@@ -43,24 +43,6 @@ namespace Client.Tests.Game {
 			RunUntil(() => bot.CurrentState != AvatarController.State.Roll);
 			EngineHost.RunFrame();
 			Assert.Equal(AvatarController.State.Foot, bot.CurrentState);
-		}
-
-		[Fact]
-		public void AVehicleLeftByThePlayerStaysWhereItWasDriven() {
-			AvatarController local = gm.AvatarManager.LocalAvatar;
-			Client.Game.Vehicle.Vehicle vehicle = gm.VehicleManager.GetVehicle(1);
-			Vector3 spawn = vehicle.gameObject.transform.position;
-			local.TryEnterInNearestVehicle();
-			Assert.Equal(AvatarController.State.InVehicle, local.CurrentState);
-			Input.SetAxis("Vertical", 1f);
-			EngineHost.RunFrames(30);
-			Input.SetAxis("Vertical", 0f);
-			local.LeaveFromVehicle();
-			EngineHost.RunFrame();
-			Vector3 left = vehicle.gameObject.transform.position;
-			EngineHost.RunFrames(30);
-			Assert.True((left - spawn).magnitude > 1f);
-			Assert.True((vehicle.gameObject.transform.position - left).magnitude < 0.5f);
 		}
 
 		[Fact]

@@ -16,11 +16,16 @@ namespace Client.Tests.Jobs {
 		public readonly List<string> BootFailures = new List<string>();
 		public readonly ILobbyNetwork Lobby;
 
-		public BootedGame() {
+		public BootedGame() : this(0) {
+		}
+
+		// A player who has played that many matches.
+		protected BootedGame(int playedMatchCount) {
 			EngineHost.Reset();
 			// A new boot stands for a new process: the audio manager's once-a-process flag starts clear.
 			typeof(Main).Assembly.GetType("Client.GeneralAudioManager").GetField("initialzied", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			LobbyBackend.Reset();
+			LobbyBackend.Account["playedMatchCount"] = playedMatchCount;
 			PlayerPrefs.DeleteAll();
 			Application.logMessageReceived += OnLog;
 			Boot.Program.LoadBootScene();

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.CharacterController): an upright capsule moved by Move/SimpleMove; it stops on ground below it and is grounded there, but slides through walls;
+// Stand-in for the Unity engine (UnityEngine.CharacterController): an upright capsule moved by Move/SimpleMove; it stops on ground below it and is grounded there, and short of a wall in its way (it doesn't slide along it);
 // a move into or out of a trigger collider sends OnTriggerEnter/OnTriggerExit to both objects, as Unity's physics does (a controller that its transform has placed elsewhere
 // since its last move starts its contacts afresh, with no exits); not Unity's code.
 using System.Collections.Generic;
@@ -16,13 +16,18 @@ namespace UnityEngine {
 		public float height { get; set; } = 2f;
 		public bool isGrounded { get; private set; }
 
-		// Moves by `motion`; a downward part stops where the capsule's bottom meets a collider below.
+		// Moves by `motion`; a sideways part stops short of a collider in its way, a downward part where the capsule's bottom meets a collider below.
 		public void Move(Vector3 motion) {
 			float down = Mathf.Max(0f, -motion.y);
 			isGrounded = false;
 			if (transform.position != movedTo)
 				triggers.Clear();
 			Capsule.World(transform, center, radius, height, 1, out Vector3 bottom, out Vector3 top, out float r);
+			Vector3 side = new Vector3(motion.x, 0f, motion.z);
+			if (side.sqrMagnitude > 0f && Physics.CastExcluding(this, (bottom + top) * 0.5f, r, side, side.magnitude + skinWidth, out RaycastHit wall)) {
+				side = side.normalized * Mathf.Max(0f, wall.distance - skinWidth);
+				motion = new Vector3(side.x, motion.y, side.z);
+			}
 			if (down > 0f && Physics.CastExcluding(this, bottom, r, Vector3.down, down + skinWidth, out RaycastHit hit)) {
 				motion.y = -Mathf.Max(0f, hit.distance - skinWidth);
 				isGrounded = true;
