@@ -325,8 +325,14 @@ namespace Client.Game
                                     {
                                         // Every living non-local avatar inside the radius dies
                                         // outright. The death impulse points away from the blast,
-                                        // lifted by 3 units and scaled to length 30.
+                                        // lifted by 3 units and scaled to length 30. A bot this
+                                        // client runs then enters the bot-death log, the thrower
+                                        // its killer (its second death notice is ignored).
                                         avatarController.OnDeath((avatarController.character.transform.position - pos + new Vector3(0, 3, 0)).normalized * 30);
+                                        if (avatarController.IsBot && avatarController.peerId == gameManager.AvatarManager.LocalAvatarId)
+                                        {
+                                            gameManager.BotManager.KillBot(projectile.peer, avatarController.id, projectile.itemId);
+                                        }
                                     }
                                 }
                             }

@@ -1,6 +1,7 @@
 using System.Linq;
 using Client.Game;
 using Client.Game.Items;
+using Client.Game.Trajectories;
 using Client.MonoBehaviours;
 using Client.Tests.Jobs;
 using Client.UI;
@@ -94,6 +95,18 @@ namespace Client.Tests.Game {
 			RunUntil(() => gm.LocalClient.kills == 1);
 			Input.SetKey(KeyCode.Space, false);
 			Assert.Equal(AvatarController.State.Dead, bot.CurrentState);
+		}
+	}
+
+	public class MatchBlastTests : IClassFixture<BootedGame> {
+		[Fact]
+		public void ABotInThePlayersMolotovsRadiusDiesAndTheServerCreditsThePlayer() {
+			AvatarController local = Combat.Land(out var gm);
+			AvatarController bot = Combat.Bot(gm, 5f, -1);
+			var arc = new BulletTrajectory { startPosition = local.character.transform.position, direction = gm.CameraController.DirectionHorizontal, distance = 4f };
+			gm.grenadeManager.Launch(arc, gm.ItemManager.MolotovItemId, local.id);
+			RunUntil(() => bot.CurrentState == AvatarController.State.Dead);
+			RunUntil(() => gm.LocalClient.kills == 1);
 		}
 	}
 }
