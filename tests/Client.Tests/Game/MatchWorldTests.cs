@@ -1,9 +1,10 @@
-using System.Collections.Generic;
 using System.Linq;
 using Client.Game;
+using Client.Game.Items;
 using Client.Game.Trajectories;
 using Client.Tests.Jobs;
 using UnityEngine;
+using UnityEngine.AI;
 using Xunit;
 using static Client.Tests.TestGame;
 
@@ -65,14 +66,16 @@ namespace Client.Tests.Game {
 
 		[Fact]
 		public void ADeadAvatarsChestHasItsLoot() {
-			AvatarController local = gm.AvatarManager.LocalAvatar;
-			var errors = new List<string>();
-			Application.LogCallback log = (message, stackTrace, type) => errors.Add(message);
-			Application.logMessageReceived += log;
-			int chest = gm.RequestChestDrop(0, local.character.transform.position + local.character.transform.forward, -1, -1);
-			RunUntil(() => gm.ChestManager.openChests.Any(c => c.Id == chest));
-			Application.logMessageReceived -= log;
-			Assert.DoesNotContain(errors, message => message.StartsWith("No items can drop"));
+			// One of BotManager's bots beside the player, its health gone: its death drops its chest, which the player, standing, opens.
+			AvatarController bot = Combat.Bot(gm, 1f, -1);
+			gm.BotManager.bots.Add(new BotManager.BotController { avatarController = bot, navAgent = bot.character.GetComponent<NavMeshAgent>() });
+			bot.Health = 0;
+			int first = gm.LocalClientId * 500 + gm.LootManager.instanceOffset;
+			RunUntil(() => gm.ChestManager.openChests.Any(c => c.rarity == Rarity.Player));
+			// Its loot, Settings.json's for the Player chest: two medkits or boosters.
+			string[] loot = gm.LootManager.items.Values.Where(i => i.instanceId >= first && i.itemData is ConsumableItemData).Select(i => i.itemData.name).ToArray();
+			Assert.Equal(2, loot.Length);
+			Assert.All(loot, name => Assert.Contains(name, new[] { "Medkit", "Booster" }));
 		}
 	}
 }
