@@ -10,7 +10,7 @@ using Xunit;
 using static Client.Tests.TestGame;
 
 namespace Client.Tests.Game {
-	// Fights on the ground: shots and knives strike the avatars' hit colliders, and the real-time stand-in counts what they report.
+	// Fights on the ground: shots and knives strike the avatars' hit colliders, blasts kill, and the real-time stand-in counts what they report.
 	static class Combat {
 		// Joins a match from the world map, drops from the plane at once (over the landing) and waits until the player stands on the ground.
 		internal static AvatarController Land(out MultiplayerGameManager gm) {
@@ -104,6 +104,7 @@ namespace Client.Tests.Game {
 			AvatarController local = Combat.Land(out var gm);
 			AvatarController bot = Combat.Bot(gm, 5f, -1);
 			var arc = new BulletTrajectory { startPosition = local.character.transform.position, direction = gm.CameraController.DirectionHorizontal, distance = 4f };
+			// The molotov deals no blow: the bot in its radius dies outright, and the kill reaches the server through the bot-death log.
 			gm.grenadeManager.Launch(arc, gm.ItemManager.MolotovItemId, local.id);
 			RunUntil(() => bot.CurrentState == AvatarController.State.Dead);
 			RunUntil(() => gm.LocalClient.kills == 1);
