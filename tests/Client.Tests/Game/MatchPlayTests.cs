@@ -54,6 +54,20 @@ namespace Client.Tests.Game {
 			Assert.InRange(landed.x, 0f, 200f);
 			Assert.InRange(landed.z, 0f, 200f);
 			Assert.InRange(landed.y, -0.1f, 0.3f);
+			// Walked toward the nearest edge for longer than it takes to reach it (the stick as the camera turns it), the player stops inside the map, on the ground.
+			float[] edges = { landed.x, 200f - landed.x, landed.z, 200f - landed.z };
+			int nearest = Array.IndexOf(edges, edges.Min());
+			Vector3 toEdge = new[] { new Vector3(-1, 0, 0), Vector3.right, new Vector3(0, 0, -1), Vector3.forward }[nearest];
+			Vector3 forward = gm.CameraController.DirectionHorizontal;
+			Input.SetAxis("Vertical", Vector3.Dot(toEdge, forward));
+			Input.SetAxis("Horizontal", Vector3.Dot(toEdge, Quaternion.Euler(0, 90, 0) * forward));
+			EngineHost.RunFrames(30 * (int)(edges[nearest] + 10f));
+			Input.SetAxis("Vertical", 0f);
+			Input.SetAxis("Horizontal", 0f);
+			Vector3 stopped = gm.AvatarManager.LocalAvatar.character.transform.position;
+			Assert.InRange(stopped.x, 0f, 200f);
+			Assert.InRange(stopped.z, 0f, 200f);
+			Assert.InRange(stopped.y, -0.1f, 0.3f);
 		}
 	}
 
@@ -228,17 +242,19 @@ namespace Client.Tests.Game {
 			PressE();
 			Assert.Equal(AvatarController.State.InVehicle, Local.CurrentState);
 			Assert.Equal(Local.id, vehicle.DriverId);
-			Drive(1f, 30);
-			Assert.True((vehicle.gameObject.transform.position - start).magnitude > 1f);
-			Drive(-1f, 60);
-			Drive(1f, 30);
+			Drive(1f, 60);
 			PressE();
 			Assert.Equal(AvatarController.State.Foot, Local.CurrentState);
 			Assert.Equal(0, vehicle.DriverId);
-			// Left, it stays where it was driven.
+			// Left, it stays where it was driven, away from where it stood.
 			Vector3 left = vehicle.gameObject.transform.position;
+			Assert.True((left - start).magnitude > 3f);
 			EngineHost.RunFrames(30);
 			Assert.True((vehicle.gameObject.transform.position - left).magnitude < 0.5f);
+			// Driven back, for the other jobs at the landing.
+			PressE();
+			Drive(-1f, 60);
+			PressE();
 		}
 
 		static void PressE() {

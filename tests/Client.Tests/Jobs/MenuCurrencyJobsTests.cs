@@ -1,3 +1,6 @@
+using System.Reflection;
+using Client.MainMenu;
+using Client.MainMenu.UI;
 using GameSparks.Backend;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -16,9 +19,9 @@ namespace Client.Tests.Jobs {
 
 		int Silver => (int)account["currencies"]["Silver"];
 
-		// At level 3 the rating's access is bought once, for no silver; the level's reward, taken on the levels map, adds its silver only.
+		// At level 3 the rating's access is bought for no silver; the level's reward, taken on the levels map, adds its silver, and its Continue opens the rating.
 		[Fact]
-		public void AtLevelThreeTheRatingAccessIsBoughtOnceForNoSilver() {
+		public void AtLevelThreeTheRatingAccessIsFreeAndTheLevelsRewardOpensTheRating() {
 			int silver = Silver;
 			account["level"]["level"] = 3;
 			account["level"]["levelRewards"] = new JArray(3);
@@ -33,7 +36,14 @@ namespace Client.Tests.Jobs {
 			Tap("Head/Content/LevelBlock/button");
 			Tap("LevelsMap/ScrollView/Viewport/Content/Level(Clone)[2]/GetRewardButton");
 			RunUntil(() => Silver == silver + 300);
-			Assert.Equal(1, (int)account["virtualGoods"]["ratingSystemAccess"]);
+			var reward = At("RewardView").GetComponent<CanvasGroup>();
+			RunUntil(() => reward.blocksRaycasts);
+			RunUntil(() => {
+				Tap("RewardView/ContinueButton");
+				return !reward.blocksRaycasts;
+			});
+			var rating = (MenuView)typeof(MainMenuManager).GetField("ratingWindow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Menu);
+			Assert.True(rating.IsVisible);
 		}
 	}
 }
