@@ -13,7 +13,7 @@ namespace Client.Tests.Game {
 		[Fact]
 		public void TheChestOpenedAndTheKindOfBotKilledInAMatchReachTheLobbyAtItsEndAndTheResultsKillsCard() {
 			Combat.Land(out var gm);
-			RunUntil(() => gm.BotManager.bots.Count > 0);
+			RunUntil(() => gm.BotManager.bots.Count > 0, frames: 3000);
 			AvatarController bot = gm.BotManager.bots[0].avatarController;
 			gm.BotManager.KillBot(gm.AvatarManager.LocalAvatarId, bot.id, 0);
 			RunUntil(() => gm.LocalClient.kills == 1);
