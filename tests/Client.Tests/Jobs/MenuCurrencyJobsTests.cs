@@ -36,12 +36,7 @@ namespace Client.Tests.Jobs {
 			Tap("Head/Content/LevelBlock/button");
 			Tap("LevelsMap/ScrollView/Viewport/Content/Level(Clone)[2]/GetRewardButton");
 			RunUntil(() => Silver == silver + 300);
-			var reward = At("RewardView").GetComponent<CanvasGroup>();
-			RunUntil(() => reward.blocksRaycasts);
-			RunUntil(() => {
-				Tap("RewardView/ContinueButton");
-				return !reward.blocksRaycasts;
-			});
+			MenuShopJobsTests.ContinueFromTheReward();
 			var rating = (MenuView)typeof(MainMenuManager).GetField("ratingWindow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Menu);
 			Assert.True(rating.IsVisible);
 		}

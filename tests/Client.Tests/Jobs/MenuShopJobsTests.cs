@@ -27,7 +27,7 @@ namespace Client.Tests.Jobs {
 		});
 
 		// The reward shows, then Continue closes it once its slots are all out.
-		static void ContinueFromTheReward() {
+		internal static void ContinueFromTheReward() {
 			var reward = At("RewardView").GetComponent<CanvasGroup>();
 			RunUntil(() => reward.blocksRaycasts);
 			RunUntil(() => {
