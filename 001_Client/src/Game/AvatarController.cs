@@ -885,7 +885,7 @@ namespace Client.Game
 					velocityWeaponPenalty = velocity * attributes.GetCalculatedValue(AttributeType.DecelerationInReadiness);
 					break;
 				}
-				velocity -= velocityWeaponPenalty + diffModifier;
+				velocity -= velocityWeaponPenalty;
 			}
 			// Aiming slows movement by 30 percent after all other adjustments.
 			if (inAim) {
@@ -1877,7 +1877,7 @@ namespace Client.Game
 			if (avatarManager.LocalAvatar == this || avatarManager.gameManager.gameMode == GameManager.GameMode.BalanceTest ||
 				IsBot && peerId == avatarManager.LocalAvatarId) {
 				if (CurWeaponState == WeaponState.Ready && Clips[baseItemId] == 0) {
-					if (Inventory[baseItemId] > 0 && consumableBulletLauncher.NewLaunchAvailable) {
+					if (HasItem(baseItemId) && consumableBulletLauncher.NewLaunchAvailable) {
 						ReloadWeapon();
 					} else if (GetHasAmmo(Equipment.PeekItem(EquipmentSlotType.SecondaryWeapon))) {
 						SwitchWeapon();
@@ -3036,13 +3036,14 @@ namespace Client.Game
 			}
 
 			bool stateChanged = prevState != CurrentState;
+			State stateBefore = prevState;
 			prevState = CurrentState;
 
 			// Moving inside an audibility zone or firing makes the avatar audible, unless the
 			// Invisibility buff is active.
 			Audible = (Velocity != Vector3.zero && AudibilityZone != Client.MonoBehaviours.AudibilityZone.Kind.None || (Buttons & Buttons.Fire) != 0) && !buffs[(int)BuffType.Invisibility].isActive;
 
-			if (stateChanged && prevState == State.Knee && currentState == State.Foot) {
+			if (isLocalAvatar && stateChanged && stateBefore == State.Knee && currentState == State.Foot) {
 				avatarManager.gameManager.LocalPlayerStandup();
 			}
 
