@@ -1472,6 +1472,11 @@ namespace Client.Game
                 botController.avatarController.Health = ((int) (avatarController.MaxHealth * percent));
             }
 
+            if (gameManager.IsEasyMode && botInstanceId < 4)
+            {
+                botController.avatarController.Health = (int) (avatarController.MaxHealth * 0.5f);
+            }
+
             return botController;
         }
 
