@@ -342,6 +342,8 @@ namespace Client.Game.Chest
 		/// </summary>
 		internal void ResetAnomalies()
 		{
+			anomalies.Clear();
+			nearestAvailableAnomaly = null;
 			var rootGo = GameObject.Find("AnomalyPoints");
 			if (rootGo == null)
 			{
