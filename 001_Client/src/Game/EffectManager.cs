@@ -118,7 +118,8 @@ namespace Client.Game
                         break;
 
                     for (int i = 0; i < effect.effect.particleSystems.Length; ++i)
-                        effect.effect.particleSystems[i].Stop();
+                        if (effect.effect.particleSystems[i] != null)
+                            effect.effect.particleSystems[i].Stop();
 
                     if (effect.effect.audioSource != null)
                         effect.effect.audioSource.Stop();
