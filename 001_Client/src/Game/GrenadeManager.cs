@@ -219,7 +219,7 @@ namespace Client.Game
             float startDelay = useStartDelay ? projectileData.Time : 0f;
             Projectile projectile = new Projectile
             {
-                id = ++index | (avatarId << 8) | (itemId << 16),
+                id = (++index & 0xff) | (avatarId << 8) | (itemId << 16),
                 itemId = itemId,
                 peer = avatarId,
                 startTime = startDelay + gameManager.GameTime,
@@ -617,7 +617,7 @@ namespace Client.Game
             {
                 Stack<Instance> pool = projectilePool[baseItem];
                 // Pool instances are hidden when idle and reactivated here.
-                if (pool.Count > 0)
+                if (pool != null && pool.Count > 0)
                 {
                     result = pool.Pop();
                     result.transform.gameObject.SetActive(value: true);
