@@ -50,7 +50,7 @@ namespace Client.Game.HUD
         private Vector2 cross2;
         private float moveProgress;
         private readonly Vector3[] cornersBuffer = new Vector3[4];
-        private bool lastInZone = true;
+        private bool lastInZone = false;
 
         #endregion
 
@@ -206,9 +206,9 @@ namespace Client.Game.HUD
             {
                 Vector2 probe = startPixel + dir * (float)step;
                 step += 2;
-                // Only the upper edges end the walk. A direction with a negative component must
-                // reach a matching zone edge before the coordinates go below 0.
-                if (probe.x >= (float)mapButton.locationData[multiplayerGameManager.locationId].landingMask.width || probe.y >= (float)mapButton.locationData[multiplayerGameManager.locationId].landingMask.height)
+                // Leaving the texture through an edge that the walk moves away from ends it; a
+                // start beyond a lower edge walks in first.
+                if (probe.x < 0f && dir.x <= 0f || probe.y < 0f && dir.y <= 0f || probe.x >= (float)mapButton.locationData[multiplayerGameManager.locationId].landingMask.width || probe.y >= (float)mapButton.locationData[multiplayerGameManager.locationId].landingMask.height)
                 {
                     break;
                 }
