@@ -60,7 +60,8 @@ namespace Client.Game.HUD
             var markerGroup = markerGroups[index];
             var marker = 0;
 
-            for (var i = 0; i < markerGroup.Count; ++i)
+            var i = 0;
+            for (; marker < markerGroup.Count; ++i)
             {
                 // Disable marker if no active noise is available.
                 if (i >= this.gameManager.AudibilityManager.noises.Count)
@@ -74,8 +75,8 @@ namespace Client.Game.HUD
 
                 // Retrieve noise.
                 var noise = this.gameManager.AudibilityManager.noises[i];
-                // Marker and noise are matched by list position, so a marker is reused for
-                // whichever noise now sits at that index.
+                // Markers are matched to this group's noises in list order, so a marker is reused
+                // for whichever matching noise now comes next.
                 var currentMarker = markerGroup[marker];
 
                 // Noise does not match current group.
@@ -95,9 +96,9 @@ namespace Client.Game.HUD
                 if (alpha > 1)
                     alpha = 1;
 
-                // Attenuation follows the arc length mapped into 0..1 between the configured
+                // Attenuation also follows the arc length mapped into 0..1 between the configured
                 // minimum and maximum arc lengths.
-                alpha = Mathf.InverseLerp(Settings.Instance.audibilitySettings.minArcLength, Settings.Instance.audibilitySettings.maxArcLength, noise.arcLength);
+                alpha *= Mathf.InverseLerp(Settings.Instance.audibilitySettings.minArcLength, Settings.Instance.audibilitySettings.maxArcLength, noise.arcLength);
 
                 currentMarker.material.SetFloat("_Attenuation", 1 - alpha);
 
@@ -105,7 +106,7 @@ namespace Client.Game.HUD
             }
 
             // Create marker if necessary.
-            for (var i = markerGroup.Count; i < this.gameManager.AudibilityManager.noises.Count; ++i)
+            for (; i < this.gameManager.AudibilityManager.noises.Count; ++i)
             {
                 if ((byte) this.gameManager.AudibilityManager.noises[i].type >> 4 != index)
                     continue;
