@@ -168,12 +168,13 @@ namespace Client.Game.HUD
 			if (hud.gameManager.LootManager.pickupTargets.Count == 0)
 			{
 				CanSwapWeapon = false;
+				timeLeftForPickUp = Settings.Instance.playerSettings.timeForItemPickUp;
 				return;
 			}
 
 			timeLeftForPickUp -= Time.deltaTime;
-			// Runs from 0 to 1 as the hold time passes. It can go above 1, because the timer is
-			// never reset after a pickup.
+			// Runs from 0 to 1 as the hold time passes; the timer restarts after each pickup and
+			// while no loot is in reach.
 			float progress = (Settings.Instance.playerSettings.timeForItemPickUp - timeLeftForPickUp) / Settings.Instance.playerSettings.timeForItemPickUp;
 
 			int primaryWeaponId = localAvatar.Equipment.PeekItem(EquipmentSlotType.PrimaryWeapon);
@@ -260,6 +261,7 @@ namespace Client.Game.HUD
 			// pickupTargets.
 			if (pickupStarted)
 			{
+				timeLeftForPickUp = Settings.Instance.playerSettings.timeForItemPickUp;
 				hud.gameManager.LootManager.FindNearestItemInstances(new Vector3(lastPlayerPos.x, lastPlayerPos.y + localAvatar.EyeHeight, lastPlayerPos.z), 3f);
 			}
 		}
