@@ -241,11 +241,11 @@ namespace Client.Lobby.CharCustomization
         public static bool GetIsItemUnlocked(CharacterType charType, ItemType itemType, string name,
             VirtualGoodsInfo vGoods, out bool isDefault)
         {
-            // An unknown name gives null here, and reading isDefault then throws before the null
-            // check further on.
+            // An unknown name gives null here, so isDefault is false and the null check further on
+            // returns false.
             ItemData item = GetItem(charType, itemType, name);
 
-            isDefault = item.isDefault;
+            isDefault = item != null && item.isDefault;
 
             return GetIsItemUnlocked(item, vGoods);
         }
