@@ -95,7 +95,7 @@ namespace Client.Lobby.Character
             // Character level is read as the owned amount of the virtual good named "Character"
             // plus the enum's integer value.
             int charLevel = virtualGoods.GetVirtualGoodInfo("Character" + (int) charType).possessionAmount;
-            if (charLevel >= charLevelReq.Count && charLevel >= charLevelReq[unlockedSpecCount])
+            if (unlockedSpecCount < charLevelReq.Count && charLevel >= charLevelReq[unlockedSpecCount])
             {
                 if (charData.unlockedItems.Any(itemName => spec.name.Equals(itemName)))
                 {
