@@ -61,14 +61,12 @@ namespace Client.Lobby.QuestCampaign
                 // An event the manager does not know makes the quest not ready.
                 if(!Main.GameEventManager.TryGetDataByName(eventCond.eventName, out gameEvent))
 					return false;
-				for (int j = 0; j < entityCond.StartEventConditions.Length; j++) {
-					EventCondition startEventCond = entityCond.StartEventConditions [j];
-					// Progress is the event count now minus the count at quest start; the count is
-					// widened through ulong to long before subtracting. With count 15, a start of
-					// 10 and a need of 5, 15 - 10 = 5 passes.
-					if (((long)(ulong)gameEvent.count - startEventCond.amount) < eventCond.amount)
-						return false;
-				}
+				EventCondition startEventCond = entityCond.StartEventConditions [i];
+				// Progress is the event count now minus the count at quest start; the count is
+				// widened through ulong to long before subtracting. With count 15, a start of
+				// 10 and a need of 5, 15 - 10 = 5 passes.
+				if (((long)(ulong)gameEvent.count - startEventCond.amount) < eventCond.amount)
+					return false;
 			}
 
 			return true;
