@@ -38,8 +38,8 @@ namespace Client.Lobby
 
         /// <summary>
         /// Index walks the same order as GetCardCount: with 2 currencies and 3 goods, index 5 is
-        /// "Experience". If experience is zero but tokens are positive, index 5 still returns
-        /// "Experience", so callers relying on card count get the wrong kind.
+        /// "Experience". If experience is zero but tokens are positive, index 5 returns
+        /// "BattleToken", matching the card count.
         /// </summary>
         public string GetRewardIconName(int index)
         {
@@ -52,7 +52,7 @@ namespace Client.Lobby
 
             index -= VGoods.Length;
 
-            if (index == 0)
+            if (index == 0 && experience > 0)
                 return "Experience";
 
             return "BattleToken";
@@ -70,7 +70,7 @@ namespace Client.Lobby
 
             index -= VGoods.Length;
 
-            if (index == 0)
+            if (index == 0 && experience > 0)
                 return experience;
 
             return battleTokens;
