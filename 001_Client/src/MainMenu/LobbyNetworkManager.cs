@@ -95,6 +95,7 @@ namespace Client.MainMenu
 					reconnectCommandExecute = 0;
 					disableDelayOnFirstMessage = false;
 					CreateWindow(false);
+					errorWindowObject.SetActive(true);
 					errorWindowText.text = LocalizationManager.GetLocalizedValue("networkConnectionNotReachable");
 					errorWindowText2.Text = "";
 					stateText.text = "";
@@ -123,7 +124,7 @@ namespace Client.MainMenu
 		private void CreateWindow(bool versionCheckError)
 		{
 			// Lookups and the listener are set up only when the canvas is created; later calls
-			// reuse it and ignore versionCheckError.
+			// reuse it.
 			if (errorCanvasObject == null)
 			{
 				errorCanvasObject = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/LobbyConnectionCanvas"));
@@ -134,8 +135,8 @@ namespace Client.MainMenu
 				errorWindowText2 = errorWindowObject.transform.Find<ITextMeshProUGUIAdapter>("Border/Text2");
 				buttonObject = errorWindowObject.transform.Find("Border/ReconnectButton").gameObject;
 				buttonObject.GetComponent<Button>().onClick.AddListener(OpenUpdatePage);
-				errorCanvasObject.transform.Find("AdditionalInfoObj").gameObject.SetActive(versionCheckError);
 			}
+			errorCanvasObject.transform.Find("AdditionalInfoObj").gameObject.SetActive(versionCheckError);
 		}
 
 		private void OpenUpdatePage()
