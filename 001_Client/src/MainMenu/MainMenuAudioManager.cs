@@ -14,7 +14,6 @@ namespace Client.MainMenu
 
         internal void PlayCharacterUnlocked()
         {
-            Object.Instantiate(Resources.Load<GameObject>(prefabsPath + "CharacterUnlocked"));
             PlayAndDestroy("CharacterUnlocked");
         }
 
