@@ -106,13 +106,13 @@ namespace Client.MainMenu.UI
 						List<int> charLevelRequirements = upgradeInfo.characterLevelMap[charType].requirements;
 						int desiredCards = charUnlockedLevel >= charLevelRequirements.Count ?
 							0 : charLevelRequirements[charUnlockedLevel];
-						// Tiles are looked up by hero index, not by the count of filled tiles.
-						// When a hero is skipped, the indexes can run ahead of activeObject.
-						if (prefabs.Count <= i)
+						// Tiles are looked up by the count of filled tiles, not by hero index.
+						// When a hero is skipped, the hero index can run ahead of activeObject.
+						if (prefabs.Count <= activeObject)
 						{
 							prefabs.AddActiveObject();
 						}
-						prefabs[i].Set(charType, charVGoodInfo.possessionAmount,
+						prefabs[activeObject].Set(charType, charVGoodInfo.possessionAmount,
 							desiredCards, charUnlockedLevel, charVGoodInfo.hardCurrencyCost);
 
 						activeObject++;
