@@ -317,13 +317,13 @@ namespace Client.MainMenu.UI.CharacterCustomization.CharacterUpgrade
             if (canUpgrade && unlockedItemsCount > 0)
             {
                 // Counts how many further upgrades the cards cover, stopping when the remaining
-                // cards are at most the next requirement. Example: 10 cards, requirements 3, 4, 5
+                // cards are fewer than the next requirement. Example: 10 cards, requirements 3, 4, 5
                 // give 10 to 7 to 3, then stop, so the count is 2.
                 int newCardsValue = vGood.possessionAmount;
                 int i = unlockedItemsCount;
                 while (i < reqList.Count)
                 {
-                    if (newCardsValue <= reqList[i])
+                    if (newCardsValue < reqList[i])
                         break;
 
                     newCardsValue -= reqList[i];
@@ -402,11 +402,13 @@ namespace Client.MainMenu.UI.CharacterCustomization.CharacterUpgrade
         void ClosePopup()
         {
             // The popup is hidden by moving it far off-screen rather than deactivating it.
-            popup.SetPosition(-9999, -9999);
+            if (popup != null)
+                popup.SetPosition(-9999, -9999);
             isPopupOpen = false;
 
             selectAnimEnabled = false;
             contentRootTargetCalculated = false;
+            scrollRect.enabled = true;
         }
 
         void OnUnitClicked(UpgradeScreenUnit unit)
