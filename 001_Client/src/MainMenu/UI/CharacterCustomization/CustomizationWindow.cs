@@ -683,7 +683,7 @@ namespace Client.MainMenu.UI.CharacterCustomization
 			activeSkills.Clear();
 			passiveSkills.Clear();
 			ultimativeSkills.Clear();
-			if (characterUpgradeInfo == null || upgradeData == null || !characterUpgradeInfo.specializationDescriptionDict.ContainsKey(currentSpecialization))
+			if (characterUpgradeInfo == null || upgradeData == null || currentSpecialization == null || !characterUpgradeInfo.specializationDescriptionDict.ContainsKey(currentSpecialization))
 			{
 				return;
 			}
