@@ -195,7 +195,7 @@ namespace Client.MainMenu.UI.CharacterCustomization
 
 			costObject.SetActive(!hasItem && !selectedItem.isComingSoon);
 
-			equipButton.gameObject.SetActive(((!hasItem && !hideEquip) || selectedItem.isComingSoon));
+			equipButton.gameObject.SetActive((!hideEquip || selectedItem.isComingSoon));
 			// The level reward shortcut appears only once the player's level has reached the
 			// required level; below it, the requirement text shows instead.
 			gotoLevelRewardBtn.gameObject.SetActive(targetRewardLevel > 1 && !selectedItem.isComingSoon && hideEquip && !(targetRewardLevel > level));
