@@ -110,6 +110,7 @@ namespace Client.MainMenu.UI.Craft
         {
             InitStorage();
             places.SetActiveObjectsCount(0);
+            objects.SetActiveObjectsCount(0);
         }
 
 
