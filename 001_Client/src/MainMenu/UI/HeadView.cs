@@ -47,12 +47,11 @@ namespace Client.MainMenu.UI
         private readonly CashAnimation goldCashAnimation;
 
         /// <summary>
-        /// Reads true while the lock object is active, which is the opposite of what the setter is
-        /// given.
+        /// Reads true while the lock object is inactive, matching what the setter is given.
         /// </summary>
         public bool RatingAccessed
         {
-            get => ratingBlock.lockObject.activeSelf;
+            get => !ratingBlock.lockObject.activeSelf;
             set
             {
                 // A glow is queued only on a locked-to-unlocked transition; setting true without a
@@ -69,9 +68,6 @@ namespace Client.MainMenu.UI
         public HeadView(MainMenuManager mainMenuManager) : base(mainMenuManager.canvasTransform, "Prefabs/UI/MainMenu/Head")
         {
             this.mainMenuManager = mainMenuManager;
-            // The settings listener is added here and again below on the same button, so one click
-            // raises OnSettingsClick twice.
-            Transform.FindChildComponent<Button>("Content/IconSettings").onClick.AddListener(OnSettingsButtonClick);
             
             blickAnimationPlayer = Transform.GetComponentInChildren<BlickAnimationPlayer>();
             blickAnimationPlayer.Reset();
