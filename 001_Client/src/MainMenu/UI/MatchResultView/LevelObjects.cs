@@ -90,10 +90,11 @@ namespace Client.MainMenu.UI.MatchResultView
 		public void Skip()
 		{
 			// Each pass fills at most one level, so the loop repeats until CalculateExp has used
-			// up all remaining exp; at max level Set returns before the bar is set again.
+			// up all remaining exp or max level is reached; at max level Set returns before the bar is set again.
 			while (expToApply != 0)
 			{
 				Set(profileLevelInfo, levelsInfo, (int)expToApply);
+				if (maxLevelReached) break;
 				progressbar.ApplyInstantly();
 				CalculateExp();
 			}
