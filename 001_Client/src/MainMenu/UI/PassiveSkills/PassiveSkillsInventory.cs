@@ -113,7 +113,7 @@ namespace Client.MainMenu.UI.PassiveSkills
 				return;
 
 			gameObject.SetActive(false);
-			OnSetActive(false);
+			OnSetActive?.Invoke(false);
 		}
 		#endregion
 
