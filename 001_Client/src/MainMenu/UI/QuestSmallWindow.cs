@@ -84,6 +84,7 @@ namespace Client.MainMenu.UI
 				int p1 = item1 != null ? item1.needPointsToReceive : 0;
 				int p2 = item2 != null ? item2.needPointsToReceive : 0;
 				return p1.CompareTo(p2); });
+			int shownCount = 0;
 			for (var i = 0; i < dailyQuests.dailyRewardChests.Length; i++)
 			{
 				var chest = dailyQuests.dailyRewardChests[i];
@@ -125,9 +126,9 @@ namespace Client.MainMenu.UI
 					}
 				}
 				ChestItem item;
-				// Items are indexed by chest position i, so skipped positions also get a clone
-				// when needed; the list grows to the highest shown index plus one.
-				if (i >= chestItems.Count)
+				// Items are reused in the order chests are shown; the list grows to the largest
+				// number of chests shown at once.
+				if (shownCount >= chestItems.Count)
 				{
 					var origItem = dailyActivityProgressBar.transform.Find("Chest").gameObject;
 					item = new ChestItem(
@@ -136,16 +137,21 @@ namespace Client.MainMenu.UI
 				}
 				else
 				{
-					item = chestItems[i];
+					item = chestItems[shownCount];
 				}
 				item.gameObject.SetActive(true);
 				item.Refresh(chest);
+				shownCount++;
 			}
-			for (int i = 0; i < chestItems.Count; i++)
+			for (int i = shownCount; i < chestItems.Count; i++)
+			{
+				chestItems[i].gameObject.SetActive(false);
+			}
+			for (int i = 0; i < shownCount; i++)
 			{
 				// The first item sits near the left end (10%) and every later item near the right
 				// end (95%). A single item is placed at the right.
-				float pos = i > 0 || chestItems.Count == 1 ? 0.95f : 0.1f;
+				float pos = i > 0 || shownCount == 1 ? 0.95f : 0.1f;
 				chestItems[i].UpdatePosition(pos);
 			}
 			// With no unreached chest, end stays 0 and the bar is full. When start equals end and
