@@ -37,8 +37,8 @@ namespace Client.Game.HUD
         internal void Update()
         {
             UpdateQueue();
-            // The Q key replays the last pop-up without taking anything from the queue.
-            if (Input.GetKeyDown(KeyCode.Q))
+            // In the editor the Q key replays the last pop-up without taking anything from the queue.
+            if (Application.isEditor && Input.GetKeyDown(KeyCode.Q))
             {
                 message.PlayShowAnim();
             }

@@ -80,7 +80,7 @@ namespace Client.MainMenu.UI.ResourceView
 
 		void Update()
 		{
-			if (Input.GetKeyDown(KeyCode.Q))
+			if (Application.isEditor && Input.GetKeyDown(KeyCode.Q))
 				Set(gatheredCount + 100, 9999);
 
 			UpdateAnim();
