@@ -53,6 +53,7 @@ namespace Client.MainMenu.UI
 			needUpdate = false;
 			// Assumes 100 battle tokens fill the bar; for example, 35 tokens gives 0.35.
 			progressBar.size = mainMenuManager.activityWindow.BattleTokens / 100f;
+			progressBar.gameObject.SetActive(true);
 
 			loadingTextObject.SetActive(false);
 			seasonStartText.SetActive(true);
