@@ -923,9 +923,9 @@ namespace Client.MainMenu.UI
 			
 			for (int i = 0; i < createdVirtualProductItems.Count; i++)
 				createdVirtualProductItems[i].itemObject.SetActive(false);
-			// Hiding starts after the store product count, but the Silver category fills its own
-			// count of slots, so which extra items stay visible depends on both counts.
-			for (int i = products.Length; i < createdProductItems.Count; i++)
+			// Hiding starts after the slots just filled: the store product count for Gold, and
+			// the Silver category's own count of slots for Silver.
+			for (int i = name == "Gold" ? products.Length : SilverVirtualGoods.VirtualGoods.Length + 1; i < createdProductItems.Count; i++)
 				createdProductItems[i].itemObject.SetActive(false);
 			
 			vipItemsFiller.Clear();
