@@ -78,8 +78,8 @@ namespace Client.MainMenu.UI.WeeklyEvent
 
             // set scroll position
             float scrollMaxPos = paddingLeft + selectIdx * rewardObjWidth;
-            // The target ratio is taken against sizeDelta.y, the content height, not its width.
-            scrollRectPosition = 1f - scrollMaxPos / contentParent.sizeDelta.y;
+            // The target ratio is taken against sizeDelta.x, the content width.
+            scrollRectPosition = 1f - scrollMaxPos / contentParent.sizeDelta.x;
             // Positions near either end snap to the end so the strip rests flush against a border.
             if (scrollRectPosition < 0.2f)
                 scrollRectPosition = 0f;
