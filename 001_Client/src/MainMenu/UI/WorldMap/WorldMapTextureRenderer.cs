@@ -26,9 +26,9 @@ namespace Client.MainMenu.UI.WorldMap
 
         private void CreateTexture()
         {
-            // Sizes are truncated here but compared rounded in Update, so a fractional size like
-            // 300.6 recreates the texture every frame (300 vs 301).
-            WorldMapRenderTexture = new RenderTexture((int)textureSize.x, (int)textureSize.y, 16, RenderTextureFormat.ARGB32);
+            // Sizes are rounded here the same way Update compares them, so a fractional size like
+            // 300.6 yields a 301 texture that is kept across frames.
+            WorldMapRenderTexture = new RenderTexture(Mathf.RoundToInt(textureSize.x), Mathf.RoundToInt(textureSize.y), 16, RenderTextureFormat.ARGB32);
             renderCamera.targetTexture = WorldMapRenderTexture;
         }
 
@@ -91,9 +91,9 @@ namespace Client.MainMenu.UI.WorldMap
             var widthToHeightRatio = mapWidth / mapHeight;
             var cameraAspect = renderCamera.aspect;
 
-            // Fit the whole map: a wider camera than the map is bound by width, otherwise by
-            // height. For a 20x10 map and aspect 2.5, size is 20/2.5*0.5 = 4.
-            if (cameraAspect > widthToHeightRatio)
+            // Fit the whole map: a narrower camera than the map is bound by width, otherwise by
+            // height. For a 20x10 map and aspect 1.6, size is 20/1.6*0.5 = 6.25.
+            if (cameraAspect < widthToHeightRatio)
             {
                 renderCamera.orthographicSize = mapWidth / cameraAspect * 0.5f;
             }
