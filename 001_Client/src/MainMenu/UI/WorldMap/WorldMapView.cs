@@ -89,8 +89,10 @@ namespace Client.MainMenu.UI.WorldMap
             timeLeft = TimeSpan.FromSeconds(timeLeft.TotalSeconds / scale);
             currentTime = TimeSpan.FromSeconds(currentTime.TotalSeconds / scale);
 
-            this.fakeCharacterData.moveStartTime = DateTime.UtcNow - (currentTime);
-            this.fakeCharacterData.moveFinishTime = DateTime.UtcNow + (timeLeft);
+            this.fakeCharacterData.moveStartTime =
+                DateTime.UtcNow + this.mainMenuManager.lobbyNetwork.ServerTimeDiff - (currentTime);
+            this.fakeCharacterData.moveFinishTime =
+                DateTime.UtcNow + this.mainMenuManager.lobbyNetwork.ServerTimeDiff + (timeLeft);
 
             var characterData = this.mainMenuManager.lobbyNetwork.LocalProfile.characterData;
             this.fakeCharacterData.moveSourceLocation = charData.moveSourceLocation;
@@ -186,8 +188,10 @@ namespace Client.MainMenu.UI.WorldMap
                         timeLeft = TimeSpan.FromSeconds(timeLeft.TotalSeconds / scale);
                         currentTime = TimeSpan.FromSeconds(currentTime.TotalSeconds / scale);
 
-                        fakeCharacterData.moveStartTime = DateTime.UtcNow - (currentTime);
-                        fakeCharacterData.moveFinishTime = DateTime.UtcNow + (timeLeft);
+                        fakeCharacterData.moveStartTime =
+                            DateTime.UtcNow + this.mainMenuManager.lobbyNetwork.ServerTimeDiff - (currentTime);
+                        fakeCharacterData.moveFinishTime =
+                            DateTime.UtcNow + this.mainMenuManager.lobbyNetwork.ServerTimeDiff + (timeLeft);
                     }
 
                     // Loading waits until the compressed fake trip has ended, so the character
@@ -650,8 +654,7 @@ namespace Client.MainMenu.UI.WorldMap
                 this.matchmakingTextObject.SetActive(false);
                 this.rectTransform.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
                 {
-                    // This compares raw UtcNow, not server-corrected time.
-                    if (charData != null && charData.moveFinishTime > DateTime.UtcNow)
+                    if (charData != null && charData.moveFinishTime > DateTime.UtcNow + worldMapView.mainMenuManager.lobbyNetwork.ServerTimeDiff)
                     {
                         worldMapView.mainMenuManager.ShowMatchResourcesPopup(charType);
                     }
