@@ -27,6 +27,14 @@ namespace Client.MonoBehaviours
             particle.transform.SetParent(null, false);
         }
 
+        private void OnDestroy()
+        {
+            if (particle)
+            {
+                Destroy(particle.gameObject);
+            }
+        }
+
         private void Update()
         {
             if (!target)
