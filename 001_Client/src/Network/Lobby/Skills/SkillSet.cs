@@ -79,6 +79,7 @@ namespace Client.Network.Lobby.Skills
                 if (skills[i] != null && skills[i].Code == skill.Code)
                 {
                     skill.isEquipped = false;
+                    skills[i].isEquipped = false;
                     skills[i] = null;
                     ++Version;
                     return;
