@@ -187,7 +187,7 @@ public sealed class AdmobAdvertisementProvider : MonoBehaviour, IAdvertisementPr
             }
         }
 
-        if (this.rewardVideoRequestTime > 0)
+        if (this.rewardVideoRequestTime >= 0)
         {
             // Unscaled time keeps the countdown going while the game is paused.
             this.rewardVideoRequestTime -= Time.unscaledDeltaTime;
@@ -200,6 +200,10 @@ public sealed class AdmobAdvertisementProvider : MonoBehaviour, IAdvertisementPr
                 Main.SendAdvertisementBehaviourAnalytics( "requestRewardVideo", null);
                 AdRequest request = new AdRequest.Builder().Build();
                 this.rewardBasedVideo.LoadAd(request, RewardUnitId );
+            }
+            else if (this.rewardVideoRequestTime <= 0)
+            {
+                this.rewardVideoRequestTime = 0;
             }
         }
     }
