@@ -70,7 +70,7 @@ namespace Client.Analytics
                 }
                 else
                 {
-                    userProfile.Apply(new YandexAppMetricaStringAttribute(pair.Key).WithValue((string)pair.Value));
+                    userProfile.Apply(new YandexAppMetricaStringAttribute(pair.Key).WithValue(pair.Value?.ToString()));
                 }
             }
 
