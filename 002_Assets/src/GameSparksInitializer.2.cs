@@ -178,9 +178,9 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
         if (localProfile.passiveSkillSet != null)
             skills[skillsStrList.Count] = localProfile.passiveSkillSet.GetSkill(skillsStrList.Count);
 
-        // This line is outside the null check on passiveSkillSet above, so it runs even when that
-        // set is null.
-        localProfile.passiveSkillSet.SetSkills(skills);
+        // The skills are applied only when the passive skill set exists.
+        if (localProfile.passiveSkillSet != null)
+            localProfile.passiveSkillSet.SetSkills(skills);
     }
 
     private void SetCharCustomizationInfo(GSData scriptData)
