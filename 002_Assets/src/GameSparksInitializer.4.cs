@@ -386,6 +386,10 @@ public partial class GameSparksInitializer: Client.Network.Lobby.ILobbyNetwork, 
 					return;
 				}
 			}
+			else
+			{
+				ProcessAuthenticationResponse(resp);
+			}
 
 			try
 			{
