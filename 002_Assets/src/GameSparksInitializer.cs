@@ -661,9 +661,12 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
                 weeklyEventUpdateStatus = UpdateWeeklyEventStatus.Default;
                 if (resp.HasErrors)
                 {
-                    // On any error the request is sent again from its own callback, with no delay
-                    // or limit.
-                    IncreasePlayedMatchCount();
+                    // Only this specific error message triggers a resend. Any other error is
+                    // logged only.
+                    if (resp.Errors.ContainsKey("message") && resp.Errors.GetString("message") == "RUNTIME_API_REQUESTS_PREVIEW_SECOND")
+                    {
+                        IncreasePlayedMatchCount();
+                    }
                     Debug.LogError("increase_played_match_count request failed: " + resp.Errors.JSON);
                 }
                 else
