@@ -71,6 +71,21 @@ namespace Client.Tests.Game {
 		}
 	}
 
+	public class EarlyDropTests : IClassFixture<BootedGame> {
+		// Drop tapped as the match shows, before it is ready: the button waits for the plane's way, and the player stays in the plane.
+		[Fact]
+		public void DropBeforeTheMatchIsReadyLeavesThePlayerInThePlane() {
+			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
+			RunUntil(() => Main.CurrentState == Main.State.Game, true);
+			var gm = (MultiplayerGameManager)Match;
+			Assert.False(gm.IsReady);
+			Boot.Program.Tap("LandingCanvas(Clone)/LandingScreen/DropButton/Button");
+			EngineHost.RunFrame();
+			Assert.Null(gm.AvatarManager.LocalAvatar);
+			Assert.NotNull(GameObject.Find("LandingCanvas(Clone)"));
+		}
+	}
+
 	public class MatchPlayTests : IClassFixture<MatchInPlay> {
 		readonly MatchInPlay match;
 

@@ -32,6 +32,7 @@ namespace Client.Tests.Jobs {
 			Tap("CustomizationWindow(Clone)/categories/grid/Knife/button");
 			Tap("CustomizationWindow(Clone)/customizationInventory/firstColLayout/itemPrefab(Clone)/button");
 			Assert.Equal("Knife equipped", Text("CustomizationWindow(Clone)/equipObj/Button/Text"));
+			Assert.True(At("CustomizationWindow(Clone)/equipObj/Button").gameObject.activeSelf);
 
 			// Cards for the tree's last two units: SpecTank2 (30), then SpecTank3 (50).
 			LobbyBackend.Account["virtualGoods"]["Character0"] = 80;
@@ -39,6 +40,9 @@ namespace Client.Tests.Jobs {
 			RunUntil(() => game.Lobby.VirtualGoodsInfo.GetVirtualGoodInfo("Character0").possessionAmount == 80);
 			Tap("CustomizationWindow(Clone)/levelObj/trainButton");
 			Assert.True(Menu.charactersUpgradeScreen.IsVisible);
+			// The 80 cards cover both units, the last one exactly.
+			var upgradeText = typeof(Client.MainMenu.UI.CharacterCustomization.CharacterUpgrade.CharacterUpgradeScreen).GetField("upgradeText", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			Assert.Equal("Skill points: 2", ((Client.UI.ITextMeshProUGUIAdapter)upgradeText.GetValue(Menu.charactersUpgradeScreen)).Text);
 			Assert.Contains(Menu.charactersUpgradeScreen.contentRoot.GetComponentsInChildren<Client.MainMenu.UI.CharacterCustomization.CharacterUpgrade.UpgradeScreenUnit>(), unit => unit.name == "SpecTank1");
 
 			// The next unit the character's cards cover: its popup, then the upgrade; then the last unit.
@@ -114,6 +118,7 @@ namespace Client.Tests.Jobs {
 			uint gold = game.Lobby.LocalProfile.gold, silver = game.Lobby.LocalProfile.silver;
 			Tap("ButtonsGroup/Buttons/Shop");
 			Tap("Shop/FrameHead/SilverButton");
+			Assert.True(At("Shop/FrameBody/Scroll View/Viewport/Content/silver_pack_5").gameObject.activeSelf);
 			Tap("Shop/FrameBody/Scroll View/Viewport/Content/silver_pack_1/BuyBtnObj");
 			RunUntil(() => game.Lobby.LocalProfile.silver == silver + 1000);
 			Assert.Equal(gold - 250, game.Lobby.LocalProfile.gold);
@@ -213,6 +218,36 @@ namespace Client.Tests.Jobs {
 			Boot.Program.Tap("MainCanvas/MatchResultView/LevelUpWindow/Window/OkButton");
 			EngineHost.RunFrame();
 			Assert.True(result.blocksRaycasts);
+		}
+	}
+
+	// A match's experience that reaches the top level: Back skips the result's cards, and the level's window opens.
+	public class MatchTopLevelJobTests : IClassFixture<BootedGame> {
+		readonly BootedGame game;
+
+		public MatchTopLevelJobTests(BootedGame game) {
+			this.game = game;
+		}
+
+		[Fact]
+		public void BackSkipsTheExperienceUpToTheTopLevel() {
+			LobbyBackend.Account["level"]["level"] = 4;
+			LobbyBackend.Account["level"]["experience"] = 990;
+			game.Lobby.UpdateProfile();
+			RunUntil(() => game.Lobby.LocalProfile.LevelInfo.level == 4, true);
+			Boot.Program.Tap("MainCanvas/ButtonsGroup/Buttons/WorldMap");
+			MatchLevelUpJobTests.PlayAndLeaveForTheResult();
+			var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			object result = typeof(Client.MainMenu.MainMenuManager).GetField("matchResultView", flags).GetValue(Menu);
+			RunUntil(() => (bool)result.GetType().GetField("showAnimPlaying", flags).GetValue(result), true);
+			// Each tap skips a card; the taps run on a thread the test waits for, as a skip that never ends would hold the test.
+			Assert.True(System.Threading.Tasks.Task.Run(() => {
+				for (int i = 0; i < 5; i++) {
+					Boot.Program.Tap("MainCanvas/MatchResultView/Back");
+					EngineHost.RunFrames(10);
+				}
+			}).Wait(30000));
+			RunUntil(() => Text("MatchResultView/LevelUpWindow/Window/LevelText") == "5", true);
 		}
 	}
 
