@@ -61,7 +61,7 @@ namespace Client.Game.HUD
         private readonly SettingsWindow settingsWindow;
         private readonly StealthImage stealthImage;
         private readonly NoiseMarkerView noiseMarkerView;
-        private readonly PlayerZoneSchemеView zoneSchemeView;
+        private readonly PlayerZoneSchemeView zoneSchemeView;
         private readonly HaveNoAmmoIndicator haveNoAmmoIndicator;
 
         internal HUDView(GameManager gameManager)
@@ -92,7 +92,7 @@ namespace Client.Game.HUD
             settingsWindow = new SettingsWindow(this);
             stealthImage = new StealthImage(this);
             noiseMarkerView = new NoiseMarkerView(gameManager);
-            zoneSchemeView = new PlayerZoneSchemеView(gameManager.CameraController, canvas.transform, new AlphaScaleConcealerBuilder(this));
+            zoneSchemeView = new PlayerZoneSchemeView(gameManager.CameraController, canvas.transform, new AlphaScaleConcealerBuilder(this));
         }
 
         public void AddObserver(IUpdatable observer)

@@ -11,14 +11,14 @@ namespace Client.Game.HUD
 	/// Drives the safe-zone vignette through global shader values and shows the zone countdown
 	/// label.
 	/// </summary>
-	internal class PlayerZoneSchemеView
+	internal class PlayerZoneSchemeView
 	{
 		private CameraController camController;
 		private readonly IObjectConcealer concealer;
 		private ITextMeshProUGUIAdapter timeLabel;
 		private Color zoneVignetteColor = new Color32(0, 213, 255, 255);
 
-		public PlayerZoneSchemеView(CameraController cameraController, Transform canvasTransform, ConcealerBuilder concealerBuilder)
+		public PlayerZoneSchemeView(CameraController cameraController, Transform canvasTransform, ConcealerBuilder concealerBuilder)
 		{
 			camController = cameraController;
 
