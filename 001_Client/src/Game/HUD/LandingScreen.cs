@@ -204,11 +204,11 @@ namespace Client.Game.HUD
             bool enteredZone = false;
             while (true)
             {
-                Vector2 probe = startPixel + dir * (float)step;
+                Vector2 probe = startPixel + dir * step;
                 step += 2;
                 // Leaving the texture through an edge that the walk moves away from ends it; a
                 // start beyond a lower edge walks in first.
-                if (probe.x < 0f && dir.x <= 0f || probe.y < 0f && dir.y <= 0f || probe.x >= (float)mapButton.locationData[multiplayerGameManager.locationId].landingMask.width || probe.y >= (float)mapButton.locationData[multiplayerGameManager.locationId].landingMask.height)
+                if (probe.x < 0f && dir.x <= 0f || probe.y < 0f && dir.y <= 0f || probe.x >= mapButton.locationData[multiplayerGameManager.locationId].landingMask.width || probe.y >= mapButton.locationData[multiplayerGameManager.locationId].landingMask.height)
                 {
                     break;
                 }
@@ -216,14 +216,14 @@ namespace Client.Game.HUD
                 {
                     if (mapButton.locationData[multiplayerGameManager.locationId].landingMask.GetPixel((int)probe.x, (int)probe.y).r < 0.05f)
                     {
-                        cross2 = new Vector2((float)probe.x / (float)mapButton.locationData[multiplayerGameManager.locationId].landingMask.width, (float)probe.y / (float)mapButton.locationData[multiplayerGameManager.locationId].landingMask.height);
+                        cross2 = new Vector2(probe.x / mapButton.locationData[multiplayerGameManager.locationId].landingMask.width, probe.y / mapButton.locationData[multiplayerGameManager.locationId].landingMask.height);
                         break;
                     }
                 }
                 else if (mapButton.locationData[multiplayerGameManager.locationId].landingMask.GetPixel((int)probe.x, (int)probe.y).r > 0.05f)
                 {
                     enteredZone = true;
-                    cross1 = new Vector2((float)probe.x / (float)mapButton.locationData[multiplayerGameManager.locationId].landingMask.width, (float)probe.y / (float)mapButton.locationData[multiplayerGameManager.locationId].landingMask.height);
+                    cross1 = new Vector2(probe.x / mapButton.locationData[multiplayerGameManager.locationId].landingMask.width, probe.y / mapButton.locationData[multiplayerGameManager.locationId].landingMask.height);
                 }
             }
         }
