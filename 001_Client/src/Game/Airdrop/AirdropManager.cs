@@ -119,7 +119,7 @@ namespace Client.Game.Airdrop
 			Airdrop airdrop = this.nearestAvailableForOpenAirdrop;
 			this.nearestAvailableForOpenAirdrop = null;
 			this.NearestAirdrop = null;
-			float num = float.MaxValue;
+			float nearestSqrDistance = float.MaxValue;
 			foreach (Airdrop airdrop2 in this.airdrops.Values)
 			{
 				airdrop2.Update();
@@ -127,7 +127,7 @@ namespace Client.Game.Airdrop
 				// so several vehicles are crushed one per frame.
 				if (airdrop2.CurrentState == Airdrop.State.Dropped && !airdrop2.vehicleChecked)
 				{
-					bool flag = false;
+					bool vehicleCrushed = false;
 					foreach (Client.Game.Vehicle.Vehicle vehicle in this.gameManager.VehicleManager.vehicles.Values)
 					{
 						if (!vehicle.Destroyed)
@@ -136,12 +136,12 @@ namespace Client.Game.Airdrop
 							{
 								this.gameManager.VehicleManager.DestroyVehicle(vehicle.Id);
 								avatarInSector = this.gameManager.AvatarManager.LocalAvatar;
-								flag = true;
+								vehicleCrushed = true;
 								break;
 							}
 						}
 					}
-					if (!flag)
+					if (!vehicleCrushed)
 					{
 						airdrop2.vehicleChecked = true;
 					}
@@ -161,9 +161,9 @@ namespace Client.Game.Airdrop
 							}
 							this.nearestAvailableForOpenAirdrop = airdrop2;
 						}
-						if (airdrop2.LifeTime <= this.gameManager.airdropSettings.worldMarkerMaxTime && sqrMagnitude < num)
+						if (airdrop2.LifeTime <= this.gameManager.airdropSettings.worldMarkerMaxTime && sqrMagnitude < nearestSqrDistance)
 						{
-							num = sqrMagnitude;
+							nearestSqrDistance = sqrMagnitude;
 							this.NearestAirdrop = airdrop2;
 						}
 					}
@@ -240,20 +240,20 @@ namespace Client.Game.Airdrop
 		private void RefreshSpawnPoints()
 		{
 			ZoneInfoProcessor zoneInfoProcessor = this.gameManager.ZoneInfoProcessor;
-			int num = 0;
+			int greenZoneCount = 0;
 			for (int i = this.minAirdropAvailableSpawnPoint; i < this.airdropSpawnPoints.Length; i++)
 			{
-				Vector3 vector = this.airdropSpawnPoints[i];
-				if (zoneInfoProcessor.IsPointInGreenZone(vector))
+				Vector3 spawnPoint = this.airdropSpawnPoints[i];
+				if (zoneInfoProcessor.IsPointInGreenZone(spawnPoint))
 				{
-					num++;
+					greenZoneCount++;
 				}
 				else
 				{
-					if (num > 0)
+					if (greenZoneCount > 0)
 					{
 						this.airdropSpawnPoints[i] = this.airdropSpawnPoints[this.minAirdropAvailableSpawnPoint];
-						this.airdropSpawnPoints[this.minAirdropAvailableSpawnPoint] = vector;
+						this.airdropSpawnPoints[this.minAirdropAvailableSpawnPoint] = spawnPoint;
 					}
 					this.minAirdropAvailableSpawnPoint++;
 				}
@@ -262,22 +262,22 @@ namespace Client.Game.Airdrop
 
 		private Vector3 GetRandomSpawnPoint()
 		{
-			int num = this.airdropSpawnPoints.Length - this.minAirdropAvailableSpawnPoint;
-			if (num == 0)
+			int freePointCount = this.airdropSpawnPoints.Length - this.minAirdropAvailableSpawnPoint;
+			if (freePointCount == 0)
 			{
 				Debug.LogError("Could not get airdrop spawn point!");
 				return Vector3.zero;
 			}
 			// The seed depends on the game seed and the free point count, so every client that
 			// shares the seed picks the same points in the same order.
-			ulong hashCode = (ulong)(this.gameManager.random.GetSeed() + (ulong)((long)num));
+			ulong hashCode = (ulong)(this.gameManager.random.GetSeed() + (ulong)((long)freePointCount));
 			RNGState rnd = new RNGState();
             RandomXoroshiro.Seed(ref rnd, hashCode);
-			int num2 = RandomXoroshiro.NextInt(ref rnd,num) + this.minAirdropAvailableSpawnPoint;
+			int pointIndex = RandomXoroshiro.NextInt(ref rnd,freePointCount) + this.minAirdropAvailableSpawnPoint;
 
-			Vector3 result = this.airdropSpawnPoints[num2];
+			Vector3 result = this.airdropSpawnPoints[pointIndex];
 			// Swaps the chosen point into the used region so it is never picked again.
-			this.airdropSpawnPoints[num2] = this.airdropSpawnPoints[this.minAirdropAvailableSpawnPoint];
+			this.airdropSpawnPoints[pointIndex] = this.airdropSpawnPoints[this.minAirdropAvailableSpawnPoint];
 			this.airdropSpawnPoints[this.minAirdropAvailableSpawnPoint] = result;
 			this.minAirdropAvailableSpawnPoint++;
 			return result;
@@ -287,9 +287,9 @@ namespace Client.Game.Airdrop
 		{
 			UnityEngine.Vector3 position = GetRandomSpawnPoint();
 			// Ids start at 0 and rise by one per crate, so they never repeat within a match.
-			int num = this.airdropSequenceId++;
-            Airdrop airdrop = new Airdrop(num, position, this.gameManager.airdropSettings, OnAirdropCollision);
-            this.airdrops[num] = airdrop;
+			int airdropId = this.airdropSequenceId++;
+            Airdrop airdrop = new Airdrop(airdropId, position, this.gameManager.airdropSettings, OnAirdropCollision);
+            this.airdrops[airdropId] = airdrop;
 		}
 
 		private void OnAirdropCollision(GameObject gameObject)
