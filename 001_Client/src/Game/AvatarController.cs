@@ -2290,42 +2290,42 @@ namespace Client.Game
 				}
 				// Velocity.x holds forward input here. For example, full forward gives a speed of
 				// 2.475 and a sink rate of 2.0625, while no input gives 1.65 for both.
-				float num = 1.65f + Velocity.x * 1.65f * 0.5f; //Скорость
-				float num2 = 1.65f + Velocity.x * 1.65f * 0.25f; //Подъёмная сила
-				Vector3 vector = WishDirection * num + Vector3.down * num2;
+				float glideSpeed = 1.65f + Velocity.x * 1.65f * 0.5f; //Скорость
+				float sinkRate = 1.65f + Velocity.x * 1.65f * 0.25f; //Подъёмная сила
+				Vector3 glideVelocity = WishDirection * glideSpeed + Vector3.down * sinkRate;
 
 				if (IsBot)
 				{
-					character.transform.Translate(vector * Time.deltaTime);
+					character.transform.Translate(glideVelocity * Time.deltaTime);
 				}
 				else if (isEnabledLocalTransformSimulation && characterController.enabled)
 				{
-					characterController.Move(vector * Time.deltaTime);
+					characterController.Move(glideVelocity * Time.deltaTime);
 				}
 				LookDirection = Vector3.Slerp(LookDirection, WishDirection, TurnSpeed * Time.deltaTime);
-				float num3 = Mathf.Clamp(Vector3.SignedAngle(WishDirection, LookDirection, new Vector3(0f, 1f, 0f)) * 7f, -30f, 30f);
-				float num4 = Velocity.x * 30f;
+				float targetRoll = Mathf.Clamp(Vector3.SignedAngle(WishDirection, LookDirection, new Vector3(0f, 1f, 0f)) * 7f, -30f, 30f);
+				float targetPitch = Velocity.x * 30f;
 				Vector3 eulerAngles = character.transform.rotation.eulerAngles;
 				// Pitch and roll ease toward targets at the pivot four units above, which is
 				// roughly the canopy, while yaw snaps to the look direction.
 				character.transform.RotateAround(character.transform.position + new Vector3(0f, 4f, 0f),
-					character.transform.right, Mathf.DeltaAngle(eulerAngles.x, num4) * Time.deltaTime);
+					character.transform.right, Mathf.DeltaAngle(eulerAngles.x, targetPitch) * Time.deltaTime);
 				character.transform.RotateAround(character.transform.position + new Vector3(0f, 4f, 0f),
 					character.transform.up, Quaternion.LookRotation(LookDirection).eulerAngles.y - eulerAngles.y);
 				character.transform.RotateAround(character.transform.position + new Vector3(0f, 4f, 0f),
-					character.transform.forward, Mathf.DeltaAngle(eulerAngles.z, num3) * Time.deltaTime);
+					character.transform.forward, Mathf.DeltaAngle(eulerAngles.z, targetRoll) * Time.deltaTime);
 			}
 			else
 			{
-				float num3 = Mathf.Clamp(Vector3.SignedAngle(WishDirection, LookDirection, new Vector3(0f, 1f, 0f)) * 7f, -30f, 30f);
-				float num4 = Velocity.x * 30f;
+				float targetRoll = Mathf.Clamp(Vector3.SignedAngle(WishDirection, LookDirection, new Vector3(0f, 1f, 0f)) * 7f, -30f, 30f);
+				float targetPitch = Velocity.x * 30f;
 				Vector3 eulerAngles = character.transform.rotation.eulerAngles;
 				character.transform.RotateAround(character.transform.position + new Vector3(0f, 4f, 0f),
-					character.transform.right, Mathf.DeltaAngle(eulerAngles.x, num4) * Time.deltaTime);
+					character.transform.right, Mathf.DeltaAngle(eulerAngles.x, targetPitch) * Time.deltaTime);
 				character.transform.RotateAround(character.transform.position + new Vector3(0f, 4f, 0f),
 					character.transform.up, Quaternion.LookRotation(LookDirection).eulerAngles.y - eulerAngles.y);
 				character.transform.RotateAround(character.transform.position + new Vector3(0f, 4f, 0f),
-					character.transform.forward, Mathf.DeltaAngle(eulerAngles.z, num3) * Time.deltaTime);
+					character.transform.forward, Mathf.DeltaAngle(eulerAngles.z, targetRoll) * Time.deltaTime);
 				Quaternion rotation = Quaternion.LookRotation(WishDirection, Vector3.up);
 				character.transform.rotation = rotation;
 			}
