@@ -350,12 +350,12 @@ namespace Client.Game
                 // Compares how many avatars the player is expected to have met by now, per
                 // GetDetectedAvatarsCount, with how many they have actually seen. The fewer
                 // encounters the player is behind, the lower the chance a bot is added.
-                int num = GetDetectedAvatarsCount() - gameManager.AvatarManager.LocalAvatar.seenAvatars.Count;
+                int encountersBehind = GetDetectedAvatarsCount() - gameManager.AvatarManager.LocalAvatar.seenAvatars.Count;
                 // Spawning only happens while at most two bots are alive. If the player has
                 // already seen two or more avatars beyond the expected count, nothing spawns.
-                if (bots.Count <= 2 && num >= -1)
+                if (bots.Count <= 2 && encountersBehind >= -1)
                 {
-                    if (num < 0)
+                    if (encountersBehind < 0)
                     {
                         // Player is ahead of schedule by one: spawn only 20% of the time.
                         if (addBotChance < 0.8f)
@@ -363,7 +363,7 @@ namespace Client.Game
                             break;
                         }
                     }
-                    else if (num < 1)
+                    else if (encountersBehind < 1)
                     {
                         // On schedule: spawn 45% of the time.
                         if (addBotChance < 0.55f)
@@ -371,7 +371,7 @@ namespace Client.Game
                             break;
                         }
                     }
-                    else if (num < 2)
+                    else if (encountersBehind < 2)
                     {
                         // Behind by one: spawn 75% of the time; further behind always spawns.
                         if (addBotChance < 0.25f)
