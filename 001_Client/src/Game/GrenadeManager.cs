@@ -194,10 +194,10 @@ namespace Client.Game
                                 if (gameManager.AvatarManager.avatars[k].peerId != projectile.peer)
                                 {
                                     Vector3 position = gameManager.AvatarManager.avatars[k].character.center.position;
-                                    Vector3 vector = projectilePosition - position;
-                                    vector.y = 0;
-                                    if (vector.sqrMagnitude < effectRadiusSqr) {
-                                        gameManager.EffectManager.CreateEffect("SkillHit", position + vector * .3f, -1);
+                                    Vector3 toProjectile = projectilePosition - position;
+                                    toProjectile.y = 0;
+                                    if (toProjectile.sqrMagnitude < effectRadiusSqr) {
+                                        gameManager.EffectManager.CreateEffect("SkillHit", position + toProjectile * .3f, -1);
                                     }
                                 }
                             }
@@ -502,9 +502,9 @@ namespace Client.Game
         {
             ConsumableItemData projectileData = (ConsumableItemData)Settings.Instance.itemSettings.Items[projectile.itemId].data;
             float effectRadiusSqr = projectileData.EffectRadius * projectileData.EffectRadius;
-            Vector3 vector = projectile.transform.localPosition - projectile.prevPosition;
-            float num0 = vector.sqrMagnitude;
-            float num1 = 1 / num0;
+            Vector3 segment = projectile.transform.localPosition - projectile.prevPosition;
+            float segmentLengthSqr = segment.sqrMagnitude;
+            float inverseSegmentLengthSqr = 1 / segmentLengthSqr;
             for (int i = 0; i < gameManager.AvatarManager.avatars.Count; i++)
             {
                 AvatarController victimAvatar = gameManager.AvatarManager.avatars[i];
@@ -514,14 +514,14 @@ namespace Client.Game
                     {
                         Vector3 position = projectileData.Dash || projectileData.Roll ? victimAvatar.character.transform.localPosition : victimAvatar.character.center.position;
                         Vector3 dir = position - projectile.prevPosition;
-                        float dot = Vector3.Dot(dir, vector);
-                        if (dot >= num0)
+                        float dot = Vector3.Dot(dir, segment);
+                        if (dot >= segmentLengthSqr)
                         {
                             dir = position - projectile.transform.localPosition;
                         }
                         else if (dot > 0f)
                         {
-                            dir -= vector * (dot * num1);
+                            dir -= segment * (dot * inverseSegmentLengthSqr);
                         }
                         if (dir.sqrMagnitude <= effectRadiusSqr)
                         {
