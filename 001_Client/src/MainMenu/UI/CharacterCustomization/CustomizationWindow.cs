@@ -261,20 +261,20 @@ namespace Client.MainMenu.UI.CharacterCustomization
 				SpecializationDescription specializationDescription = characterUpgradeInfo.specializationDescriptionDict[currentSpecialization];
 				// Upgrades of a specialization are counted by name prefix, so any unlocked item
 				// whose name starts with the specialization name counts toward its level.
-				int num = upgradeData.GetCharacterData(CharacterType).unlockedItems.Count((string s) => s.StartsWith(currentSpecialization));
+				int unlockedCount = upgradeData.GetCharacterData(CharacterType).unlockedItems.Count((string s) => s.StartsWith(currentSpecialization));
 				// Slot index is zero-based and the first extra slot needs one upgrade beyond the
 				// base; e.g. with startSlots 2, slot index 2 gives 2+1-2+1 = 2 required upgrades
 				// of this specialization. Mathf.Max keeps base slots at a requirement of at least
 				// 1.
-				int num2 = slotInfo.GetIndex() + 1 - specializationDescription.startSlots + 1;
-				num2 = Mathf.Max(1, num2);
-				if (num < num2)
+				int requiredUpgrades = slotInfo.GetIndex() + 1 - specializationDescription.startSlots + 1;
+				requiredUpgrades = Mathf.Max(1, requiredUpgrades);
+				if (unlockedCount < requiredUpgrades)
 				{
 					skillLockedPopup.ShowTime = 4f;
 					// The popup is keyed by the specialization name with the required upgrade
 					// number appended, matching the naming used for upgrade items elsewhere in
 					// this class.
-					skillLockedPopup.Set(currentSpecialization + num2, ((Component)slotView).transform.position.y, true);
+					skillLockedPopup.Set(currentSpecialization + requiredUpgrades, ((Component)slotView).transform.position.y, true);
 					skillLockedPopup.Show();
 				}
 				else
@@ -359,10 +359,10 @@ namespace Client.MainMenu.UI.CharacterCustomization
 			};
 			specializationInventory.OnUnlockClicked += delegate(SpecializationDescription specData)
 			{
-				int num = upgradeData.GetCharacterData(CharacterType).unlockedItems.Count((string s) => s.StartsWith(specData.name));
+				int unlockedCount = upgradeData.GetCharacterData(CharacterType).unlockedItems.Count((string s) => s.StartsWith(specData.name));
 				// The unlock request names the next upgrade level, e.g. two unlocked items open
 				// upgrade 3.
-				this.OnCharacterUpgradeClick?.Invoke(specData.name + (num + 1));
+				this.OnCharacterUpgradeClick?.Invoke(specData.name + (unlockedCount + 1));
 			};
 			OnItemSelected += delegate(ItemData itemData)
 			{
@@ -480,21 +480,21 @@ namespace Client.MainMenu.UI.CharacterCustomization
 						// Only skills that have an upgrade item for this character are listed.
 						if (characterUpgradeInfo.upgradeItems.Count((CharacterUpgradeInfo.UpgradeItemRequirements s) => s.requirements.ContainsKey(CharacterType) && s.name == item.FullName) > 0)
 						{
-							bool flag = characterData.unlockedItems.Contains(item.FullName);
-							bool flag2 = characterData.specializationDict.ContainsKey(currentSpecialization) && characterData.specializationDict[currentSpecialization].skills.Contains(item.FullName);
+							bool isUnlocked = characterData.unlockedItems.Contains(item.FullName);
+							bool isEquipped = characterData.specializationDict.ContainsKey(currentSpecialization) && characterData.specializationDict[currentSpecialization].skills.Contains(item.FullName);
 							// Unlocked skills default to level 1 and locked ones to 0 unless a
 							// stored level exists.
-							int num = (flag ? 1 : 0);
+							int skillLevel = (isUnlocked ? 1 : 0);
 							if (characterData.skillLevels.ContainsKey(item.FullName))
 							{
-								num = characterData.skillLevels[item.FullName];
+								skillLevel = characterData.skillLevels[item.FullName];
 							}
 							bool canUpgrade = false;
-							if (flag)
+							if (isUnlocked)
 							{
 								canUpgrade = SkillInfo.CanUpgrade(item.FullName, characterUpgradeInfo, upgradeData.GetCharacterData(CharacterType), virtualGoods);
 							}
-							skillsInventory.AddSkill(item, num, flag2, flag, canUpgrade);
+							skillsInventory.AddSkill(item, skillLevel, isEquipped, isUnlocked, canUpgrade);
 						}
 					}
 				}
@@ -510,8 +510,8 @@ namespace Client.MainMenu.UI.CharacterCustomization
 			for (int i = 0; i < count; i++)
 			{
 				ItemData item = CustomizationItemsInfo.GetItem(CharacterType, itemType, i);
-				bool flag = CustomizationItemsInfo.GetIsItemUnlocked(CharacterType, itemType, item.name, virtualGoods, out var isPossessed);
-				bool num = false;
+				bool isUnlocked = CustomizationItemsInfo.GetIsItemUnlocked(CharacterType, itemType, item.name, virtualGoods, out var isPossessed);
+				bool isEquipped = false;
 				bool isPossessed2 = false;
 				if (itemType == ItemType.Skin)
 				{
@@ -522,10 +522,10 @@ namespace Client.MainMenu.UI.CharacterCustomization
 					}
 					// For skins, unlocking depends on the specialization having any upgrade, not
 					// on the item's own unlock state.
-					flag = upgradeData != null && (from s in upgradeData.GetCharacterData(CharacterType).unlockedItems
+					isUnlocked = upgradeData != null && (from s in upgradeData.GetCharacterData(CharacterType).unlockedItems
 						where s.StartsWith(skinData.specializationName)
 						select s).Count() > 0;
-					num = flag && upgradeData.GetCharacterData(CharacterType).specializationDict[currentSpecialization].skin == item.name;
+					isEquipped = isUnlocked && upgradeData.GetCharacterData(CharacterType).specializationDict[currentSpecialization].skin == item.name;
 					// Skin possession is checked by the skin name, while other items use the item
 					// name.
 					isPossessed2 = isPossessed || virtualGoods.GetVirtualGoodInfo(skinData.skinName).possessionAmount != 0;
@@ -533,16 +533,16 @@ namespace Client.MainMenu.UI.CharacterCustomization
 				else
 				{
 					isPossessed2 = isPossessed || virtualGoods.GetVirtualGoodInfo(item.name).possessionAmount != 0;
-					num = customizationInfo.GetIsEquipped(CharacterType, item);
+					isEquipped = customizationInfo.GetIsEquipped(CharacterType, item);
 				}
 				// The first item is preselected, but an equipped item later in the list overrides
 				// it, so the last matching item wins.
-				bool flag2 = i == 0 | num;
-				if (flag2)
+				bool isSelected = i == 0 | isEquipped;
+				if (isSelected)
 				{
 					SelectedItem = item;
 				}
-				obj.AddItem(item, num, flag, flag2, isPossessed2);
+				obj.AddItem(item, isEquipped, isUnlocked, isSelected, isPossessed2);
 			}
 			customizationInventory.RebuildLayout();
 			// When swallowed, the selection is updated without raising OnItemSelected.
@@ -568,13 +568,13 @@ namespace Client.MainMenu.UI.CharacterCustomization
 				{
 					continue;
 				}
-				int num2 = characterData.unlockedItems.Count((string s) => s.StartsWith(spec.Key));
-				bool flag = num2 > 0;
-				bool flag2 = flag && characterData != null && spec.Value.name == characterData.specialization;
-				// The next upgrade is named by the specialization plus the next level number; num3
+				int unlockedCount = characterData.unlockedItems.Count((string s) => s.StartsWith(spec.Key));
+				bool isUnlocked = unlockedCount > 0;
+				bool isEquipped = isUnlocked && characterData != null && spec.Value.name == characterData.specialization;
+				// The next upgrade is named by the specialization plus the next level number; canUnlock
 				// tells whether such an upgrade exists to offer.
-				string nextUpgradeName = spec.Value.name + (num2 + 1);
-				bool num3 = characterUpgradeInfo.upgradeItems.Any((CharacterUpgradeInfo.UpgradeItemRequirements requirements) => nextUpgradeName.Equals(requirements.name));
+				string nextUpgradeName = spec.Value.name + (unlockedCount + 1);
+				bool canUnlock = characterUpgradeInfo.upgradeItems.Any((CharacterUpgradeInfo.UpgradeItemRequirements requirements) => nextUpgradeName.Equals(requirements.name));
 				string text = null;
 				if (characterData.specializationDict.ContainsKey(spec.Key))
 				{
@@ -582,10 +582,10 @@ namespace Client.MainMenu.UI.CharacterCustomization
 				}
 				ItemData itemData = null;
 				itemData = ((!string.IsNullOrEmpty(text)) ? CustomizationItemsInfo.GetItem(CharacterType, ItemType.Skin, text) : CustomizationItemsInfo.GetDefaultSkinForSpecialization(spec.Key));
-				obj.AddItem(spec.Value, itemData.name, num2, flag2, flag, num3);
+				obj.AddItem(spec.Value, itemData.name, unlockedCount, isEquipped, isUnlocked, canUnlock);
 				// On reset the equipped specialization is chosen, falling back to the first one
 				// listed for this character when none is equipped.
-				if (resetSpecialization && (flag2 || currentSpecialization == null))
+				if (resetSpecialization && (isEquipped || currentSpecialization == null))
 				{
 					currentSpecialization = spec.Key;
 				}
@@ -612,9 +612,9 @@ namespace Client.MainMenu.UI.CharacterCustomization
 			{
 				CharacterUpgradeData characterData = upgradeData.GetCharacterData(CharacterType);
 				int count = characterData.unlockedItems.Count;
-				bool flag = count > 0;
-				bool isEquipped = flag && characterData != null && currentSpecialization == characterData.specialization;
-				equipObj.SetEquipMode(isEquipped, flag, characterMode: true, count, -1, -1);
+				bool isUnlocked = count > 0;
+				bool isEquipped = isUnlocked && characterData != null && currentSpecialization == characterData.specialization;
+				equipObj.SetEquipMode(isEquipped, isUnlocked, characterMode: true, count, -1, -1);
 			}
 			else if (customizationInventory.IsVisible)
 			{
@@ -687,14 +687,14 @@ namespace Client.MainMenu.UI.CharacterCustomization
 			{
 				return;
 			}
-			bool flag = upgradeData.GetCharacterData(CharacterType) != null && upgradeData.GetCharacterData(CharacterType).specializationDict.ContainsKey(currentSpecialization);
+			bool isSlotUnlocked = upgradeData.GetCharacterData(CharacterType) != null && upgradeData.GetCharacterData(CharacterType).specializationDict.ContainsKey(currentSpecialization);
 			SpecializationDescription specializationDescription = characterUpgradeInfo.specializationDescriptionDict[currentSpecialization];
-			int num = upgradeData.GetCharacterData(CharacterType).unlockedItems.Count((string s) => s.StartsWith(currentSpecialization));
+			int unlockedCount = upgradeData.GetCharacterData(CharacterType).unlockedItems.Count((string s) => s.StartsWith(currentSpecialization));
 			// A specialization with no unlocked upgrades shows every slot as locked even if saved
 			// skill data exists for it.
-			if (num == 0)
+			if (unlockedCount == 0)
 			{
-				flag = false;
+				isSlotUnlocked = false;
 			}
 			for (int i = 0; i < specializationDescription.skillEffectTypes.Length; i++)
 			{
@@ -704,8 +704,8 @@ namespace Client.MainMenu.UI.CharacterCustomization
 				// Once a slot falls outside the unlocked range the flag stays false for all later
 				// slots, because it is combined with &=. With startSlots 2 and 1 upgrade, indices
 				// 0 and 1 are open and 2 onward are locked.
-				flag &= i < specializationDescription.startSlots + num - 1;
-				if (flag)
+				isSlotUnlocked &= i < specializationDescription.startSlots + unlockedCount - 1;
+				if (isSlotUnlocked)
 				{
 					SpecializationEntry specializationEntry = upgradeData.GetCharacterData(CharacterType).specializationDict[currentSpecialization];
 					if (specializationEntry.skills.Count > i)
@@ -732,13 +732,13 @@ namespace Client.MainMenu.UI.CharacterCustomization
 				switch (skillSlotInfo.GetSlotType())
 				{
 				case SkillEffectType.Passive:
-					passiveSkills.AddSlot(skillSlotInfo, flag);
+					passiveSkills.AddSlot(skillSlotInfo, isSlotUnlocked);
 					break;
 				case SkillEffectType.Ultimative:
-					ultimativeSkills.AddSlot(skillSlotInfo, flag);
+					ultimativeSkills.AddSlot(skillSlotInfo, isSlotUnlocked);
 					break;
 				default:
-					activeSkills.AddSlot(skillSlotInfo, flag);
+					activeSkills.AddSlot(skillSlotInfo, isSlotUnlocked);
 					break;
 				}
 			}
@@ -820,8 +820,8 @@ namespace Client.MainMenu.UI.CharacterCustomization
 			SpecializationLevelStats[] specLevelStats = characterUpgradeInfo.specializationDescriptionDict[currentSpecialization].specLevelStats;
 			// Stat rows are indexed from zero while the upgrade count starts at one; an unlocked
 			// count of 3 selects row 2, and a count of 0 is clamped to row 0.
-			int num = upgradeData.GetCharacterData(CharacterType).unlockedItems.Count((string s) => s.StartsWith(currentSpecialization)) - 1;
-			num = Mathf.Max(0, num);
+			int statsRowIndex = upgradeData.GetCharacterData(CharacterType).unlockedItems.Count((string s) => s.StartsWith(currentSpecialization)) - 1;
+			statsRowIndex = Mathf.Max(0, statsRowIndex);
 			List<string> list = new List<string>();
 			if (upgradeData.GetCharacterData(CharacterType).specializationDict.ContainsKey(currentSpecialization))
 			{
@@ -830,24 +830,24 @@ namespace Client.MainMenu.UI.CharacterCustomization
 			Array values = Enum.GetValues(typeof(CharacterStatsType));
 			foreach (CharacterStatsType item in values)
 			{
-				float num2 = 0f;
+				float addedValue = 0f;
 				if (item == CharacterStatsType.Health && list.Contains("skill_ExtraHealth"))
 				{
 					string key = "skill_ExtraHealth";
 					if (upgradeData.GetCharacterData(CharacterType).skillLevels.ContainsKey(key))
 					{
-						int num3 = upgradeData.GetCharacterData(CharacterType).skillLevels[key];
-						if (num3 > 1)
+						int extraHealthLevel = upgradeData.GetCharacterData(CharacterType).skillLevels[key];
+						if (extraHealthLevel > 1)
 						{
-							key += num3;
+							key += extraHealthLevel;
 						}
 					}
 					Client.Game.Items.ItemData itemData = SkillSystem.passiveSkills[key].itemData;
 					// The extra health bonus is shown as a separate value next to the base stat
 					// rather than added into it.
-					num2 += itemData.absoluteModifiers.FirstOrDefault((AttributeValue s) => s.attributeType == AttributeType.MaxHealth).value;
+					addedValue += itemData.absoluteModifiers.FirstOrDefault((AttributeValue s) => s.attributeType == AttributeType.MaxHealth).value;
 				}
-				stats.SetStat(item, specLevelStats[num].stats[(int)item], num2);
+				stats.SetStat(item, specLevelStats[statsRowIndex].stats[(int)item], addedValue);
 			}
 		}
 
@@ -891,14 +891,14 @@ namespace Client.MainMenu.UI.CharacterCustomization
 			RefreshView();
 			CharacterUpgradeData characterData2 = upgradeData.GetCharacterData(CharacterType);
 			int count2 = characterData2.unlockedItems.Count;
-			bool flag = characterData2.unlockedItems.Count((string s) => s.StartsWith(currentSpecialization)) > 0;
-			bool isEquipped = flag && characterData2 != null && currentSpecialization == characterData2.specialization;
+			bool isUnlocked = characterData2.unlockedItems.Count((string s) => s.StartsWith(currentSpecialization)) > 0;
+			bool isEquipped = isUnlocked && characterData2 != null && currentSpecialization == characterData2.specialization;
 			VirtualGoodInfo virtualGoodInfo = virtualGoods.GetVirtualGoodInfo("Character" + (int)CharacterType);
 			List<int> requirements = characterUpgradeInfo.characterLevelMap[CharacterType].requirements;
 			equipObj.SetCharacterType(CharacterType);
 			// The card requirement passed here is always that of the first level.
-			equipObj.SetEquipMode(isEquipped, flag, characterMode: true, count2, virtualGoodInfo.possessionAmount, requirements[0]);
-			((Component)categories).gameObject.SetActive(flag);
+			equipObj.SetEquipMode(isEquipped, isUnlocked, characterMode: true, count2, virtualGoodInfo.possessionAmount, requirements[0]);
+			((Component)categories).gameObject.SetActive(isUnlocked);
 		}
 	}
 }
