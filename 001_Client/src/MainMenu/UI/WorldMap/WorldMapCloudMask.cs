@@ -30,10 +30,10 @@ namespace Client.MainMenu.UI.WorldMap
 			Matrix4x4 localToWorldMatrix = ((Component)this).transform.localToWorldMatrix;
 			// Only the first two vertices are read; the mesh needs at least two or indexing
 			// throws.
-			Vector3 vector = localToWorldMatrix.MultiplyPoint3x4(vertices[0]);
-			Vector3 vector2 = localToWorldMatrix.MultiplyPoint3x4(vertices[1]);
+			Vector3 worldVertex0 = localToWorldMatrix.MultiplyPoint3x4(vertices[0]);
+			Vector3 worldVertex1 = localToWorldMatrix.MultiplyPoint3x4(vertices[1]);
 			// Packs the world-space XZ bounds as (x0, x1, z0, z1); y is dropped.
-			Shader.SetGlobalVector(propertyId, new Vector4(vector.x, vector2.x, vector.z, vector2.z));
+			Shader.SetGlobalVector(propertyId, new Vector4(worldVertex0.x, worldVertex1.x, worldVertex0.z, worldVertex1.z));
 		}
 	}
 }
