@@ -64,35 +64,35 @@ namespace Client.MainMenu.UI.WorldMap
 			searchTime += Time.deltaTime;
 			nextFakeStepTimer -= Time.deltaTime;
 			// Players with fewer than 3 played matches get the tutorial search duration.
-			float num = ((lobby.PlayedMatchCount < 3) ? Settings.Instance.tutorMatchMakingTime : Settings.Instance.matchMakingTime);
-			int num2 = (int)num - (int)searchTime;
-			if (labelTime != num2)
+			float searchDuration = ((lobby.PlayedMatchCount < 3) ? Settings.Instance.tutorMatchMakingTime : Settings.Instance.matchMakingTime);
+			int secondsLeft = (int)searchDuration - (int)searchTime;
+			if (labelTime != secondsLeft)
 			{
-				labelTime = num2;
+				labelTime = secondsLeft;
 			}
 			if (!MatchSearchingScreen.finishState)
 			{
 				if (nextFakeStepTimer < 0f)
 				{
-					int num3 = Settings.Instance.totalPlayerCount;
-					float num4 = Mathf.Clamp01(searchTime / num);
+					int targetPlayersCount = Settings.Instance.totalPlayerCount;
+					float progress = Mathf.Clamp01(searchTime / searchDuration);
 					// Ease-out curve 1-(1-t)^2: at t=0.5 the target is 75% of the total, so the
 					// count rises fast then slows.
-					num4 = (0f - (1f - num4) * (1f - num4) + 1f) * 1f;
-					num3 = (int)(num4 * (float)Settings.Instance.totalPlayerCount);
-					int num5 = Mathf.Max(0, num3 - fakePlayersCount);
+					progress = (0f - (1f - progress) * (1f - progress) + 1f) * 1f;
+					targetPlayersCount = (int)(progress * (float)Settings.Instance.totalPlayerCount);
+					int playersGap = Mathf.Max(0, targetPlayersCount - fakePlayersCount);
 					// Never decreases; the random step ranges from minus half the gap up to the
 					// gap plus one.
-					int num6 = Mathf.Max(fakePlayersCount, fakePlayersCount + Random.Range(-(num5 / 2), num5 + 2));
+					int newFakePlayersCount = Mathf.Max(fakePlayersCount, fakePlayersCount + Random.Range(-(playersGap / 2), playersGap + 2));
 					// Held below the total so a full lobby is shown only in the finish state.
-					num6 = Mathf.Clamp(num6, 1, Settings.Instance.totalPlayerCount - 1);
-					playerText.Text = LocalizationManager.GetFormat("matchmakingPlayersCounter", num6, Settings.Instance.totalPlayerCount);
-					fakePlayersCount = num6;
+					newFakePlayersCount = Mathf.Clamp(newFakePlayersCount, 1, Settings.Instance.totalPlayerCount - 1);
+					playerText.Text = LocalizationManager.GetFormat("matchmakingPlayersCounter", newFakePlayersCount, Settings.Instance.totalPlayerCount);
+					fakePlayersCount = newFakePlayersCount;
 					scrollbar.size = (float)fakePlayersCount / (float)Settings.Instance.totalPlayerCount;
-					float num7 = num / (float)Settings.Instance.totalPlayerCount;
+					float timePerPlayer = searchDuration / (float)Settings.Instance.totalPlayerCount;
 					// Upper bound scales with time per player; e.g. 30 s over 10 players gives a
 					// step of 0.2 to 9 s.
-					nextFakeStepTimer = Random.Range(0.2f, num7 * 3f);
+					nextFakeStepTimer = Random.Range(0.2f, timePerPlayer * 3f);
 				}
 			}
 			else
