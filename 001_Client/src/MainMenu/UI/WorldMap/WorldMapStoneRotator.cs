@@ -33,13 +33,13 @@ namespace Client.MainMenu.UI.WorldMap
 				delayTime = Random.Range(0.5f, 1.5f);
 				// Swings toward the side opposite the current target; a zero target starts toward
 				// negative angles.
-				int num = System.Math.Sign((int)targetAngle);
-				if (num == 0)
+				int targetSign = System.Math.Sign((int)targetAngle);
+				if (targetSign == 0)
 				{
-					num = 1;
+					targetSign = 1;
 				}
 				// Target magnitude falls between 30 and 45 degrees.
-				targetAngle = Random.Range(30f * -num, 45f * -num);
+				targetAngle = Random.Range(30f * -targetSign, 45f * -targetSign);
 			}
 			// Within 1 degree speed is left unchanged, so the stone coasts past the target.
 			if (Mathf.Abs(currentAngle - targetAngle) >= 1f)
