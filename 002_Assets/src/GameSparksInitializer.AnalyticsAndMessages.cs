@@ -582,9 +582,9 @@ public partial class GameSparksInitializer : MonoBehaviour, ILobbyNetwork, IGame
         }
 
         public Quaternion ReadQuaternion() {
-            var vector = packet.Data.GetRTVector(index++).Value;
+            var rtVector = packet.Data.GetRTVector(index++).Value;
             // Every component, including w, must be present in the RT vector, or .Value throws.
-            return new Quaternion(vector.x.Value, vector.y.Value, vector.z.Value, vector.w.Value);
+            return new Quaternion(rtVector.x.Value, rtVector.y.Value, rtVector.z.Value, rtVector.w.Value);
         }
     }
 }
