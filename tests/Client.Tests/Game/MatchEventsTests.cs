@@ -33,6 +33,10 @@ namespace Client.Tests.Game {
 			Vector3 avatar = gm.AvatarManager.LocalAvatar.character.transform.position;
 			Assert.True(new Vector2(avatar.x - spawn.x, avatar.z - spawn.z).magnitude < 1);
 			Assert.Contains(gm.LootManager.items.Values, i => i.itemId == gm.ItemManager.assaultRifleItemId && (i.gameObject.transform.position - spawn).magnitude < 2);
+			// Easy mode: the first bots come at half health.
+			RunUntil(() => gm.BotManager.bots.Count > 0, frames: 3000);
+			AvatarController bot = gm.BotManager.bots[0].avatarController;
+			Assert.Equal(bot.MaxHealth / 2, bot.Health);
 			RunUntil(() => System.Array.IndexOf(Shown("NotificationMessenger"), LocalizationManager.GetLocalizedValue("notificationZoneDetected")) >= 0, frames: 4000);
 		}
 	}

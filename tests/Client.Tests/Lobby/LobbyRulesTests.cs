@@ -23,8 +23,13 @@ namespace Client.Tests.Lobby {
 			Environment.SetEnvironmentVariable("CLIENT_APP_VERSION", "1.0.1");
 			Application.logMessageReceived += onLog;
 			try {
+				// The window first opens while the server's version is not known yet, as at a start; the update's screen then shows its additional info.
+				typeof(GameSparksInitializer).GetProperty("ServerVersion").SetValue(lobby, null);
+				typeof(Client.MainMenu.LobbyNetworkManager).GetProperty("ServerStateIsValid").SetValue(null, false);
+				EngineHost.RunFrame();
 				Menu.lobbyNetworkManager.UpdateServerVersion();
 				EngineHost.RunFrames(10);
+				Assert.True(GameObject.Find("LobbyConnectionCanvas(Clone)").transform.Find("AdditionalInfoObj").gameObject.activeSelf);
 				Boot.Program.Tap("LobbyConnectionCanvas(Clone)/Window/Border/ReconnectButton");
 				Assert.StartsWith("Application.OpenURL: market://", opened);
 			} finally {
