@@ -1272,8 +1272,8 @@ namespace Client.Game
 		private void OnChestDrop(IIncomingPacket packet)
 		{
 			int data = packet.ReadInt();
-			int chestDataIndex = data >> 8 & 0xFFFF;
-			int chestIndex = data & 0xFF;
+			int chestId = data >> 8 & 0xFFFF;
+			int chestDataIndex = data & 0xFF;
 
 			Vector3 dropPoint = packet.ReadVector3();
 
@@ -1281,7 +1281,7 @@ namespace Client.Game
 			int primaryWeapon = (weapons >> 16 & 0xFFFF) - 1;
 			int secondaryWeapon = (weapons & 0xFFFF) - 1;
 
-			ChestManager.AddChest(chestIndex, dropPoint, primaryWeapon, secondaryWeapon, chestDataIndex);
+			ChestManager.AddChest(chestDataIndex, dropPoint, primaryWeapon, secondaryWeapon, chestId);
 		}
 
 		private void OnAnomalyGather(IIncomingPacket packet)
