@@ -504,15 +504,14 @@ namespace Client.MainMenu.UI.CharacterCustomization
 
 		private void FillCustomizationInventory(ItemType itemType, bool swallow = false)
 		{
-			CustomizationInventory obj = customizationInventory;
 			int count = CustomizationItemsInfo.GetCount(CharacterType, itemType);
-			obj.Clear();
+			customizationInventory.Clear();
 			for (int i = 0; i < count; i++)
 			{
 				ItemData item = CustomizationItemsInfo.GetItem(CharacterType, itemType, i);
 				bool isUnlocked = CustomizationItemsInfo.GetIsItemUnlocked(CharacterType, itemType, item.name, virtualGoods, out var isPossessed);
 				bool isEquipped = false;
-				bool isPossessed2 = false;
+				bool isBought = false;
 				if (itemType == ItemType.Skin)
 				{
 					SkinItemData skinData = item as SkinItemData;
@@ -528,11 +527,11 @@ namespace Client.MainMenu.UI.CharacterCustomization
 					isEquipped = isUnlocked && upgradeData.GetCharacterData(CharacterType).specializationDict[currentSpecialization].skin == item.name;
 					// Skin possession is checked by the skin name, while other items use the item
 					// name.
-					isPossessed2 = isPossessed || virtualGoods.GetVirtualGoodInfo(skinData.skinName).possessionAmount != 0;
+					isBought = isPossessed || virtualGoods.GetVirtualGoodInfo(skinData.skinName).possessionAmount != 0;
 				}
 				else
 				{
-					isPossessed2 = isPossessed || virtualGoods.GetVirtualGoodInfo(item.name).possessionAmount != 0;
+					isBought = isPossessed || virtualGoods.GetVirtualGoodInfo(item.name).possessionAmount != 0;
 					isEquipped = customizationInfo.GetIsEquipped(CharacterType, item);
 				}
 				// The first item is preselected, but an equipped item later in the list overrides
@@ -542,7 +541,7 @@ namespace Client.MainMenu.UI.CharacterCustomization
 				{
 					SelectedItem = item;
 				}
-				obj.AddItem(item, isEquipped, isUnlocked, isSelected, isPossessed2);
+				customizationInventory.AddItem(item, isEquipped, isUnlocked, isSelected, isBought);
 			}
 			customizationInventory.RebuildLayout();
 			// When swallowed, the selection is updated without raising OnItemSelected.
