@@ -554,8 +554,7 @@ namespace Client.MainMenu.UI.CharacterCustomization
 
 		private void FillSpecializationInventory(bool resetSpecialization)
 		{
-			SpecializationInventory obj = specializationInventory;
-			obj.Clear();
+			specializationInventory.Clear();
 			if (resetSpecialization)
 			{
 				currentSpecialization = null;
@@ -574,14 +573,13 @@ namespace Client.MainMenu.UI.CharacterCustomization
 				// tells whether such an upgrade exists to offer.
 				string nextUpgradeName = spec.Value.name + (unlockedCount + 1);
 				bool canUnlock = characterUpgradeInfo.upgradeItems.Any((CharacterUpgradeInfo.UpgradeItemRequirements requirements) => nextUpgradeName.Equals(requirements.name));
-				string text = null;
+				string skinName = null;
 				if (characterData.specializationDict.ContainsKey(spec.Key))
 				{
-					text = characterData.specializationDict[spec.Key].skin;
+					skinName = characterData.specializationDict[spec.Key].skin;
 				}
-				ItemData itemData = null;
-				itemData = ((!string.IsNullOrEmpty(text)) ? CustomizationItemsInfo.GetItem(CharacterType, ItemType.Skin, text) : CustomizationItemsInfo.GetDefaultSkinForSpecialization(spec.Key));
-				obj.AddItem(spec.Value, itemData.name, unlockedCount, isEquipped, isUnlocked, canUnlock);
+				ItemData itemData = ((!string.IsNullOrEmpty(skinName)) ? CustomizationItemsInfo.GetItem(CharacterType, ItemType.Skin, skinName) : CustomizationItemsInfo.GetDefaultSkinForSpecialization(spec.Key));
+				specializationInventory.AddItem(spec.Value, itemData.name, unlockedCount, isEquipped, isUnlocked, canUnlock);
 				// On reset the equipped specialization is chosen, falling back to the first one
 				// listed for this character when none is equipped.
 				if (resetSpecialization && (isEquipped || currentSpecialization == null))
@@ -589,7 +587,7 @@ namespace Client.MainMenu.UI.CharacterCustomization
 					currentSpecialization = spec.Key;
 				}
 			}
-			obj.RebuildLayout(currentSpecialization);
+			specializationInventory.RebuildLayout(currentSpecialization);
 		}
 
 		private void RefreshEquipObject()
@@ -855,11 +853,11 @@ namespace Client.MainMenu.UI.CharacterCustomization
 			currentSpecialization = specName;
 			specializationInventory.RebuildLayout(currentSpecialization);
 			int count = CustomizationItemsInfo.GetCount(CharacterType, ItemType.Skin);
-			string text = null;
+			string skinName = null;
 			CharacterUpgradeData characterData = upgradeData.GetCharacterData(CharacterType);
 			if (characterData != null && characterData.specializationDict.ContainsKey(currentSpecialization))
 			{
-				text = characterData.specializationDict[currentSpecialization].skin;
+				skinName = characterData.specializationDict[currentSpecialization].skin;
 			}
 			for (int i = 0; i < count; i++)
 			{
@@ -870,17 +868,17 @@ namespace Client.MainMenu.UI.CharacterCustomization
 				}
 				// With no saved specialization entry, the first skin for this specialization is
 				// taken; an empty skin name means the default skin.
-				if (text == null)
+				if (skinName == null)
 				{
 					OnItemSelected(skinItemData);
 					break;
 				}
-				if (text == "" && skinItemData.isDefault)
+				if (skinName == "" && skinItemData.isDefault)
 				{
 					OnItemSelected(skinItemData);
 					break;
 				}
-				if (text == skinItemData.name)
+				if (skinName == skinItemData.name)
 				{
 					OnItemSelected(skinItemData);
 					break;
