@@ -1011,8 +1011,8 @@ namespace Client.Game
 				PlayerInfo killer = gameNetwork.MatchPlayers.FirstOrDefault(p => p.peerId == killerPeerId);
 				string killerName = killer != null ? killer.name : "Unknown";
 
-				bool victimIsBot = victimPeerId >= 200;
-				bool killerIsBot = killerPeerId >= 200;
+				bool victimIsBot = victimPeerId >= BotManager.BotAvatarIdOffset;
+				bool killerIsBot = killerPeerId >= BotManager.BotAvatarIdOffset;
 				if (victimIsBot)
 				{
 					victimName = BotManager.GetBotName(victimPeerId);
@@ -1320,7 +1320,7 @@ namespace Client.Game
 			{
 				PacketTemplates.SendHitPacket(gameNetwork, shooterId, victimInstance, weaponId, damage, buffApplied);
 			}
-			else if (shooterId >= 200)
+			else if (shooterId >= BotManager.BotAvatarIdOffset)
 			{
 				//hit by bot
 				int bleedPercent = 50;

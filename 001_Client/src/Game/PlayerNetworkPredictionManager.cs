@@ -26,7 +26,7 @@ namespace Client.Game {
 		/// Must be a power of two so that HistoryMask can wrap indices.
 		/// </summary>
 		const int HistorySize = 1 << 4;
-		const int HistoryMask = (1 << 4) - 1;
+		const int HistoryMask = HistorySize - 1;
 		const float MaxDelta = 4.0f;
 		const float MaxDeltaSqr = MaxDelta * MaxDelta;
 
