@@ -121,9 +121,9 @@ namespace Client.MainMenu.UI
                 var itemName = $"Character{i}";
                 VirtualGoodInfo vgInfo = vGoodsInfo.GetVirtualGoodInfo(itemName);
                 var requirements = upgradeInfo.characterLevelMap[cType].requirements;
-                // Cards needed for the next level. Past the last requirement the value is 0, and
-                // SetCardsAmount ignores 0, so the previous target stays.
-                var unlockableAmount = level >= requirements.Count ? 0 : requirements[level];
+                // Cards needed for the next level. Past the last requirement there is none: no
+                // count of cards reaches int.MaxValue, and the card hides its count for it.
+                var unlockableAmount = level >= requirements.Count ? int.MaxValue : requirements[level];
                 statObj
                     .SetCharacterReceived(received)
                     .SetCardsAmount(vgInfo.possessionAmount, unlockableAmount)
