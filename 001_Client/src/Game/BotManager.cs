@@ -1572,9 +1572,9 @@ namespace Client.Game
                 {
                     if (distanceToPlayer > 64f && distanceToPlayer < 3600f && distanceFromCenter < radius)
                     {
-                        // Compares a squared distance with 30, so this only means within about 5.5
-                        // m. Since points under 8 m are already excluded, the test always passes.
-                        if (!(distanceToPlayer < 30f) || Physics.Linecast(localAvatarPos + new Vector3(0f, 1f, 0f),
+                        // Within 30 m a point is only used if line of sight to the player is
+                        // blocked.
+                        if (!(distanceToPlayer < 30f * 30f) || Physics.Linecast(localAvatarPos + new Vector3(0f, 1f, 0f),
                                                                           pos + new Vector3(0f, 1f, 0f),
                                                                           (1 << LayerMask.NameToLayer("Default"))))
                         {

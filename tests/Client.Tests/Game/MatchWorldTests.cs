@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Client.Game;
 using Client.Game.Items;
 using Client.Game.Trajectories;
@@ -9,7 +10,7 @@ using Xunit;
 using static Client.Tests.TestGame;
 
 namespace Client.Tests.Game {
-	// The match's world around the player: the zone, a bot's roll, a dead avatar's chest.
+	// The match's world around the player: the zone, a bot's roll, a dead avatar's chest, a late bot's spawn point.
 	public class MatchZoneTests : IClassFixture<MatchInPlay> {
 		[Fact]
 		public void TheZoneClosesWithinTheMapAndAPlayerLeftOutsideItLosesHealth() {
@@ -58,6 +59,23 @@ namespace Client.Tests.Game {
 			string[] loot = gm.LootManager.items.Values.Where(i => i.instanceId >= first && i.itemData is ConsumableItemData).Select(i => i.itemData.name).ToArray();
 			Assert.Equal(2, loot.Length);
 			Assert.All(loot, name => Assert.Contains(name, new[] { "Medkit", "Booster" }));
+		}
+	}
+
+	public class MatchBotSpawnTests : IClassFixture<MatchInPlay> {
+		[Fact]
+		public void ALateBotSpawnsNoNearerThan30mInThePlayersSight() {
+			var gm = Match;
+			Boot.Program.Tap("LandingCanvas(Clone)/LandingScreen/DropButton/Button");
+			RunUntil(() => gm.AvatarManager.LocalAvatar?.CurrentState == AvatarController.State.Foot);
+			RunUntil(() => gm.GameTime > 26f);
+			// The only way point 20 m from the player, nothing between them: it is refused, and the zone's centre taken.
+			var wayPoint = new GameObject("WayPoint").transform;
+			wayPoint.SetParent(new GameObject("BotWayPoints").transform);
+			wayPoint.position = gm.AvatarManager.LocalAvatar.character.transform.position + new Vector3(0f, 0f, 20f);
+			typeof(BotManager).GetField("botWayPoints", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gm.BotManager, wayPoint.parent);
+			var spawnPoint = (Vector3)typeof(BotManager).GetMethod("GetSpawnPoint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gm.BotManager, new object[] { false });
+			Assert.NotEqual(wayPoint.position, spawnPoint);
 		}
 	}
 }
