@@ -68,8 +68,8 @@ namespace Client.MainMenu.UI.CharacterCustomization
             foreach (var itemType in types)
             {
                 var type = (int)itemType;
-                // Passes the argument to SetUnlocked as is, and leaves interactability unchanged.
-                buttons[type]?.SetUnlocked(locked);
+                // Leaves interactability unchanged.
+                buttons[type]?.SetUnlocked(!locked);
             }
         }
 
