@@ -54,7 +54,7 @@ namespace Client.Tests.Jobs {
 			Tap("CharacterUpgradeTree(Clone)/contentRoot/SpecTank3/Button");
 			Tap("CharacterUpgradeTree(Clone)/contentRoot/UpgradePopup(Clone)/Button");
 			RunUntil(() => game.Lobby.LocalProfile.CharactersUpgradeData.GetCharacterData(Client.Game.CharacterType.BigGuy).unlockedItems.Contains("SpecTank3"));
-			// At the last level the Tank's status card offers no level-up, its spent cards gone from the count.
+			// At the last level the Tank's status card offers no level-up.
 			var levelUpMarker = typeof(Client.MainMenu.UI.CharacterStatus).GetField("levelUpMarker", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 			RunUntil(() => !((GameObject)levelUpMarker.GetValue(At("CharStatuses(Clone)/statusObjects0").GetComponent<Client.MainMenu.UI.CharacterStatus>())).activeSelf);
 		}
